@@ -1,0 +1,76 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+namespace Effect
+{
+	/// <summary>
+	/// Entrance particle effect, placed under the target transform and kept inactive until
+	/// PlayEffect.
+	/// </summary>
+	public class MiniCharInEffect
+	{
+		GameObject _go;
+		ParticleSystem[] _effects;
+		List<Material> _materials;
+
+		public MiniCharInEffect(Transform targetTransForm)
+		{
+			// ゲームオブジェクトに張り付ける
+			GameObject rootEffect = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>((int)AssetBundleFileConfig.Kind.Effect_Mini_Char_In, false);
+			_go = GameObject.Instantiate(rootEffect) as GameObject;
+			_go.transform.parent = targetTransForm;
+			// Kept inactive so the particles do not start as soon as the copy is made.
+			_go.SetActive(false);
+
+			// エフェクト取得
+			_effects = _go.GetComponentsInChildren<ParticleSystem>();
+
+			// 座標設定
+			_go.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+			_go.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+
+			// マテリアル初期化
+			_materials = new List<Material>();
+			for (int n = 0; n < _effects.Length; ++n)
+			{
+				Material material = _effects[n].GetComponent<Renderer>().sharedMaterial;
+				if (null != material)
+				{
+					// Changes the sharedMaterial, so every user of that material gets the new
+					// shader.
+					material.shader = Shader.Find("00:Caltenex/TBEffectCommon");
+					_materials.Add(material);
+				}
+			}
+		}
+		public void Destroy()
+		{
+			_materials.Clear();
+			GameObject.Destroy(_go);
+			_go = null;
+		}
+		public void SetRenderQueue(int queue)
+		{
+			for (int n = 0; n < _effects.Length; ++n)
+			{
+				Renderer render = _effects[n].GetComponent<Renderer>();
+				render.sortingOrder = 0;
+				// Indexing _materials by _effects position is right only when every particle
+				// renderer has a material.
+				_materials[n].renderQueue = queue;
+			}
+		}
+		public void PlayEffect()
+		{
+			_go.SetActive(true);
+			for (int n = 0; n < _effects.Length; ++n)
+			{
+				_effects[n].Play();
+			}
+		}
+		public void SetActiveFalse()
+		{
+			_go.SetActive(false);
+		}
+	}
+}

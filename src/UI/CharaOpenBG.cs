@@ -1,0 +1,11 @@
+using brivovio;
+
+namespace UI
+{
+	/// <summary>
+	/// Charaopen panel.
+	/// </summary>
+	public class CharaOpenBG : PanelBase
+	{
+	}
+}

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DBha3ClassName;
-using ParamSpaceName;
 using Caltenex.WebNetwork;
 
 /// <summary>

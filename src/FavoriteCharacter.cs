@@ -318,7 +318,7 @@ public class FavoriteCharacter : TBsingleton<FavoriteCharacter> {
 		if (_abfhChar != null) {
 			AssetBundleFileManager.Instance.Unload(_abfhChar);
 			int waitFrame = 10;
-			while(_abfhChar.state != AssetBundleFileHandle.State.Idle && waitFrame > 0) {
+			while(_abfhChar.state != AssetBundleFileHandle.State.UNLOADED && waitFrame > 0) {
 				yield return TBUnityUtility.WaitForEndOfFrame;
 				--waitFrame;
 			}

@@ -3,9 +3,7 @@ using UnityEngine;
 using brivovio;
 using System.Collections.Generic;
 using System.IO;
-using FsbLib;
 using UI;
-using Native;
 
 public class OutGameManager : TBsingleton<OutGameManager> {
     public enum PanelID {

@@ -2,6 +2,13 @@ using brivovio;
 
 public static class RewardTreeData
 {
+	/// <summary>Release conditions (as UI.RewardTree.ConditionTypeId): items only, bond only.</summary>
+	public enum CondType
+	{
+		itemDependent = 1,
+		idDependent = 3,
+	}
+
 	/// <summary>
 	/// True when the square is openable by type, not yet opened, and IsMeetSpComOnly returns false;
 	/// only condition types 2 and 3 with the bond level unmet give that.

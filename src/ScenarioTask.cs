@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using DBDefinitions;
-using DBDefineParam;
-using DBCommon;
 using DBaccessor;
 using brivovio;
 using UI;
@@ -316,7 +313,7 @@ public class ScenarioTask {
 		{
 			if(_changedCostume == false)
 			{
-				if(_oldAbfh != null && _oldAbfh.state != AssetBundleFileState.UNLOADED)
+				if(_oldAbfh != null && _oldAbfh.state != AssetBundleFileHandle.State.UNLOADED)
 				{
 					return;
 				}
@@ -703,7 +700,7 @@ public class ScenarioTask {
 		{
 			if(_changedCostume == false)
 			{
-				if(_oldAbfh != null && _oldAbfh.state != AssetBundleFileState.UNLOADED)
+				if(_oldAbfh != null && _oldAbfh.state != AssetBundleFileHandle.State.UNLOADED)
 				{
 					return;
 				}

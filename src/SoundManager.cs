@@ -7,6 +7,17 @@ using brivovio;
 //! サウンド管理
 public class SoundManager : TBsingletonMonoBehaviour<SoundManager>
 {
+	// Sound labels (SoundLabel table) under the names the panels give them.
+	public enum SE_TYPE { DECISION = 1 }
+	public enum SEEnum { DECIDE = 1, CANCEL = 2, MIYABI = 10, NURSING_CHANGE = 11 }
+	public enum SE_Game { System01 = 1, SEcommonCancel = 2 }
+	public enum SeCueName { SE_TAP = 1, SE_APPLICATION_APPEAR = 3 }
+	public enum SE { SKILL_GAUGE_MAX = 20, SKILL_HAPPY = 21 }
+	public enum SE_ID { OUTGAME_NURSING_TOUCH = 12, OUTGAME_NURSING_MOP, OUTGAME_NURSING_WIPE, OUTGAME_NURSING_SUCCESS1, OUTGAME_NURSING_SUCCESS2 }
+	public enum VoiceCueName { VOICE_FD_01 = 200 }
+	public static class SoundEffects { public const int Decide = 1; public const int Cancel = 2; }
+	public static class BGM_ID { public const int NURSING_WASHING = 90; public const int NURSING_MAIN_BGM = 91; }
+
 	// オーディオ・ミキサーへの参照
 	[SerializeField] private AudioMixer _audioMixer = null;
 	
@@ -702,7 +713,7 @@ public class SoundManager : TBsingletonMonoBehaviour<SoundManager>
 
 				// 1フレーム待たないと解放されない為、待ち
 				yield return TBUnityUtility.WaitForEndOfFrame;
-				while (AssetBundleFileHandle.State.Unload != audioFileHandle._abfHandle.state) {
+				while (AssetBundleFileHandle.State.UNLOADED != audioFileHandle._abfHandle.state) {
 					yield return TBUnityUtility.WaitForEndOfFrame;
 				}
 			}
@@ -1017,7 +1028,7 @@ public class SoundManager : TBsingletonMonoBehaviour<SoundManager>
 			TBsingleton<AssetBundleFileManager>.Instance.Unload(abfHandle as AssetBundleFileHandle);
 
 			// Waits for the unload to finish before the coroutine ends.
-			while (AssetBundleFileHandle.State.Unload != abfHandle.state) {
+			while (AssetBundleFileHandle.State.UNLOADED != abfHandle.state) {
 				yield return TBUnityUtility.WaitForEndOfFrame;
 			}
 		}
@@ -1197,7 +1208,7 @@ public class SoundManager : TBsingletonMonoBehaviour<SoundManager>
 
 					// 1フレーム待たないと解放されない為、待ち
 					yield return TBUnityUtility.WaitForEndOfFrame;
-					while (AssetBundleFileHandle.State.Unload != audioFileHandle._abfHandle.state) {
+					while (AssetBundleFileHandle.State.UNLOADED != audioFileHandle._abfHandle.state) {
 						yield return TBUnityUtility.WaitForEndOfFrame;
 					}
 				}

@@ -161,7 +161,7 @@ public class TaskWorker : brivovio.TBsingleton<TaskWorker>
     /// タスクを追加
     /// </summary>
     /// <param name="routine">タスク開始時に呼ばれるメソッドのコルーチン</param>
-    public uint AddTask(IEnumerator routine, bool startBack)
+    public uint AddTask(IEnumerator routine, bool startBack = false)
     {
         // Key 0 is reserved for "no task", so the counter skips it when it wraps past
         // uint.MaxValue.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UI;
-using UI.TopPanel;
+using static UI.TopPanel;
 using UnityEngine;
 
 namespace InGame {

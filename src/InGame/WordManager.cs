@@ -8,6 +8,20 @@ namespace InGame {
 	/// </summary>
 	public class WordManager : brivovio.TBsingleton<WordManager> {
 
+		/// <summary>
+		/// Tween groups of the word tile prefab.
+		/// </summary>
+		public enum AnimeGroup
+		{
+			Pop,
+			Wait,
+			Select,
+			Delete,
+			ScoreIn,
+			ScoreOut,
+			Size,
+		}
+
 
 		// 1ステージの辞書最大値
 		private int _maxWordCount = 0;

@@ -170,6 +170,16 @@ namespace Kpi
 /// </summary>
 public class AssetBundleFileConfig
 {
+	/// <summary>
+	/// Asset-bundle labels of the effects that are fetched by label.
+	/// </summary>
+	public enum Kind
+	{
+		Effect_Mini_Char_In = 20,
+		Effect_Mini_Char_Tap = 23,
+		Effect_Ripple = 33,
+	}
+
 	public static readonly string _filenameExtension = ".unity3d";
 	public static readonly string _buildinPath	= Application.streamingAssetsPath;
 	public static readonly string _buildinManifestName	= "buildinmanifest";
@@ -478,6 +488,27 @@ public class AssetBundleFileHandle
 /// </summary>
 public class AssetBundleFileManager : brivovio.TBsingleton<AssetBundleFileManager>
 {
+	/// <summary>
+	/// The errorno values of IsLoaded; -1 is an error.
+	/// </summary>
+	public enum RESULT
+	{
+		None = 0,
+	}
+
+	/// <summary>
+	/// Asset-bundle labels of the in-game prefabs fetched by label.
+	/// </summary>
+	public class PATTERN
+	{
+		public enum ABTag
+		{
+			IN_GAME_TOP_PANEL_PREFAB = 134,
+			IN_GAME_TIMER_PREFAB = 135,
+			SKILL_RESULT_PREFAB = 136,
+		}
+	}
+
 	// ローカルダウンロードバンドルリソースパス
 	private string _downloadPath;
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using brivovio;
-using cwdata;
 
-using cwdb;
 using UI;
 
 namespace UI

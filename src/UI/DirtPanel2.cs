@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using brivovio;
-using TBUI;
 using UI;
 
 namespace UI

@@ -1,6 +1,4 @@
 using UnityEngine;
-using cwdb;
-using cwdata;
 
 namespace UI
 {

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using UI.Equip;
+using brivovio;
 
 namespace UI
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using UI.Equip;
+using brivovio;
 
 namespace UI
 {

@@ -3,10 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using brivovio;
-using tbutility;
 
-using tbCommon;
-using tbCommonEpisode;
 namespace UI
 {
     /// <summary>
@@ -203,10 +200,10 @@ namespace UI
 			_ui_not_hide_animes = new List<UITweener>();
 			// Tweeners in group 11 play while the UI is shown and those in group 12 while it is
 			// hidden; SetUIhideAnime turns one group on and the other off.
-			_ui_not_hide_animes.AddRange(UI.Equip.UITweeners.Get(self_tweeners, 11));
+			_ui_not_hide_animes.AddRange(UI.UITweeners.Get(self_tweeners, 11));
 
 			_ui_hide_animes = new List<UITweener>();
-			_ui_hide_animes.AddRange(UI.Equip.UITweeners.Get(self_tweeners, 12));
+			_ui_hide_animes.AddRange(UI.UITweeners.Get(self_tweeners, 12));
 
             _costume_card = new UI.Equip.CardImageAssigner();
 			_costume_card.Create(cos_card_sprite, UI.Equip.CardImageAssigner.Type.Detail, cos_card_sprite_atlas , "card_L_empty");
@@ -399,7 +396,7 @@ namespace UI
 
 			if (_chara_name_sp != null)
 			{
-				_chara_name_sp.spriteName = tbutility.SpriteNameUtility.GetCharacterFontName(current_charaid);
+				_chara_name_sp.spriteName = SpriteNameUtility.GetCharacterFontName(current_charaid);
 			}
 
             int costumeid = CharaCostumeData.GetUserSettingCostumeId(current_charaid );

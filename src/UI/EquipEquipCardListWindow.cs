@@ -461,7 +461,7 @@ namespace UI
                         continue;
                     }
 
-                    int card_lid = all_card_list[i].lid;
+                    int card_lid_i = all_card_list[i].lid;
 
                     bool is_base_chara = true;
                     // A card qualifies when any of its three character columns names this
@@ -471,7 +471,7 @@ namespace UI
                     // it, and (0,0,0) include it.
                     for (int idx = 0; idx < 3; ++idx)
                     {
-                        int effect_chara = brivovio.TBsingleton<TBDBManager>.Instance._cardParamAccessor.get_charas(card_lid, idx);
+                        int effect_chara = brivovio.TBsingleton<TBDBManager>.Instance._cardParamAccessor.get_charas(card_lid_i, idx);
                         
                         if (effect_chara == chara_id)
                         {

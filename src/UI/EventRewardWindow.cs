@@ -14,7 +14,7 @@ namespace UI
         private const int REWARD_RECEIVED = 1;
 
         //リストID
-        private List<WebNetwork.NwoEventMissionRewardData> _rewardList;
+        private List<Caltenex.WebNetwork.NwoEventMissionRewardData> _rewardList;
 
         //カードアセットID
         private List<int> _cardAssetBundleList;
@@ -144,7 +144,7 @@ namespace UI
         //==========================================================================================>
         // 報酬リストをセットする
         //==========================================================================================>
-        public void SetRewardList(List<WebNetwork.NwoEventMissionRewardData> reward_list,ushort messageId )
+        public void SetRewardList(List<Caltenex.WebNetwork.NwoEventMissionRewardData> reward_list,ushort messageId )
         {
             // Earlier state is cleared first, so a null list leaves the window empty, and
             // CreateRewardList would then fail on _rewardList.

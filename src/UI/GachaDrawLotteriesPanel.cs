@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine ;
 using brivovio;
-using Elritix;
 using UI.Equip;
 using UnityEngine.Events;
 using OutGame.Gacha;

@@ -1,6 +1,5 @@
 using UnityEngine ;
 using brivovio;
-using Elritix;
 using UI.Equip;
 using UnityEngine.Events;
 using OutGame.Gacha;

@@ -1,5 +1,4 @@
 using brivovio;
-using Caltenex.OutGame;
 using OutGame;
 
 using TbDataBase;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using brivovio;
-using Caltenex.OutGame;
 using Caltenex.WebNetwork;
 using OutGame.Gacha;
 

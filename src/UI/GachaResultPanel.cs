@@ -5,12 +5,9 @@
 
 using System.Collections.Generic;
 
-using system;
 using UI;
 using UI.Equip;
 
-using tbdefine;
-using tbmessage;
 
 using OutGame.Gacha;
 
@@ -70,7 +67,7 @@ namespace UI
         private bool _isPushedNextButton;
 
         private List<int> _openCardNo;
-        private OutGame.Gacha.GachaFlow _flow = null;
+        private global::OutGame.Gacha.GachaFlow _flow = null;
 
         private UnityEngine.Camera _uicam = null;
 

@@ -163,11 +163,11 @@ namespace UI
 			List<UITweener> tweens = new List<UITweener>();
 			brivovio.TBmonoBehaviour.SearchTrnasform<UITweener>( _go.transform, ref tweens );
 			_inAnimeList = new UITWPlayerAndActiveCallbacker( UITweeners.Get( tweens, 1 ) );
-			_inAnimeList.FastPlay();
+			_inAnimeList.FastPlay( false );
 			_inAnimeList.EventRegister( this.OnInAnimFinished );
 
 			_outAnimeList = new UITWPlayerAndActiveCallbacker( UITweeners.Get( tweens, 2 ) );
-			_outAnimeList.FastPlay();
+			_outAnimeList.FastPlay( false );
 			_outAnimeList.EventRegister( this.OnOutAnimFinished );
 		}
 

@@ -4,14 +4,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using TMPro;
 
 using brivovio;
 using Kpi;
 using Effect;
-using myProfile;
-using Utage;
-using Poker;
 using UI.OutGame;
 
 namespace UI

@@ -13,10 +13,10 @@ namespace UI
 
 			// Message ids map to labels by hierarchy path; renaming a child in the prefab silently
 			// leaves its text unset.
-			OutGame.OutGameMessage.setMsgData( _panel, "null_help/inquiry_base/Txt_inquiry", 194 );
-			OutGame.OutGameMessage.setMsgData( _panel, "null_help/com_btn_001/Txt_other_btn_001", 195 );
-			OutGame.OutGameMessage.setMsgData( _panel, "null_help/help_base/Txt_help", 209 );
-			OutGame.OutGameMessage.setMsgData( _panel, "null_help/Scroll View/Grid/com_btn_001/Txt_other_btn_001", 228 );
+			global::OutGameMessage.setMsgData( _panel, "null_help/inquiry_base/Txt_inquiry", 194 );
+			global::OutGameMessage.setMsgData( _panel, "null_help/com_btn_001/Txt_other_btn_001", 195 );
+			global::OutGameMessage.setMsgData( _panel, "null_help/help_base/Txt_help", 209 );
+			global::OutGameMessage.setMsgData( _panel, "null_help/Scroll View/Grid/com_btn_001/Txt_other_btn_001", 228 );
 
 			// The two buttons share the name com_btn_001 and differ only by parent, so the full
 			// path is what tells them apart.

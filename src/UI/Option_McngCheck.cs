@@ -9,7 +9,7 @@ namespace UI
 	public class Option_McngCheck : PanelBase
 	{
 
-		private OutGame.OptionFlow _optionFlow     = null;
+		private global::OutGame.OptionFlow _optionFlow     = null;
 
 		private UIInput _passText   = null;
 		private UILabel _inputPass  = null;
@@ -21,14 +21,14 @@ namespace UI
 		{
 			base.Create( go );
 
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/Txt_index", 252);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_03/Txt_contents", 253);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_03/input_pass_01/Txt_pass_01", 254);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/Txt_index", 252);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_03/Txt_contents", 253);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_03/input_pass_01/Txt_pass_01", 254);
 			// The caution text is given 8 and 16, matching the minimum length checked in Update
 			// and the characterLimit below.
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_03/input_pass_01/Txt_caution_01", 255,8, 16);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_002/Txt_btn", 298);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_003/Txt_btn", 186);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_03/input_pass_01/Txt_caution_01", 255,8, 16);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_002/Txt_btn", 298);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_003/Txt_btn", 186);
 
 	        _btnL = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_btn_set/com_btn_002" );
 	        _btnR = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_btn_set/com_btn_003" );
@@ -58,7 +58,7 @@ namespace UI
             _passText.onSubmit.Add(new EventDelegate(onEnteryPass));
 		}
 
-		public void panelOpen( OutGame.OptionFlow optionFlow )
+		public void panelOpen( global::OutGame.OptionFlow optionFlow )
 		{
 			_optionFlow = optionFlow;
 
@@ -116,7 +116,7 @@ namespace UI
 			// Only the first password is passed; the second slot is null because this screen has
 			// no confirm field.
 			_optionFlow._stateHanding.setPass(_passText.value, null);
-			_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.McngCode );
+			_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.McngCode );
 		}
 
 		/// <summary>
@@ -131,7 +131,7 @@ namespace UI
 		private void outAnimEndCallBackR()
 		{
 			SetUserCallback(null, null);
-			_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.DialogRoot );
+			_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.DialogRoot );
 		}
 
 		////////////////////

@@ -8,19 +8,19 @@ namespace UI
 	public class Option_McngCode : PanelBase
 	{
 
-		private OutGame.OptionFlow _optionFlow     = null;
-		private OutGame.OptionFlow.StateHanding _stateHanding;
+		private global::OutGame.OptionFlow _optionFlow     = null;
+		private global::OutGame.OptionFlow.StateHanding _stateHanding;
 
 		public override void Create( GameObject go )
 		{
 			base.Create( go );
 
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/Txt_index", 7417);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/code_base/Txt_code_index", 89);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/null_fn_btn_01/com_fn_btn_01/Txt_fn_btn_01", 268);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/null_fn_btn_02/com_fn_btn_02/Txt_fn_btn_02", 269);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/Txt_caution", 270);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_002/Txt_btn", 87);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/Txt_index", 7417);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/code_base/Txt_code_index", 89);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/null_fn_btn_01/com_fn_btn_01/Txt_fn_btn_01", 268);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/null_fn_btn_02/com_fn_btn_02/Txt_fn_btn_02", 269);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/Txt_caution", 270);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_002/Txt_btn", 87);
 
 			var btnF1 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_contents_02/null_fn_btn_01/com_fn_btn_01" );
 	        var btnF2 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_contents_02/null_fn_btn_02/com_fn_btn_02" );
@@ -32,7 +32,7 @@ namespace UI
 		}
 
 
-		public void panelOpen( OutGame.OptionFlow optionFlow )
+		public void panelOpen( global::OutGame.OptionFlow optionFlow )
 		{
 			_optionFlow   = optionFlow;
 			_stateHanding = _optionFlow._stateHanding;
@@ -40,7 +40,7 @@ namespace UI
 			// The code is read on every open, so it reflects whatever the flow holds at that
 			// moment.
 			string code = _stateHanding.getMchangeCode();
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/code_base/Txt_code",code);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/code_base/Txt_code",code);
 		}
 
 		/// <summary>
@@ -60,7 +60,7 @@ namespace UI
 			TBsingletonMonoBehaviour<global::SoundManager>.Instance.PlaySE((int)SoundManager.SE_Game.System01);
 			// Copy and mail switch state immediately without hiding this panel, so it stays up
 			// behind the next dialog.
-			_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.DialogCopy );
+			_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.DialogCopy );
 		}
 
 		/// <summary>
@@ -69,7 +69,7 @@ namespace UI
 		private void f2ButtonCallback()
 		{
 			TBsingletonMonoBehaviour<global::SoundManager>.Instance.PlaySE((int)SoundManager.SE_Game.System01);
-			_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.Mail );
+			_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.Mail );
 		}
 
 		/// <summary>
@@ -87,7 +87,7 @@ namespace UI
 		private void outAnimEndCallBackC()
 		{
 			SetUserCallback(null, null);
-			_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.DialogRoot );
+			_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.DialogRoot );
 		}
 	}
 }

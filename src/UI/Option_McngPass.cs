@@ -8,8 +8,8 @@ namespace UI
 	/// </summary>
 	public class Option_McngPass : PanelBase
 	{
-		private OutGame.OptionFlow _optionFlow     = null;
-		private OutGame.OptionFlow.StateHanding _stateHanding;
+		private global::OutGame.OptionFlow _optionFlow     = null;
+		private global::OutGame.OptionFlow.StateHanding _stateHanding;
 		private bool _root = false;
 
 		private UIInput _pass1Text   = null;
@@ -25,15 +25,15 @@ namespace UI
 		{
 			base.Create( go );
 
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/Txt_index", 258);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_01/Txt_contents", 259);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_01/input_pass_01/Txt_pass_01", 260);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_01/input_pass_01/Txt_caution_01", 261, 8, 16);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/Txt_index", 258);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_01/Txt_contents", 259);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_01/input_pass_01/Txt_pass_01", 260);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_01/input_pass_01/Txt_caution_01", 261, 8, 16);
 
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_01/input_pass_02/Txt_pass_02", 262);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_01/input_pass_02/Txt_caution_02", 263);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_002/Txt_btn", 298);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_003/Txt_btn", 186);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_01/input_pass_02/Txt_pass_02", 262);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_01/input_pass_02/Txt_caution_02", 263);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_002/Txt_btn", 298);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_003/Txt_btn", 186);
 
 	        _btnL = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_btn_set/com_btn_002" );
 	        _btnR = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_btn_set/com_btn_003" );
@@ -77,7 +77,7 @@ namespace UI
             _pass2Text.onSubmit.Add(new EventDelegate(onEnteryPass2));
 		}
 
-		public void panelOpen( OutGame.OptionFlow optionFlow, bool halhBlack, bool root )
+		public void panelOpen( global::OutGame.OptionFlow optionFlow, bool halhBlack, bool root )
 		{
 			_optionFlow = optionFlow;
 			_root = root;
@@ -168,10 +168,10 @@ namespace UI
 				{
 					// Error dialogs open without hiding this panel, so the entered text remains
 					// when it is shown again.
-					_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.DialogError1 );
+					_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.DialogError1 );
 				} else
 				{
-					_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.DialogError2 );
+					_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.DialogError2 );
 				}
 			}
 		}
@@ -181,10 +181,10 @@ namespace UI
 			// On success root moves to McngChange, otherwise to McngSet.
 			if ( _root )
 			{
-				_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.McngChange );
+				_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.McngChange );
 			} else
 			{
-				_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.McngSet );
+				_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.McngSet );
 			}
 		}
 
@@ -204,10 +204,10 @@ namespace UI
 			// entirely.
 			if ( _root )
 			{
-				_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.DialogRoot );
+				_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.DialogRoot );
 			} else
 			{
-				_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.Exit );
+				_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.Exit );
 			}
 		}
 

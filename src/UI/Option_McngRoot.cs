@@ -9,21 +9,21 @@ namespace UI
 	public class Option_McngRoot : PanelBase
 	{
 
-		private OutGame.OptionFlow _optionFlow       = null;
-		private OutGame.OptionFlow.StateHanding _stateHanding;
+		private global::OutGame.OptionFlow _optionFlow       = null;
+		private global::OutGame.OptionFlow.StateHanding _stateHanding;
 
 		public override void Create( GameObject go )
 		{
 			base.Create( go );
 
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/Txt_index", 229);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/Txt_contents", 230);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_01/com_fn_btn_01/Txt_fn_btn_01", 249);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_02/com_fn_btn_02/Txt_fn_btn_02", 250);
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_03/com_fn_btn_03/Txt_fn_btn_03", 251);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/Txt_index", 229);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/Txt_contents", 230);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_01/com_fn_btn_01/Txt_fn_btn_01", 249);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_02/com_fn_btn_02/Txt_fn_btn_02", 250);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_03/com_fn_btn_03/Txt_fn_btn_03", 251);
 			// The close label is set under com_btn_001 while the close handler is attached to
 			// com_btn_003 below.
-			OutGame.OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_001/Txt_btn_close", 87);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_001/Txt_btn_close", 87);
 
 			var btn01 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_contents_04/null_fn_btn_01/com_fn_btn_01" );
 	        var btn02 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_contents_04/null_fn_btn_02/com_fn_btn_02" );
@@ -35,7 +35,7 @@ namespace UI
 	        EventDelegate.Set(btnC.onClick , cButtonCallback);
 		}
 
-		public void panelOpen( OutGame.OptionFlow optionFlow, bool halhBlack)
+		public void panelOpen( global::OutGame.OptionFlow optionFlow, bool halhBlack)
 		{
 			_optionFlow    = optionFlow;
 			_stateHanding = _optionFlow._stateHanding;
@@ -71,7 +71,7 @@ namespace UI
 		private void out01AnimEndCallBack()
 		{
 			SetUserCallback(null, null);
-			_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.DialogCheck );
+			_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.DialogCheck );
 		}
 
 		/// <summary>
@@ -86,7 +86,7 @@ namespace UI
 		private void out02AnimEndCallBack()
 		{
 			SetUserCallback(null, null);
-			_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.DialogPass );
+			_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.DialogPass );
 
 		}
 
@@ -100,7 +100,7 @@ namespace UI
 			// Here the state switches at once without waiting for the hide animation, unlike the
 			// other buttons.
 			Show( true, 0);
-			_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.DialogHowUse );
+			_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.DialogHowUse );
 
 		}
 
@@ -118,7 +118,7 @@ namespace UI
 		{
 			SetUserCallback(null, null);
 			// Exit ends the transfer flow instead of returning to another dialog.
-			_optionFlow.setHandingState( OutGame.OptionFlow.StateHanding.IState.Exit );
+			_optionFlow.setHandingState( global::OutGame.OptionFlow.StateHanding.IState.Exit );
 		}
 		
 	}

@@ -18,12 +18,12 @@ namespace UI
 		{
 			base.Create( go );
 
-			OutGame.OutGameMessage.setMsgData( _panel, "null_support/inquiry_base/Txt_inquiry", 189 );
-			OutGame.OutGameMessage.setMsgData( _panel, "null_support/com_btn_001/Txt_other_btn_001", 190  );
-			OutGame.OutGameMessage.setMsgData( _panel, "null_support/com_btn_002/Txt_other_btn_002", 191  );
-			OutGame.OutGameMessage.setMsgData( _panel, "null_support/com_btn_003/Txt_other_btn_003", 192  );
-			OutGame.OutGameMessage.setMsgData( _panel, "null_support/com_btn_005/Txt_other_btn_005", 193  );
-			OutGame.OutGameMessage.setMsgData( _panel, "null_support/com_btn_004/Txt_other_btn_004", 3687  );
+			global::OutGameMessage.setMsgData( _panel, "null_support/inquiry_base/Txt_inquiry", 189 );
+			global::OutGameMessage.setMsgData( _panel, "null_support/com_btn_001/Txt_other_btn_001", 190  );
+			global::OutGameMessage.setMsgData( _panel, "null_support/com_btn_002/Txt_other_btn_002", 191  );
+			global::OutGameMessage.setMsgData( _panel, "null_support/com_btn_003/Txt_other_btn_003", 192  );
+			global::OutGameMessage.setMsgData( _panel, "null_support/com_btn_005/Txt_other_btn_005", 193  );
+			global::OutGameMessage.setMsgData( _panel, "null_support/com_btn_004/Txt_other_btn_004", 3687  );
 
 			_btn1 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "null_support/com_btn_001" );
 			_btn2 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "null_support/com_btn_002" );

@@ -1,6 +1,5 @@
 using UnityEngine;
 using brivovio;
-using tbcommon;
 
 namespace UI
 {

@@ -252,7 +252,7 @@ namespace UI
         /// <param name="ui">UITweenningリスト</para>
         /// <param name="twFactor">Loop=0Out=1</para>
         /// <param name="OnFinished">終了コールバック</para>
-        protected void AddAllTweenr(GameObject go, int twGroup, List<UITweener> uiTws, float twFactor, EventDelegate.Callback OnFinished)
+        protected void AddAllTweenr(GameObject go, int twGroup, List<UITweener> uiTws, float twFactor = 0f, EventDelegate.Callback OnFinished = null)
         {
 
             AddTweener(go, twGroup, uiTws, twFactor, OnFinished);

@@ -8,7 +8,7 @@ namespace UI
 
     using Caltenex;
     using Caltenex.WebNetwork;
-    using OutGame.Shop.ShopFlow;
+    using static global::OutGame.Shop.ShopFlow;
 
     /// <summary>
     /// Stamina recovery list: three recovery items and a premium-currency option, a confirm dialog,
@@ -652,7 +652,7 @@ namespace UI
             
             UserInfoManger.USER_DATA userData = TBsingleton<UserInfoManger>.Instance.GetUserData();
             
-            if(retCode.SUCCESS  == res.Result)
+            if(ApiShopRecoveryAp.RESULT_CODE.SUCCESS  == res.Result)
             {
                 //  ユーザー(頭)情報ゲット.
                 NwoUserData data = res._response.respace.user_info;

@@ -4,7 +4,6 @@ using UnityEngine;
 using Caltenex;
 using Caltenex.WebNetwork;
 using brivovio;
-using CallbackDefs;
 
 namespace UI
 {

@@ -1,4 +1,3 @@
-using Extensions.System;
 using brivovio;
 using UI.RewardTree;
 using UnityEngine;

@@ -20,7 +20,7 @@ namespace UI
         /// cancel through selectCancel.
         /// </summary>
         private story_charaPnl _storyCharaPnl;
-        private OutGame.Story.StoryFlow _storyFlow;
+        private global::OutGame.Story.StoryFlow _storyFlow;
         private int _currentCharId;
         private GameObject _btnClose;
 
@@ -139,7 +139,7 @@ namespace UI
         /// <param name="storyFlow">フローコントローラ参照</param>
         /// <param name="panel">呼び出し元パネル</param>
         /// <param name="currentCharId">現在対象ガールID</param>
-        public void panelOpen(OutGame.Story.StoryFlow storyFlow, story_charaPnl panel, int currentCharId)
+        public void panelOpen(global::OutGame.Story.StoryFlow storyFlow, story_charaPnl panel, int currentCharId)
         {
             // Stored before resetPanel, which reads _currentCharId and _storyFlow to mark the
             // selected button and find unread stories.
@@ -619,13 +619,13 @@ namespace UI
                 int type = TBsingleton<TBDBManager>.Instance._scnarioAccessor.get_type(i);
                 // Only Mission, Couple and Boys scenarios count as a character's story; the same
                 // filter is used in story_charaPnl.
-                if (type == (int)OutGame.Story.StoryFlow.StoryKind.Mission || type == (int)OutGame.Story.StoryFlow.StoryKind.Couple || type == (int)OutGame.Story.StoryFlow.StoryKind.Boys)
+                if (type == (int)global::OutGame.Story.StoryFlow.StoryKind.Mission || type == (int)global::OutGame.Story.StoryFlow.StoryKind.Couple || type == (int)global::OutGame.Story.StoryFlow.StoryKind.Boys)
                 {
                     if (charId == TBsingleton<TBDBManager>.Instance._scnarioAccessor.get_personal(i))
                     {
                         // Returns on the first unread entry, so one new episode is enough to show
                         // the marker.
-                        if (_storyFlow.getReadData(i) == (int)OutGame.Story.StoryFlow.NewBoy.enOpen)
+                        if (_storyFlow.getReadData(i) == (int)global::OutGame.Story.StoryFlow.NewBoy.enOpen)
                         {
                             return true;
                         }

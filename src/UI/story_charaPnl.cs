@@ -18,7 +18,7 @@ namespace UI
         /// directly.
         /// </summary>
         [Serializable]
-        private class StoryButtonClickEvent : UnityEngine.Events.UnityEvent<int, bool, OutGame.Story.StoryFlow.StartMode> { }
+        private class StoryButtonClickEvent : UnityEngine.Events.UnityEvent<int, bool, global::OutGame.Story.StoryFlow.StartMode> { }
         private StoryButtonClickEvent _onStoryButtonClick = new StoryButtonClickEvent();
 
         private GameObject _screllGridBase;
@@ -36,7 +36,7 @@ namespace UI
         private UIButton _charSel;
 
         // ストーリーフロー
-        private OutGame.Story.StoryFlow _storyFlow;
+        private global::OutGame.Story.StoryFlow _storyFlow;
 
         // 現在対象キャラクター情報
         public int currentCharId
@@ -129,7 +129,7 @@ namespace UI
         /// </summary>
         /// <param name="storyFlow">フローコントローラ参照</param>
         /// <param name="scrollTarget">ログ対象から飛ばすか</param>
-        public void panelOpen(OutGame.Story.StoryFlow storyFlow, bool scrollTarget)
+        public void panelOpen(global::OutGame.Story.StoryFlow storyFlow, bool scrollTarget)
         {
             _storyFlow = storyFlow;
 
@@ -163,7 +163,7 @@ namespace UI
                     for (int i = 0; i < dataMax; i++)
                     {
                         int type = TBsingleton<TBDBManager>.Instance._scnarioAccessor.get_type(i);
-                        if (type == (int)OutGame.Story.StoryFlow.StoryKind.Mission || type == (int)OutGame.Story.StoryFlow.StoryKind.Couple || type == (int)OutGame.Story.StoryFlow.StoryKind.Boys)
+                        if (type == (int)global::OutGame.Story.StoryFlow.StoryKind.Mission || type == (int)global::OutGame.Story.StoryFlow.StoryKind.Couple || type == (int)global::OutGame.Story.StoryFlow.StoryKind.Boys)
                         {
                             if (currentCharId == TBsingleton<TBDBManager>.Instance._scnarioAccessor.get_personal(i))
                             {
@@ -303,7 +303,7 @@ namespace UI
             for (int i = 0; i < dataMax; i++)
             {
                 int type = TBsingleton<TBDBManager>.Instance._scnarioAccessor.get_type(i);
-                if (type == (int)OutGame.Story.StoryFlow.StoryKind.Mission || type == (int)OutGame.Story.StoryFlow.StoryKind.Couple || type == (int)OutGame.Story.StoryFlow.StoryKind.Boys)
+                if (type == (int)global::OutGame.Story.StoryFlow.StoryKind.Mission || type == (int)global::OutGame.Story.StoryFlow.StoryKind.Couple || type == (int)global::OutGame.Story.StoryFlow.StoryKind.Boys)
                 {
                     // ステージに対応するキャラが違った場合は一覧に登録しない
                     if (currentCharId != TBsingleton<TBDBManager>.Instance._scnarioAccessor.get_personal(i))
@@ -339,11 +339,11 @@ namespace UI
 
                     // Read state: enOpen shows the new icon, enClose shows the lock and greys the
                     // button; other values show neither.
-                    if (_storyFlow.getReadData(i) == (int)OutGame.Story.StoryFlow.NewBoy.enOpen)
+                    if (_storyFlow.getReadData(i) == (int)global::OutGame.Story.StoryFlow.NewBoy.enOpen)
                     {
                         bNew = true;
                     }
-                    else if (_storyFlow.getReadData(i) == (int)OutGame.Story.StoryFlow.NewBoy.enClose)
+                    else if (_storyFlow.getReadData(i) == (int)global::OutGame.Story.StoryFlow.NewBoy.enClose)
                     {
                         bLock = true;
                     }
@@ -361,8 +361,8 @@ namespace UI
                     string btnSprName = string.Empty;
                     switch(type)
                     {
-                              case (int)OutGame.Story.StoryFlow.StoryKind.Couple:  btnSprName = "icn_tree_S_006"; break;
-                              case (int)OutGame.Story.StoryFlow.StoryKind.Boys:    btnSprName = "icn_tree_L_003"; break;
+                              case (int)global::OutGame.Story.StoryFlow.StoryKind.Couple:  btnSprName = "icn_tree_S_006"; break;
+                              case (int)global::OutGame.Story.StoryFlow.StoryKind.Boys:    btnSprName = "icn_tree_L_003"; break;
                         // Mission and any other kind fall through to this sprite.
                         default:                                                   btnSprName = "icn_tree_L_002"; break;
                     }
@@ -424,7 +424,7 @@ namespace UI
             }
         }
 
-        public void SetStoryButtonCallback(UnityEngine.Events.UnityAction<int, bool, OutGame.Story.StoryFlow.StartMode> buttonClick)
+        public void SetStoryButtonCallback(UnityEngine.Events.UnityAction<int, bool, global::OutGame.Story.StoryFlow.StartMode> buttonClick)
         {
             // Only one listener is ever kept; each call replaces the earlier one.
             _onStoryButtonClick.RemoveAllListeners();
@@ -456,7 +456,7 @@ namespace UI
                         // Set before Invoke so a Show(hide) during the start keeps the chosen
                         // character.
                         charaPnl._goStory = true;
-                        charaPnl._onStoryButtonClick.Invoke(selectNum, lockStory, OutGame.Story.StoryFlow.StartMode.Boys);
+                        charaPnl._onStoryButtonClick.Invoke(selectNum, lockStory, global::OutGame.Story.StoryFlow.StartMode.Boys);
                     }
                 }
             }

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 
 using brivovio;
-using tbclT;
 
 namespace UI
 {
@@ -275,7 +274,7 @@ namespace UI
 
 			story_eventlistPnl eventList = TBsingleton<OutGameManager>.Instance.GetPanelInstance<story_eventlistPnl>( OutGameManager.PanelID.StoryEventList );
 			eventList.panelOpen();
-			eventList.Show( false, 0.0f );
+			eventList.Show( false, 0 );
 		}
 	}
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using brivovio;
-using tbclT;
 
 namespace UI
 {
@@ -108,14 +107,14 @@ namespace UI
 			TBsingletonMonoBehaviour<SoundManager>.Instance.PlaySE( SoundManager.SoundEffects.Decide );
 			TBsingletonMonoBehaviour<UIDialogManager>.Instance.HalfBlackPlayOutAnime();
 
-			Show( true, 0.0f );
+			Show( true, 0 );
 		}
 
 		private void closeButtonCallback() {
 			TBsingletonMonoBehaviour<SoundManager>.Instance.PlaySE( SoundManager.SoundEffects.Cancel );
 			TBsingletonMonoBehaviour<UIDialogManager>.Instance.HalfBlackPlayOutAnime();
 
-			Show( true, 0.0f );
+			Show( true, 0 );
 		}
 	}
 

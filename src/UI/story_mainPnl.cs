@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 
 using brivovio;
-using tbclT;
 
 namespace UI
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 
 using brivovio;
-using tbclT;
 
 namespace UI
 {

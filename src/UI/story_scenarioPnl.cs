@@ -501,7 +501,7 @@ namespace UI {
 			}
 		}
 
-		public void PlayCharacterEmotion(int characterId, int emotionId, bool flip, bool stop)
+		public void PlayCharacterEmotion(int characterId, int emotionId, bool flip, bool stop = false)
 		{
 			if(_characters.ContainsKey(characterId)){
 				_characters[characterId].PlayEmotion(emotionId, flip, stop);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Flow;
 
-using OutGameManager = ApplicationFrame.OutGameManager;
 
 namespace brivovio
 {

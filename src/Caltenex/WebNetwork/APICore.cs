@@ -55,6 +55,18 @@ namespace Caltenex.WebNetwork
             ERROR_UNKNOWN = 9999,
         }
 
+        /// <summary>
+        /// What the client does after an error reply (the reply's control_code): stay, back to the
+        /// title, back to the main menu. DisposeCountDown is the last code.
+        /// </summary>
+        public enum NetWorkReturnStatusCode
+        {
+            Continue = 0,
+            Restart = 1,
+            DisposeCloseAndIntroInit = 2,
+            DisposeCountDown = 3,
+        }
+
         protected string api_url;
 
 		/// <summary>

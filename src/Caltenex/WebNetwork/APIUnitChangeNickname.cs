@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 #if UNITY_ANDROID
-using LZ4;
 #endif
 
 namespace Caltenex.WebNetwork

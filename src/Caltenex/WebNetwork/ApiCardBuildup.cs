@@ -132,6 +132,12 @@ namespace Caltenex.WebNetwork
             ERROR_CARD_LIST_NOT_FOUND = API_Code + 0006,
             ERROR_UNEXPECTED_VALUE = API_Code + 0007,
             ERROR_CARDEXP_TOO_MANY = API_Code + 0008,
+            // Names the equip tasks use for the codes above.
+            OK = SUCCESS,
+            DATA_ERROR = ERROR_CARD_NOT_EXIST,
+            SERVER_ERROR = ERROR_UNKNOWN,
+            PARAM_ERROR = ERROR_VALIDATION,
+            BASE_SERVER_MAINTENANCE = ERROR_MAINTENANCE,
         }
 
         /// <summary>

@@ -151,6 +151,12 @@ namespace Caltenex.WebNetwork
             /// 12040000 + 1 = 12040001, this API's only specific error.
             /// </summary>
             ERROR_ITEM_STOCK_LIMIT = API_Code + 0001,
+            // Names the equip tasks use for the codes above.
+            OK = SUCCESS,
+            DATA_ERROR = ERROR_ITEM_STOCK_LIMIT,
+            SERVER_ERROR = ERROR_UNKNOWN,
+            PARAM_ERROR = ERROR_VALIDATION,
+            BASE_SERVER_MAINTENANCE = ERROR_MAINTENANCE,
         }
 
         /// <summary>

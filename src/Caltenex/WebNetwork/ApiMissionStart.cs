@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Caltenex.WebApi.Nwo;
 
 using brivovio;
 

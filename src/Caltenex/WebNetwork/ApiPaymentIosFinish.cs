@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
-using WebNetwork;
 using Caltenex.WebNetwork;
-using Caltenex.IAP;
 using brivovio;
 
 namespace Caltenex.WebNetwork{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using WebNetwork;
 using Caltenex.WebNetwork;
 using brivovio;
 

@@ -1,4 +1,3 @@
-using ConfigEnums;
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;

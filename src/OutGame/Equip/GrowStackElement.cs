@@ -1,15 +1,9 @@
 namespace OutGame.Equip
 {
 	using UI;
-	using UI.Main.Equip;
-	using UI.Equip.CardDetail;
-	using UI.Equip.CardGrow;
 	using UI.Equip.Sort;
-	using TownData;
 	using Flow;
 	using Caltenex.WebNetwork;
-	using UI.Main.Equip;
-	using UI.Main.Equip.CardGrow;
 
 	namespace Main
 	{

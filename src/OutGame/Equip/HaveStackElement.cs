@@ -1,11 +1,7 @@
 namespace OutGame.Equip
 {
 	using UI;
-	using UI.Main.Equip;
-	using UI.Equip.CardDetail;
-	using UI.Equip.CardGrow;
 	using UI.Equip.Sort;
-	using TownData;
 
 	namespace Main
 	{

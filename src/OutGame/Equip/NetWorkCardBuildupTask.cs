@@ -1,5 +1,4 @@
 using UnityEngine;
-using Caltenex.DB;
 using Caltenex;
 using Caltenex.WebNetwork;
 

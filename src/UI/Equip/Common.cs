@@ -252,7 +252,7 @@ namespace UI.Equip
         /// <summary>
         /// アニメリストの再生・停止
         /// </summary>
-        public static void ListAnimeSet(List<UITweener> list, bool play)
+        public static void ListAnimeSet(List<UITweener> list, bool play = true)
         {
             if(list == null)
             {

@@ -2,10 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using brivovio;
-using tbutility;
 
-using tbCommon;
-using tbCommonEpisode;
 
 namespace UI.Equip
 {
@@ -78,8 +75,8 @@ namespace UI.Equip
 
                 // Group 11 plays for an increase and group 12 for a decrease, in the same way as
                 // the costume window.
-                _num_up_anime = UI.Equip.UITweeners.Get(num_ans, 11);
-                _num_down_anime = UI.Equip.UITweeners.Get(num_ans, 12);
+                _num_up_anime = UI.UITweeners.Get(num_ans, 11);
+                _num_down_anime = UI.UITweeners.Get(num_ans, 12);
             }
             else
             {

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-using tbutility;
 
-using tbCommon;
-using tbCommonEpisode;
 
 namespace UI.Equip
 {

@@ -3,6 +3,12 @@ namespace UI.Equip
 	// ロードしてResourceを持っているデータ
 	public class LoadingObj
 	{
+		/// <summary>Bundles of the loading icons; 124 is the list thumbnail one.</summary>
+		public static class LOADING_ICON_ID
+		{
+			public const int LIST_MIDDLE = 124;
+		}
+
 		private ABLoadTask _task;
 		private bool _is_load_ended;
 		private bool _is_error;

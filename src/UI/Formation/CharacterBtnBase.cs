@@ -1,4 +1,3 @@
-using UI.Battle;
 using Caltenex;
 
 namespace UI.Formation

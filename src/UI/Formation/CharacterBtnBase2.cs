@@ -1,6 +1,4 @@
-using Http;
 using Caltenex;
-using UI.Battle;
 
 namespace UI.Formation
 {

@@ -126,8 +126,8 @@ namespace UI.LoginBonus {
                             static_card_sprite.enabled = true;
 
                             _card_assigner = new Equip.CardImageAssigner();
-                            _card_assigner.Create(static_card_sprite, Equip.CardImageAssigner.Type.Thumbnail, spriteName: "card_L_empty");
-                            _card_assigner.Set(id: item_id);
+                            _card_assigner.Create(static_card_sprite, Equip.CardImageAssigner.Type.Thumbnail, none_sprite_name: "card_L_empty");
+                            _card_assigner.Set(costume_card_lid: item_id);
                         }
                         break;
                     // These categories show neither image; unlisted categories leave both sprites

@@ -1,12 +1,12 @@
 using System;
-using Flow.FlowIDs;
+using static Flow.FlowIDs;
 using Caltenex.WebNetwork;
 
 namespace UI.RewardTree
 {
 	public class RewardTree
 	{
-		public RewardTree(OutGame.RewardTree.MainFlow owner)
+		public RewardTree(global::OutGame.RewardTree.MainFlow owner)
 		{
 			m_ownerFlow = owner;
 			// The machine is built here and again below after the states are filled; only the
@@ -1190,7 +1190,7 @@ namespace UI.RewardTree
 
 		private brivovio.TBstateMachine<global::UI.RewardTree.RewardTree> _stateMachine;
 
-		private OutGame.RewardTree.MainFlow m_ownerFlow;
+		private global::OutGame.RewardTree.MainFlow m_ownerFlow;
 
 		private int _targetCharacterId;
 

@@ -1,4 +1,3 @@
-using Extensions.System;
 using System.Collections.Generic;
 using brivovio;
 using UnityEngine;

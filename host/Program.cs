@@ -1,0 +1,95 @@
+// The start: plays Unity's part and no more. It puts the scene's start script on a GameObject and
+// runs the frame loop; standard input is the touch screen; Debug.Log goes to standard output.
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string startScript = args.Length > 0 ? args[0] : "TestOutgameFlow";
+		Type type = typeof(SystemManager).Assembly.GetType(startScript);
+		if (type == null) {
+			Console.Error.WriteLine("no start script named " + startScript);
+			return 2;
+		}
+		GameDataManager.destHost = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? string.Empty;
+		DefaultPath("UNITY_STREAMING_ASSETS_PATH", "data");
+		DefaultPath("UNITY_PERSISTENT_DATA_PATH", ".run/persistent");
+		DefaultPath("UNITY_TEMPORARY_CACHE_PATH", ".run/cache");
+
+		// Input lines: "tap <object path>" clicks that object (retried each frame until it exists),
+		// "wait <seconds>" lets the game run, "quit" stops.
+		var lines = new BlockingCollection<string>();
+		new Thread(() => {
+			string line;
+			while ((line = Console.ReadLine()) != null) {
+				lines.Add(line.Trim());
+			}
+			lines.CompleteAdding();
+		}) { IsBackground = true }.Start();
+
+		LoadScene(type);
+
+		string pending = null;
+		float waitUntil = 0f;
+		float tapDeadline = 0f;
+		while (true) {
+			DateTime frameStart = DateTime.UtcNow;
+			StandInPlayer.Step();
+
+			if (pending == null && Time.realtimeSinceStartup >= waitUntil) {
+				if (lines.TryTake(out pending)) {
+					tapDeadline = Time.realtimeSinceStartup + 30f;
+				} else if (lines.IsCompleted) {
+					return 0;
+				}
+			}
+			if (pending != null) {
+				if (pending == "quit") {
+					return 0;
+				} else if (pending.StartsWith("wait ")) {
+					waitUntil = Time.realtimeSinceStartup + float.Parse(pending.Substring(5), System.Globalization.CultureInfo.InvariantCulture);
+					pending = null;
+				} else if (pending.StartsWith("tap ")) {
+					GameObject go = GameObject.Find(pending.Substring(4));
+					if (go != null || Time.realtimeSinceStartup > tapDeadline) {
+						Debug.Log("tap " + pending.Substring(4) + (go != null ? "" : " (not found: fall-through)"));
+						UICamera.StandInClick(go);
+						pending = null;
+					}
+				} else {
+					if (pending.Length > 0) {
+						Console.Error.WriteLine("unknown input: " + pending);
+					}
+					pending = null;
+				}
+			}
+
+			int sleep = (int)(StandInPlayer.frameTime * 1000 - (DateTime.UtcNow - frameStart).TotalMilliseconds);
+			if (sleep > 0) {
+				Thread.Sleep(sleep);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The scene: its main camera, the mask camera that UIRootPanelManager finds by name, and the
+	/// start script.
+	/// </summary>
+	public static void LoadScene(Type startScript)
+	{
+		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		new GameObject("MaskCamera").AddComponent<Camera>();
+		new GameObject(startScript.Name).AddComponent(startScript);
+	}
+
+	static void DefaultPath(string name, string path)
+	{
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(name))) {
+			Environment.SetEnvironmentVariable(name, System.IO.Path.GetFullPath(path));
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for the generated accessor of the master table SoundLabel (sound label -> asset-bundle label).
+namespace DBaccessor
+{
+	public class SoundLabel_accessor : TableAccessorBase
+	{
+		public SoundLabel_accessor(DBTable table) : base(table) {}
+
+		public int get_assetBundleFileID(int index) { return (int)Num(index, "assetBundleFileID"); }
+	}
+}

@@ -20,8 +20,10 @@ public static class Program
 		DefaultPath("UNITY_PERSISTENT_DATA_PATH", ".run/persistent");
 		DefaultPath("UNITY_TEMPORARY_CACHE_PATH", ".run/cache");
 
-		// Input lines: "tap <object path>" clicks that object (retried each frame until it exists),
-		// "wait <seconds>" lets the game run, "quit" stops.
+		// Input lines: "tap <object path>" clicks that object (retried each frame until it exists;
+		// "tap" alone taps nothing),
+		// "type <object path> <text>" types into its input, "wait <seconds>" lets the game run,
+		// "quit" stops.
 		var lines = new BlockingCollection<string>();
 		new Thread(() => {
 			string line;
@@ -44,14 +46,30 @@ public static class Program
 				if (lines.TryTake(out pending)) {
 					tapDeadline = Time.realtimeSinceStartup + 30f;
 				} else if (lines.IsCompleted) {
-					return 0;
+					Environment.Exit(0);
 				}
 			}
 			if (pending != null) {
 				if (pending == "quit") {
-					return 0;
+					// As the player quits: the game's worker threads end with it.
+					Environment.Exit(0);
 				} else if (pending.StartsWith("wait ")) {
 					waitUntil = Time.realtimeSinceStartup + float.Parse(pending.Substring(5), System.Globalization.CultureInfo.InvariantCulture);
+					pending = null;
+				} else if (pending.StartsWith("type ")) {
+					// "type <object path> <text>": the keyboard, into that object's UIInput.
+					string[] parts = pending.Substring(5).Split(new[] { ' ' }, 2);
+					GameObject go = GameObject.Find(parts[0]);
+					if (go != null) {
+						go.GetComponent<UIInput>().value = parts.Length > 1 ? parts[1] : string.Empty;
+						pending = null;
+					} else if (Time.realtimeSinceStartup > tapDeadline) {
+						Console.Error.WriteLine("not found: " + parts[0]);
+						pending = null;
+					}
+				} else if (pending == "tap") {
+					// A tap on nothing reaches the fall-through object.
+					UICamera.StandInClick(null);
 					pending = null;
 				} else if (pending.StartsWith("tap ")) {
 					GameObject go = GameObject.Find(pending.Substring(4));

@@ -155,7 +155,7 @@ namespace UnityEngine
             string stem = Path.GetFileNameWithoutExtension(s.name);
             switch (s.type)
             {
-                case "GameObject": return GameObject.CreatePlaceholder(stem);
+                case "GameObject": return CreatePrefab(stem, s.payload);
                 case "TextAsset":
                     return new TextAsset { name = stem, data = s.base64 ? Convert.FromBase64String(s.payload.Trim()) : Encoding.UTF8.GetBytes(s.payload) };
                 case "AssetBundleManifest":
@@ -178,6 +178,23 @@ namespace UnityEngine
             return obj;
         }
 
+        // A prefab is a placeholder; each payload line "<child path or .>[TAB<Component>[TAB<json>]]" adds a
+        // child, or a component with the serialized field values given, that the prefab carries.
+        static GameObject CreatePrefab(string stem, string payload)
+        {
+            var go = GameObject.CreatePlaceholder(stem);
+            foreach (var line in payload.Split('\n'))
+            {
+                var parts = line.Trim().Split(new[] { '\t' }, 3);
+                if (parts[0].Length == 0) continue;
+                var t = parts[0] == "." ? go.transform : go.transform.Find(parts[0]);
+                if (parts.Length < 2) continue;
+                var c = t.gameObject.AddComponent(FindType(parts[1]));
+                if (parts.Length == 3) JsonUtility.FromJsonOverwrite(parts[2], c);
+            }
+            return go;
+        }
+
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 
         static Type FindType(string name)
@@ -191,7 +208,7 @@ namespace UnityEngine
                 t = all.FirstOrDefault(x => (x.FullName == name || x.Name == name) && typeof(Object).IsAssignableFrom(x) && !x.IsAbstract);
                 if (t != null) break;
             }
-            types[name] = t;
+            if (t != null) types[name] = t;
             return t;
         }
     }

@@ -145,12 +145,13 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             var list = new List<Component>();
-            Collect(type, includeInactive, list);
+            Collect(type, includeInactive, list, true);
             return list.ToArray();
         }
-        void Collect(Type type, bool includeInactive, List<Component> list)
+        // As Unity: the object asked is always searched; below it, inactive objects are skipped.
+        void Collect(Type type, bool includeInactive, List<Component> list, bool root = false)
         {
-            if (!includeInactive && !activeInHierarchy) return;
+            if (!root && !includeInactive && !activeSelf) return;
             foreach (var c in components) if (type.IsInstanceOfType(c) && c) list.Add(c);
             foreach (var ch in tr.children) ch.gameObject.Collect(type, includeInactive, list);
         }

@@ -20,7 +20,12 @@ namespace Game.Tests
 
 		public GameRun(bool withServer = false, string startScript = "TestOutgameFlow")
 		{
-			Root = Path.Combine(Path.GetTempPath(), "gamerun-" + Guid.NewGuid().ToString("N"));
+			// One folder for the whole test process, emptied for each run: some game classes keep the
+			// paths they read first.
+			Root = Path.Combine(Path.GetTempPath(), "gamerun-" + Environment.ProcessId);
+			if (Directory.Exists(Root)) {
+				Directory.Delete(Root, true);
+			}
 			Directory.CreateDirectory(Root);
 			Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", DataDir);
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Root, "persistent"));
@@ -31,6 +36,7 @@ namespace Game.Tests
 				Server = new GameServer.Server(FreePort(), DataDir);
 				Server.Start();
 				GameDataManager.destHost = Server.BaseUrl;
+				WWWClientConfig.HOST_NAME = Server.BaseUrl;
 			}
 			Program.LoadScene(typeof(SystemManager).Assembly.GetType(startScript));
 		}
@@ -59,6 +65,54 @@ namespace Game.Tests
 				Thread.Sleep(1);
 			}
 			return false;
+		}
+
+		public const string UI_ROOT = "UIRootPanelManager/uiroot/";
+
+		public static Flow.FlowIDs.FlowID TopFlow
+		{
+			get {
+				var top = brivovio.TBflowManager.Instance.GetTopFlowInfo();
+				return top == null ? Flow.FlowIDs.FlowID.Invalid : top.GetFlowID();
+			}
+		}
+
+		/// <summary>
+		/// A tap on the object at this path under the UI root, as the host's "tap" does.
+		/// </summary>
+		public void Tap(string path)
+		{
+			GameObject go = GameObject.Find(UI_ROOT + path);
+			Assert.True(go != null, "no object " + path);
+			UICamera.StandInClick(go);
+		}
+
+		public void Type(string path, string text)
+		{
+			GameObject.Find(UI_ROOT + path).GetComponent<UIInput>().value = text;
+		}
+
+		/// <summary>
+		/// From the start to the main menu: the title is tapped, and on a first launch the name and
+		/// birth date are entered.
+		/// </summary>
+		public void ToMainMenu(string name = "Tester")
+		{
+			Assert.True(RunUntil(() => {
+				UICamera.StandInClick(null);
+				GameObject dialog = GameObject.Find(UI_ROOT + "name_dialog");
+				return (dialog != null && dialog.activeInHierarchy) || Flow.FlowIDs.FlowID.InitializeGame <= TopFlow;
+			}, 60f), "title");
+			if (TopFlow == Flow.FlowIDs.FlowID.Title) {
+				Type("name_dialog/animation/input_name/Txt_input_name", name);
+				Tap("name_dialog/animation/com_btn_L");
+				Assert.True(RunUntil(() => GameObject.Find(UI_ROOT + "shop_age_dialog") != null), "birthday");
+				Type("shop_age_dialog/animation/input_year/Txt_input_year", "1990");
+				Type("shop_age_dialog/animation/input_month/Txt_input_month", "4");
+				Type("shop_age_dialog/animation/input_day/Txt_input_day", "5");
+				Tap("shop_age_dialog/animation/com_btn_L");
+			}
+			Assert.True(RunUntil(() => TopFlow == Flow.FlowIDs.FlowID.MainMenu, 60f), "main menu");
 		}
 
 		/// <summary>

@@ -319,7 +319,10 @@ namespace GameServer
             {
                 reply.Clear();
                 reply["result_code"] = e.Code.ToString();
-                reply["control_code"] = 0;
+                // Version, auth, maintenance and moved-account errors (9002-9006) send the game
+                // back to its title.
+                int common = e.Code - route.Code;
+                reply["control_code"] = 9002 <= common && common <= 9006 ? 1 : 0;
                 reply["message_id"] = 4716;
                 reply["server_time"] = now;
             }

@@ -30,8 +30,7 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", DataDir);
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Root, "persistent"));
 			Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(Root, "cache"));
-			ResetStatics();
-			StandInPlayer.Reset();
+			Start();
 			if (withServer) {
 				Server = new GameServer.Server(FreePort(), DataDir);
 				Server.Start();
@@ -39,6 +38,28 @@ namespace Game.Tests
 				WWWClientConfig.HOST_NAME = Server.BaseUrl;
 			}
 			Program.LoadScene(typeof(SystemManager).Assembly.GetType(startScript));
+		}
+
+		static void Start()
+		{
+			ResetStatics();
+			foreach (FieldInfo field in typeof(Caltenex.WebNetwork.GlobalData).GetFields(BindingFlags.Static | BindingFlags.Public)) {
+				field.SetValue(null, null);
+			}
+			StandInPlayer.Reset();
+		}
+
+		/// <summary>
+		/// The app closed and started again on the same device (keepData) or on a new one.
+		/// </summary>
+		public void Restart(bool keepData = true)
+		{
+			Start();
+			if (!keepData) {
+				Directory.Delete(Root, true);
+				Directory.CreateDirectory(Root);
+			}
+			Program.LoadScene(typeof(TestOutgameFlow));
 		}
 
 		public static string DataDir
@@ -78,18 +99,24 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A tap on the object at this path under the UI root, as the host's "tap" does.
+		/// A tap on the object at this path under the UI root, once it is there, as the host's
+		/// "tap" does.
 		/// </summary>
 		public void Tap(string path)
 		{
-			GameObject go = GameObject.Find(UI_ROOT + path);
-			Assert.True(go != null, "no object " + path);
-			UICamera.StandInClick(go);
+			UICamera.StandInClick(WaitFor(path));
 		}
 
 		public void Type(string path, string text)
 		{
-			GameObject.Find(UI_ROOT + path).GetComponent<UIInput>().value = text;
+			WaitFor(path).GetComponent<UIInput>().value = text;
+		}
+
+		GameObject WaitFor(string path)
+		{
+			GameObject go = null;
+			Assert.True(RunUntil(() => (go = GameObject.Find(UI_ROOT + path)) != null, 5f), "no object " + path);
+			return go;
 		}
 
 		/// <summary>

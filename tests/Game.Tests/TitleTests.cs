@@ -1,9 +1,14 @@
+using System.IO;
+using Caltenex.WebNetwork;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
 	public class TitleTests
 	{
+		const string MODEL_CHANGE = "UIDialogManger/sys_modelchange_dialogpnl/";
+
 		[Fact]
 		public void FirstLaunchCreatesTheUserWithNameAndBirthDateThenReachesTheMainMenu()
 		{
@@ -14,9 +19,82 @@ namespace Game.Tests
 				Assert.Equal("Tester", user.Name);
 				Assert.Equal(1990, user.Birthday.year);
 				Assert.Equal(5, user.Birthday.day);
+				Assert.Equal(SaveData.GetString("uuid", ""), uuid);
+				// The login reply reached its holders, the favourite found among the units.
 				Assert.Equal("Tester", UserInfoManger.Instance.GetName());
 				Assert.Equal(user.Units.Count, UserInfoManger.Instance.GetCharIdList().Count);
-				Assert.Equal(SaveData.GetString("uuid", ""), uuid);
+				Assert.Equal(user.Units.Find(u => u.id == user.FavUnit).unit_id, UserInfoManger.Instance.GetFavoriteCharId());
+				Assert.Equal(user.FreeCash, UserInfoManger.Instance.GetDiamond());
+			}
+		}
+
+		[Fact]
+		public void ASecondLaunchLogsTheSameUserInWithoutDownloadingAgain()
+		{
+			using (var run = new GameRun(withServer: true)) {
+				run.ToMainMenu("Tester");
+				string uuid = UserInfoManger.Instance.GetUUID();
+				string manifest = Path.Combine(Application.persistentDataPath, "downloadmanifest");
+				var downloaded = File.GetLastWriteTimeUtc(manifest);
+
+				run.Restart();
+				run.ToMainMenu();
+				Assert.Equal(uuid, UserInfoManger.Instance.GetUUID());
+				Assert.Equal("Tester", UserInfoManger.Instance.GetName());
+				Assert.Equal(downloaded, File.GetLastWriteTimeUtc(manifest));
+			}
+		}
+
+		[Fact]
+		public void ATransferWithAWrongCodeShowsItsErrorAndTheRightOneTakesTheUserOver()
+		{
+			using (var run = new GameRun(withServer: true)) {
+				run.ToMainMenu("Tester");
+				var user = run.Server.GetUser(UserInfoManger.Instance.GetUUID());
+				user.RemovalCode = "ABCDEF123456";
+				user.RemovalPassword = "password1";
+
+				run.Restart(keepData: false);
+				Assert.True(run.RunUntil(() => GlobalData.url != null));
+				TryCode(run, "ABCDEF654321", "password1");
+				Assert.True(run.RunUntil(() => UI.UIDialogManager.Instance.IsShowDialog()));
+				Assert.Equal("", SaveData.GetString("uuid", ""));
+				run.Tap("UIDialogManger/sys_dialogpnl/com_btn_C");
+
+				TryCode(run, "ABCDEF123456", "password1");
+				Assert.True(run.RunUntil(() => SaveData.GetString("uuid", "") != ""));
+				Assert.Equal("Tester", run.Server.GetUser(SaveData.GetString("uuid", "")).Name);
+				Assert.True(run.RunUntil(() => UI.UIDialogManager.Instance.IsShowDialog()));
+				run.RunUntil(() => false, 0.5f);
+				run.Tap("UIDialogManger/sys_dialogpnl/com_btn_C");
+				run.ToMainMenu();
+				Assert.Equal("Tester", UserInfoManger.Instance.GetName());
+			}
+		}
+
+		static void TryCode(GameRun run, string code, string pass)
+		{
+			run.Tap("title_mainpnl/com_btn_002");
+			run.Type(MODEL_CHANGE + "input_code/Txt_input_code", code);
+			run.Type(MODEL_CHANGE + "input_pass/Txt_input_pass", pass);
+			run.RunUntil(() => false, 0.2f);
+			run.Tap(MODEL_CHANGE + "com_btn_L");
+		}
+
+		[Fact]
+		public void ReturningToTheTitleTearsTheOutGameDownAndTheTitleLogsInAgain()
+		{
+			using (var run = new GameRun(withServer: true)) {
+				run.ToMainMenu("Tester");
+				brivovio.TBflowManager.Instance.nextFlowID = Flow.FlowIDs.FlowID.ToTitle;
+				brivovio.TBflowManager.Instance.JumpFlow();
+				Assert.True(run.RunUntil(() => GameRun.TopFlow == Flow.FlowIDs.FlowID.Title));
+				Assert.Equal(1, brivovio.TBflowManager.Instance.GetFlowStackSize());
+				Assert.Empty(UserInfoManger.Instance.GetCharIdList());
+				Assert.False(OutGameManager.Instance.initialized);
+
+				run.ToMainMenu();
+				Assert.Equal("Tester", UserInfoManger.Instance.GetName());
 			}
 		}
 	}

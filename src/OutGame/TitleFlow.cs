@@ -62,6 +62,7 @@ namespace OutGame
 
 		public override bool Init()
 		{
+			Debug.Log("Title: version " + TBversion.GetAppVersion());
 			_state = State.Load;
 			_time = 0f;
 			_downloader = null;

@@ -1,6 +1,6 @@
 // Stands in for the project's missing CardUtility (global): card levels, prices and effects, and their display names.
-// The card level, experience, price and effect tables are not in the code: the members below that need
-// them are bare (every card is at level 1, its max; no effects; grow items add nothing and cost nothing).
+// The formulas are not in the code: levels, grow items and prices are computed from master-table values in
+// data/ (common keys 40-43, the grow items' ItemParam values); effects stay bare (no card-to-effect column).
 
 /// <summary>
 /// Card rules from the master data.
@@ -27,45 +27,69 @@ public static class CardUtility
 		public int value;
 	}
 
-	/// <summary>Level of a card with this total experience, at least 1. Bare: always 1.</summary>
+	/// <summary>Common key-value table keys of the card level and price rules. Inferred (free keys).</summary>
+	const int KEY_EXP_PER_LV = 40;
+	const int KEY_LV_MAX_BASE = 41;
+	const int KEY_LV_MAX_PER_RARITY = 42;
+	const int KEY_SELL_PER_RARITY_LV = 43;
+
+	static int KeyValue(int key)
+	{
+		return TBDBManager.Instance._commonKeyValueTableAccessor.get_value(key);
+	}
+
+	/// <summary>Max level of a card: key 41 + key 42 per rarity.</summary>
+	static int GetLvMax(int card_lid)
+	{
+		return KeyValue(KEY_LV_MAX_BASE) + KeyValue(KEY_LV_MAX_PER_RARITY) * TBDBManager.Instance._cardParamAccessor.get_rarity(card_lid);
+	}
+
+	/// <summary>Level of a card with this total experience: one level per key 40 exp, from 1 up to the max.</summary>
 	public static int GetLv(int card_lid, int total_exp)
 	{
-		return 1;
+		int per = KeyValue(KEY_EXP_PER_LV);
+		int lv = 1 + ((per > 0) ? total_exp / per : 0);
+		return System.Math.Max(1, System.Math.Min(GetLvMax(card_lid), lv));
 	}
 
-	/// <summary>Total experience the next level needs; 0 at the max level. Bare: always 0.</summary>
+	/// <summary>Total experience the next level needs; 0 at the max level.</summary>
 	public static int GetNextLvTotalExp(int card_lid, int total_exp)
 	{
-		return 0;
+		int lv = GetLv(card_lid, total_exp);
+		if (lv >= GetLvMax(card_lid))
+		{
+			return 0;
+		}
+		return GetNextLvTotalExpByCardLid(card_lid, lv);
 	}
 
-	/// <summary>Total experience level lv+1 needs (0 for lv 0). Bare: always 0.</summary>
+	/// <summary>Total experience level lv+1 needs (0 for lv 0).</summary>
 	public static int GetNextLvTotalExpByCardLid(int card_lid, int lv)
 	{
-		return 0;
+		return System.Math.Max(0, lv) * KeyValue(KEY_EXP_PER_LV);
 	}
 
-	/// <summary>Total experience of the max level. Bare: always 0.</summary>
+	/// <summary>Total experience of the max level.</summary>
 	public static int GetLvMaxTotalExp(int card_lid)
 	{
-		return 0;
+		return GetNextLvTotalExpByCardLid(card_lid, GetLvMax(card_lid) - 1);
 	}
 
-	/// <summary>Experience one grow item adds. Bare: always 0.</summary>
+	/// <summary>Experience one grow item adds: the item's values[0].</summary>
 	public static int GetAddExp(int item_id)
 	{
-		return 0;
+		return TBDBManager.Instance._itemParamAccessor.get_values(item_id, 0);
 	}
 
-	/// <summary>Coins one grow item costs. Bare: always 0.</summary>
+	/// <summary>Coins (item 1) one grow item costs: the item's values[1].</summary>
 	public static int GetExpupCostNum(int item_id)
 	{
-		return 0;
+		return TBDBManager.Instance._itemParamAccessor.get_values(item_id, 1);
 	}
 
 	/// <summary>
-	/// Coins a card sells for; negative for a card not in the card table. Bare: 0 for every known
-	/// card.
+	/// Coins a card sells for: key 43 per rarity per level; negative for a card not in the card
+	/// table.
 	/// </summary>
 	public static int GetSellPrice(int card_lid, int total_exp, int tp)
 	{
@@ -74,7 +98,7 @@ public static class CardUtility
 		{
 			return -1;
 		}
-		return 0;
+		return KeyValue(KEY_SELL_PER_RARITY_LV) * TBDBManager.Instance._cardParamAccessor.get_rarity(card_lid) * GetLv(card_lid, total_exp);
 	}
 
 	/// <summary>Effects of a card at a level. Bare: none.</summary>

@@ -76,9 +76,9 @@ public static class NursingData
 		for (int m = 0; m < addCount; m++)
 		{
 			int index = UnityEngine.Random.Range(0, freeSlots.Count);
-			// Float Range excludes the top, and the lower bound of 1 means pattern row 0 is never
+			// Int Range excludes the top, and the lower bound of 1 means pattern row 0 is never
 			// picked.
-			int patternIndex = (int)UnityEngine.Random.Range(1f, (float)TBsingleton<TBDBManager>.Instance._dirtPatternsTableAccessor.GetSize());
+			int patternIndex = UnityEngine.Random.Range(1, (int)TBsingleton<TBDBManager>.Instance._dirtPatternsTableAccessor.GetSize());
 			charData.dirtData[freeSlots[index]] = TBsingleton<TBDBManager>.Instance._dirtPatternsTableAccessor.get_pattern(patternIndex);
 			freeSlots.RemoveAt(index);
 		}

@@ -55,8 +55,8 @@ public class PurchasingManager : brivovio.TBsingleton<PurchasingManager>, IStore
 	public bool BuyProduct(string productID, string payload,
 						   EventDelegate.Callback callbackOK = null, EventDelegate.Callback callbackNG = null)
 	{
-		// False only before the store is initialized; every other path returns true even when
-		// nothing was bought.
+		// False when no purchase was started (store not initialized, product unknown or not for
+		// sale); then no callback will come.
 		if( _controller == null ) return false;
 
 		_productID = productID;
@@ -67,6 +67,9 @@ public class PurchasingManager : brivovio.TBsingleton<PurchasingManager>, IStore
 			
 			if ( product != null && product.availableToPurchase ) 
 			{
+				// Callbacks are set before the purchase starts, since a store may answer at once.
+				_userCallbackOK = callbackOK;
+				_userCallbackNG = callbackNG;
 				// A payload is sent only when longer than one character.
 				if( payload != null && 1 < payload.Length ) {
 					_controller.InitiatePurchase(product, payload );
@@ -74,17 +77,14 @@ public class PurchasingManager : brivovio.TBsingleton<PurchasingManager>, IStore
 				else {
 					_controller.InitiatePurchase(product);
 				}
-				// Callbacks are replaced only when a purchase starts, so a failed lookup keeps the
-				// previous ones.
-				_userCallbackOK = callbackOK;
-				_userCallbackNG = callbackNG;
+				return true;
 			}
 		}
 		catch (System.Exception)
 		{
 		}
 
-		return true;
+		return false;
 	}
 
 	// 消化中状態を消去する
@@ -135,17 +135,15 @@ public class PurchasingManager : brivovio.TBsingleton<PurchasingManager>, IStore
 	// 購入完了処理
 	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
 	{
-		// Only the product last requested counts as success; any other delivery, such as a
-		// redelivered earlier purchase, records its receipt but fires the NG callback.
-		if( string.Equals( args.purchasedProduct.definition.id, _productID, System.StringComparison.Ordinal ) )
+		// Only the product last requested, with a receipt, counts as success; any other delivery,
+		// such as a redelivered earlier purchase, records its receipt but fires the NG callback.
+		if( string.Equals( args.purchasedProduct.definition.id, _productID, System.StringComparison.Ordinal ) &&
+			args.purchasedProduct.hasReceipt )
 		{
-			if( args.purchasedProduct.hasReceipt )
-			{
-				_productID = args.purchasedProduct.definition.id;
-				_receipt = args.purchasedProduct.receipt;
-				
-				if( _userCallbackOK != null ) _userCallbackOK();		// 成功コールバック実行
-			}
+			_productID = args.purchasedProduct.definition.id;
+			_receipt = args.purchasedProduct.receipt;
+			
+			if( _userCallbackOK != null ) _userCallbackOK();		// 成功コールバック実行
 		}
 		else
 		{

@@ -1,5 +1,6 @@
 // Stands in for the missing scenario player that owns a ScenarioTask and the panels it draws on.
 using System.Collections.Generic;
+using brivovio;
 
 /// <summary>
 /// Plays one scenario script on the story panels. Update is false once the script is over.
@@ -21,9 +22,15 @@ public class Scenario
 			internal UI.scenario_startPnl _scenarioStartPnl;
 			internal UI.scenario_endPnl _scenarioEndPnl;
 
+			/// <summary>
+			/// scnarioId is the scenario table's row. The script bundle label defaults to 310 + row and
+			/// the message group to the label - 297, the numbering of the scenario checker's list.
+			/// </summary>
 			public Builder(int scnarioId)
 			{
 				this._scnarioId = scnarioId;
+				this._scenarioData = 310 + scnarioId;
+				this._scenarioMessage = this._scenarioData - 297;
 			}
 
 			public Builder scenarioData(int scenarioData)
@@ -99,10 +106,21 @@ public class Scenario
 	/// </summary>
 	internal Dictionary<int, AssetBundleFileHandle> _charResources = new Dictionary<int, AssetBundleFileHandle>();
 
+	/// <summary>
+	/// Emotion bundles, scenario params 55 to 67 (the panel gives each stand these thirteen).
+	/// </summary>
+	List<AssetBundleFileHandle> _emotionResources = new List<AssetBundleFileHandle>();
+	AssetBundleFileHandle _scriptHandle;
+	int _messageGroup;
+	ScenarioTask _task;
+
 	public Scenario()
 	{
 	}
 
+	/// <summary>
+	/// Starts loading the message group and the script; Update loads the rest and then plays.
+	/// </summary>
 	public void Initialize(Config config)
 	{
 		_scenarioData = new ScenarioData();
@@ -111,6 +129,11 @@ public class Scenario
 		_panel = config.storyScenarioPnl;
 		_startPnl = config.scenarioStartPnl;
 		_endPnl = config.scenarioEndPnl;
+
+		_messageGroup = config.scenarioMessage;
+		TBsingleton<MessageManager>.Instance.LoadGroup(_messageGroup);
+		_scriptHandle = AssetBundleFileManager.Instance.Load(config.scenarioData);
+		_task = null;
 	}
 
 	/// <summary>
@@ -118,10 +141,93 @@ public class Scenario
 	/// </summary>
 	public bool Update(float deltaTime)
 	{
-		return false;
+		if (_task == null)
+		{
+			if (IsLoaded())
+			{
+				foreach (int charId in _charResources.Keys)
+				{
+					_panel.AddCharacter(charId);
+				}
+				_task = ScenarioTask.MakeInstance(this);
+			}
+			return true;
+		}
+		return _task.Execute(deltaTime);
+	}
+
+	/// <summary>
+	/// Once the script is in, requests the stands of every character it names and the emotions;
+	/// true when all of them and the message group are loaded.
+	/// </summary>
+	bool IsLoaded()
+	{
+		if (_scenarioData._scenarioDataAccessor == null)
+		{
+			if (!_scriptHandle.isLoaded())
+			{
+				return false;
+			}
+			_scenarioData.Load(_scriptHandle.binary);
+			var db = TBsingleton<TBDBManager>.Instance;
+			var script = _scenarioData._scenarioDataAccessor;
+			int[] slots = { db._scenarioParamAccessor.get_value((int)ParamIndex.LEFT), db._scenarioParamAccessor.get_value((int)ParamIndex.RIGHT) };
+			for (int rec = 0; rec < script.GetSize(); rec++)
+			{
+				foreach (int slot in slots)
+				{
+					int charId = script.get_characters(rec, slot);
+					if (0 < charId && !_charResources.ContainsKey(charId))
+					{
+						_charResources.Add(charId, AssetBundleFileManager.Instance.Load(db._characterParamAccessor.get_StandBase01Set(charId)));
+					}
+				}
+			}
+			for (int paramId = 55; paramId <= 67; paramId++)
+			{
+				_emotionResources.Add(AssetBundleFileManager.Instance.Load(db._scenarioParamAccessor.get_assetBundleFile(paramId)));
+			}
+		}
+		if (!TBsingleton<MessageManager>.Instance.IsReadyGroup(_messageGroup))
+		{
+			return false;
+		}
+		foreach (AssetBundleFileHandle handle in _charResources.Values)
+		{
+			if (!handle.isLoaded())
+			{
+				return false;
+			}
+		}
+		foreach (AssetBundleFileHandle handle in _emotionResources)
+		{
+			if (!handle.isLoaded())
+			{
+				return false;
+			}
+		}
+		return true;
 	}
 
 	public void Final()
 	{
+		if (_task != null)
+		{
+			_task.Final();
+		}
+		_task = null;
+		foreach (AssetBundleFileHandle handle in _charResources.Values)
+		{
+			AssetBundleFileManager.Instance.Unload(handle);
+		}
+		_charResources.Clear();
+		foreach (AssetBundleFileHandle handle in _emotionResources)
+		{
+			AssetBundleFileManager.Instance.Unload(handle);
+		}
+		_emotionResources.Clear();
+		AssetBundleFileManager.Instance.Unload(_scriptHandle);
+		_scriptHandle = null;
+		TBsingleton<MessageManager>.Instance.UnloadGroup(_messageGroup);
 	}
 }

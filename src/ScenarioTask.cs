@@ -1223,6 +1223,7 @@ public class ScenarioTask {
 
 			// The first letter waits one full _waitLetter period, just like every later letter.
 			_dispTime	= _waitLetter;
+			Debug.Log("Scenario: " + speakerName + ": " + _message);
 		}
 		// パネル解除のタイミングを待つ.
 		public	override	void	Execute( ScenarioTask entity, float delta_frame )
@@ -1622,8 +1623,8 @@ public class ScenarioTask {
 			var	task		= entity._scenarioData._scenarioDataAccessor.get_task( entity._recordno, entity._taskIndex );
 
 			// Only task codes 5 through 30 are mapped, through the parameter table, to an index
-			// into _tasks. Any other nonzero code leaves nextState at 0, so READ_TASK is entered
-			// again without advancing _taskIndex.
+			// into _tasks. Any other nonzero code is skipped: READ_TASK is entered again on the
+			// next slot.
 			if(5 <= task && task <= 30)
 			{
 				nextState = paramDB.get_value( task );
@@ -1657,6 +1658,10 @@ public class ScenarioTask {
 			{
 				nextState = 0;
 				entity._taskIndex = taskMax;
+			}
+			else
+			{
+				entity._taskIndex++;
 			}
 
 			entity.ChangeState( nextState );

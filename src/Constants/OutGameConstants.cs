@@ -128,8 +128,8 @@ public static class KeyValueTable
 	public enum EnumType
 	{
 		CARD_EXTEND_MAX = 15,
-		CARD_EXTEND_DIAMOND = 16,
-		CARD_EXTEND_NUM = 17,
+		CARD_EXTEND_NUM = 16,
+		CARD_EXTEND_DIAMOND = 17,
 	}
 }
 

@@ -145,8 +145,8 @@ namespace InGame {
 				// ワードの消去数によるボーナス
 				if (selectWords.Length >= 2) {
 					// The index is the word count minus 2. Two words give 3, five give 9 and eight
-					// give 15. A single word gets no combo bonus; the table covers 2 to 8 words.
-					skillValue += _skillValues[selectWords.Length - 2];
+					// or more give 15. A single word gets no combo bonus.
+					skillValue += _skillValues[Mathf.Min(selectWords.Length - 2, _skillValues.Length - 1)];
 				}
 
 

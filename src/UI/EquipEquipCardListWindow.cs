@@ -648,11 +648,11 @@ namespace UI
             {
                 return;
             }
-            if (slot_index > SLOT_NUM || slot_index < 0)
+            if (slot_index >= SLOT_NUM || slot_index < 0)
             {
                 return ;
             }
-            if (_seted_slot_index > SLOT_NUM || _seted_slot_index < 0)
+            if (_seted_slot_index >= SLOT_NUM || _seted_slot_index < 0)
             {
                 return ;
             }
@@ -709,12 +709,12 @@ namespace UI
             {
                 return;
             }
-            if (slot_index > SLOT_NUM || slot_index < 0)
+            if (slot_index >= SLOT_NUM || slot_index < 0)
             {
                 return ;
             }
             // 基本的にResetにかけられないことを前提に入れる
-            if (_seted_slot_index > SLOT_NUM || _seted_slot_index < 0)
+            if (_seted_slot_index >= SLOT_NUM || _seted_slot_index < 0)
             {
                 return ;
             }

@@ -576,12 +576,11 @@ namespace UI
 				ogComBtn combtn2 = TBsingleton<OutGameManager>.Instance.GetPanelInstance<ogComBtn>(OutGameManager.PanelID.CommonButton);
 				if( callback != null )
 				{
-					// Sets the home handler in the same way as HOME.
-					combtn2.SetButtonHome( callback.Excute );
+					combtn2.SetButtonBack( callback.Excute );
 				}
 				else
 				{
-					combtn2.SetButtonHome( null );
+					combtn2.SetButtonBack( null );
 				}
 				break;
 

@@ -180,8 +180,8 @@ namespace UI
 
             /// <summary>
             /// Resets the card to face down. A null flow keeps the previously stored flow and skips
-            /// the glow setup. The back sprite follows cardUraId[0]: 1 selects gold, 2 selects
-            /// rainbow, and any other value selects green.
+            /// the glow setup. The back sprite follows this card's cardUraId: 1 selects gold, 2
+            /// selects rainbow, and any other value selects green.
             /// </summary>
             public void PrepareForActing(GachaFlow flow) {
                 if (null != flow) _flow = flow;
@@ -196,8 +196,8 @@ namespace UI
                 UnityEngine.GameObject go;
                 string backName = "card_back_green";
                 if (null != flow) {
-                    if (flow.cardUraId[0] == 1) { backName = "card_back_gold"; }
-                    if (flow.cardUraId[0] == 2) { backName = "card_back_rainbow"; }
+                    if (flow.cardUraId[no-1] == 1) { backName = "card_back_gold"; }
+                    if (flow.cardUraId[no-1] == 2) { backName = "card_back_rainbow"; }
                 }
                 go = cardOp1.transform.Find("card_back").gameObject;
                 go.GetComponent<UISprite>().spriteName = backName;
@@ -571,7 +571,7 @@ namespace UI
 
             /** カードのゲームオブジェクト */
 
-            if (gachaRareEf != null)
+            if (gachaRareEf == null)
                 gachaRareEf = new GachaRareEf(_panel);
 
             // Two fixed layouts: one card at hit box 11, or ten cards at hit boxes 01 to 10. The

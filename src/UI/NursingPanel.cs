@@ -1536,17 +1536,17 @@ namespace UI
             _nursingPurification.receiveDirtData( success, tie_exp, bondsLevelUpChara );
 
             ushort msg = 0;
-            // A cancelled send always uses reaction -1 whatever the result; otherwise 0 is failure
-            // and 1 is success.
+            // A cancelled send always uses reaction -1 whatever the result; otherwise 0 is a normal
+            // success and any other value a great one.
             if( !_sendDirtCancel ) {
                 if (0 == success)
                 {
-                    // 失敗
+                    // normal
                     msg = FavoriteCharacter.Instance.NursingResultAction(0);
                 }
                 else
                 {
-                    // 成功
+                    // great
                     msg = FavoriteCharacter.Instance.NursingResultAction(1);
                 }
             }

@@ -107,8 +107,8 @@ namespace UI
 			TBsingletonMonoBehaviour<global::SoundManager>.Instance.PlaySE((int)SoundManager.SE_Game.System01);
 			// The state change waits for the closing animation; the end callback clears itself
 			// first so it fires only once.
-			Show( true, 0);
 			SetUserCallback(null, outAnimEndCallBackL);
+			Show( true, 0);
 		}
 		private void outAnimEndCallBackL()
 		{
@@ -125,8 +125,8 @@ namespace UI
 		public void rButtonCallback()
 		{
 			TBsingletonMonoBehaviour<global::SoundManager>.Instance.PlaySE((int)SoundManager.SE_Game.SEcommonCancel);
-			Show( true, 0);
 			SetUserCallback(null, outAnimEndCallBackR);
+			Show( true, 0);
 		}
 		private void outAnimEndCallBackR()
 		{

@@ -160,8 +160,8 @@ namespace UI
 				// it.
 				_stateHanding.setPass(_pass1Text.value, _pass2Text.value);
 				TBsingletonMonoBehaviour<global::SoundManager>.Instance.PlaySE((int)SoundManager.SE_Game.System01);
-				Show( true, 0);
 				SetUserCallback(null, outAnimEndCallBackL);
+				Show( true, 0);
 			} else
 			{
 				if ( error == 1 )
@@ -194,8 +194,8 @@ namespace UI
 		public void rButtonCallback()
 		{
 			TBsingletonMonoBehaviour<global::SoundManager>.Instance.PlaySE((int)SoundManager.SE_Game.SEcommonCancel);
-			Show( true, 0);
 			SetUserCallback(null, outAnimEndCallBackR);
+			Show( true, 0);
 		}
 		private void outAnimEndCallBackR()
 		{

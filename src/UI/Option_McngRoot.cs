@@ -21,9 +21,7 @@ namespace UI
 			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_01/com_fn_btn_01/Txt_fn_btn_01", 249);
 			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_02/com_fn_btn_02/Txt_fn_btn_02", 250);
 			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_03/com_fn_btn_03/Txt_fn_btn_03", 251);
-			// The close label is set under com_btn_001 while the close handler is attached to
-			// com_btn_003 below.
-			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_001/Txt_btn_close", 87);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_003/Txt_btn_close", 87);
 
 			var btn01 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_contents_04/null_fn_btn_01/com_fn_btn_01" );
 	        var btn02 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_contents_04/null_fn_btn_02/com_fn_btn_02" );
@@ -63,10 +61,11 @@ namespace UI
 		private void button01Callback()
 		{
 			TBsingletonMonoBehaviour<global::SoundManager>.Instance.PlaySE((int)SoundManager.SE_Game.System01);
-			Show( true, 0);
 			// Each choice waits for the hide animation, then clears the end callback so it fires
-			// once before switching state.
+			// once before switching state. The callback is set before hiding, since a panel with
+			// no out tween hides and calls back at once.
 			SetUserCallback(null, out01AnimEndCallBack);
+			Show( true, 0);
 		}
 		private void out01AnimEndCallBack()
 		{
@@ -80,8 +79,8 @@ namespace UI
 		private void button02Callback()
 		{
 			TBsingletonMonoBehaviour<global::SoundManager>.Instance.PlaySE((int)SoundManager.SE_Game.System01);
-			Show( true, 0);
 			SetUserCallback(null, out02AnimEndCallBack);
+			Show( true, 0);
 		}
 		private void out02AnimEndCallBack()
 		{
@@ -111,8 +110,8 @@ namespace UI
 		public void cButtonCallback()
 		{
 			TBsingletonMonoBehaviour<global::SoundManager>.Instance.PlaySE((int)SoundManager.SE_Game.SEcommonCancel);
-			Show( true, 0);
 			SetUserCallback(null, outAnimEndCallBackC);
+			Show( true, 0);
 		}
 		private void outAnimEndCallBackC()
 		{

@@ -279,6 +279,14 @@ namespace UI
             _inputName.isSelected = false;
         }
 
+        /// <summary>
+        /// Puts the current name back in the input, after a refused rename.
+        /// </summary>
+        public void ResetName()
+        {
+            _inputName.Set(UserInfoManger.Instance.GetName(), true);
+        }
+
         public void SetCallback(EventDelegate.Callback callback)
         {
             // Only one close callback is kept. The old one is removed before the new one is set.

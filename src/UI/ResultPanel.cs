@@ -1005,5 +1005,14 @@ public class ResultPanel {
     public void SetNewCharData(int charId) {
         _charList[charId].SetNewCharData();
     }
+
+    /// <summary>
+    /// Shows and enables the OK button, which the constructor leaves hidden and disabled.
+    /// </summary>
+    public void SetButtonCallback(EventDelegate.Callback callback) {
+        _button.transform.parent.gameObject.SetActive(true);
+        _button.isEnabled = true;
+        EventDelegate.Set(_button.onClick, callback);
+    }
 }
 }

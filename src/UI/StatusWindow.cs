@@ -89,6 +89,8 @@ namespace UI
 			EventDelegate.Set(_unlockButton.onClick, new EventDelegate.Callback(UnlockCallback));
 			_unlockKeyButton = _panel.transform.SearchAssignPass<UIButton>("GameObject/unlock_button_key");
 			EventDelegate.Set(_unlockKeyButton.onClick, new EventDelegate.Callback(UnlockCallback));
+			// The unlock request and its reveal; the window closes through its back callbacks.
+			SetUnloackCallback(new CharaOpenUnlock(() => EventDelegate.Execute(_backButtonCallback)));
 			
 			//ボイスビュー
 			GameObject voiceObject = _panel.transform.SearchAssignPass("GameObject/voice");
@@ -813,6 +815,14 @@ namespace UI
             //KPI
             int commonId = TBDBManager.Instance._characterParamAccessor.get_uid(_targetCharId);
             Kpi.KpiManager.sendKPI(Kpi.KpiManager.EVENT.UserFavorite, "Charactor", commonId);
+        }
+
+        /// <summary>
+        /// The server refused the change: the favourite set in RequestUserChangeFavorite goes back.
+        /// </summary>
+        public void UserChangeFavoriteFailed()
+        {
+            UserInfoManger.Instance.SetFavoriteCharId(_oldFavCharId);
         }
 
         public void UserChangeFavoriteSuccess()

@@ -203,11 +203,11 @@ namespace GameServer
             return Ok(new { code = c.User.RemovalCode });
         }
 
-        /// <summary>Shows the code again to the holder of the registered password.</summary>
+        /// <summary>Shows the code again to the holder of the registered password (the client's check panel sends no second one).</summary>
         Reply RemovalCode(Call c)
         {
             var u = c.User;
-            if (c.Str("first_pass") != c.Str("second_pass") || u.RemovalPassword == null || c.Str("first_pass") != u.RemovalPassword) throw Fail(19020001);
+            if (u.RemovalPassword == null || c.Str("first_pass") != u.RemovalPassword) throw Fail(19020001);
             if (u.RemovalCode == null) u.RemovalCode = NewCode();
             return Ok(new { code = u.RemovalCode });
         }
@@ -216,6 +216,7 @@ namespace GameServer
         {
             int err = CheckPassword(c.Str("first_pass"), c.Str("second_pass"), 19030001, 19030002, 19030004);
             if (err != 0) throw Fail(err);
+            if (c.Str("first_pass") == c.User.RemovalPassword) throw Fail(19030003);   // ERROR_PW_REGISTRATION
             c.User.RemovalPassword = c.Str("first_pass");
             if (c.User.RemovalCode == null) c.User.RemovalCode = NewCode();
             return Ok(new { });

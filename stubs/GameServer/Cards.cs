@@ -8,7 +8,10 @@ namespace GameServer
 {
     public sealed partial class Server
     {
-        /// <summary>The cost comes from the unlock row named by the character's unlockCondition, else 100 souls.</summary>
+        /// <summary>
+        /// unit_label is the character's row in CharacterParam. Its unlockCondition 1 unlocks for
+        /// nothing (as StatusWindow shows it); another names the CharacterUnlock row of the cost.
+        /// </summary>
         Reply UnitRelease(Call c)
         {
             var u = c.User;
@@ -17,12 +20,16 @@ namespace GameServer
             int costItem = ItemSoul, costNum = 100;
             var chars = Master.Get("CharacterParam");
             var unlock = Master.Get("CharacterUnlock");
-            if (chars != null && unlock != null)
+            if (chars != null)
             {
-                int row = chars.Has("uid") ? chars.Find("uid", label) : label;
-                int cond = chars.Int(row, "unlockCondition", -1);
-                costItem = unlock.Int(cond, "costItem", costItem);
-                costNum = unlock.Int(cond, "costNum", costNum);
+                if (label >= chars.Count) throw Fail(4030004);   // ERROR_UNIT_LIST_NOT_FOUND
+                int cond = chars.Int(label, "unlockCondition", -1);
+                if (cond == 1) costNum = 0;
+                else if (unlock != null)
+                {
+                    costItem = unlock.Int(cond, "costItem", costItem);
+                    costNum = unlock.Int(cond, "costNum", costNum);
+                }
             }
             if (!PayItem(u, costItem, costNum)) throw Fail(4030002);   // ERROR_SOUL_SHORTAGE
             AddUnit(u, label);
@@ -98,9 +105,29 @@ namespace GameServer
             return CommonKey(18 + slot, 1);
         }
 
+        /// <summary>A grow item's ItemParam values: [0] exp it adds, [1] item 1 it costs (CardUtility.GetAddExp / GetExpupCostNum).</summary>
+        int GrowItemValue(int itemId, int i)
+        {
+            var t = Master.Get("ItemParam");
+            return t == null ? 0 : t.Int(itemId, "values", i, 0);
+        }
+
+        /// <summary>Common keys 41 + 42 per rarity (CardUtility).</summary>
+        int CardLevelMax(int lid)
+        {
+            return CommonKey(41, 10) + CommonKey(42, 10) * CardRarity(lid);
+        }
+
+        /// <summary>One level per common key 40 exp, from 1 up to the max (CardUtility.GetLv).</summary>
+        int CardLevel(int lid, int exp)
+        {
+            int per = CommonKey(40, 100);
+            return Math.Max(1, Math.Min(CardLevelMax(lid), 1 + (per > 0 ? exp / per : 0)));
+        }
+
         /// <summary>
-        /// item_nums holds how many of the grow items 10, 11, 12 are used. Each gives 100, 500 or
-        /// 2000 exp for 10, 50 or 200 souls. The level is 1 + exp/100, up to 10 + 10 * rarity.
+        /// item_nums holds how many of the grow items 10, 11, 12 are used. Each adds its exp and
+        /// costs its item 1 (ItemParam values); the level follows the exp up to the max.
         /// </summary>
         Reply CardBuildup(Call c)
         {
@@ -108,36 +135,36 @@ namespace GameServer
             var card = u.Cards.FirstOrDefault(x => x.id == c.Long("card_id"));
             if (card == null) throw Fail(12020001);   // ERROR_CARD_NOT_EXIST
             var nums = c.Longs("item_nums");
-            int[] expPer = { 100, 500, 2000 };
-            int[] soulPer = { 10, 50, 200 };
-            int maxLevel = 10 + 10 * CardRarity(card.card_id);
-            if (card.level >= maxLevel) throw Fail(12020002);   // ERROR_CARD_LEVEL_MAX
+            if (card.level >= CardLevelMax(card.card_id)) throw Fail(12020002);   // ERROR_CARD_LEVEL_MAX
             if (nums.Length > GrowItems.Length || nums.Any(n => n < 0) || nums.All(n => n == 0)) throw Fail(12020007);   // ERROR_UNEXPECTED_VALUE
-            int exp = 0, souls = 0;
+            int exp = 0, cost = 0;
             for (int i = 0; i < nums.Length; i++)
             {
                 if (u.ItemNum(GrowItems[i]) < nums[i]) throw Fail(12020003);   // ERROR_ITEM_SHORTAGE
-                exp += expPer[i] * (int)nums[i];
-                souls += soulPer[i] * (int)nums[i];
+                exp += GrowItemValue(GrowItems[i], 0) * (int)nums[i];
+                cost += GrowItemValue(GrowItems[i], 1) * (int)nums[i];
             }
-            if (u.ItemNum(ItemSoul) < souls) throw Fail(12020004);   // ERROR_SOUL_SHORTAGE
+            if (u.ItemNum(ItemSoul) < cost) throw Fail(12020004);   // ERROR_SOUL_SHORTAGE
             for (int i = 0; i < nums.Length; i++) PayItem(u, GrowItems[i], (int)nums[i]);
-            PayItem(u, ItemSoul, souls);
+            PayItem(u, ItemSoul, cost);
             card.exp += exp;
-            card.level = Math.Min(maxLevel, 1 + card.exp / 100);
+            card.level = CardLevel(card.card_id, card.exp);
             return Ok(new { card_list = u.Cards, item_list = ItemList(u) });
         }
 
-        /// <summary>Unequipped cards are sold for coins (item 3): 10 * rarity * level each, up to the stock limit.</summary>
+        /// <summary>
+        /// Unequipped cards are sold for item 1 (the client's IL_BRILLIANCE_COIN): common key 43 per
+        /// rarity per level each (CardUtility.GetSellPrice), up to the stock limit.
+        /// </summary>
         Reply CardExchange(Call c)
         {
             var u = c.User;
             var ids = c.Longs("card_ids");
             var cards = ids.Select(id => u.Cards.FirstOrDefault(x => x.id == id)).ToList();
             if (cards.Count == 0 || cards.Any(x => x == null || x.equip_unit != 0)) throw Fail(c.Code + 9001);
-            int coins = cards.Sum(x => 10 * CardRarity(x.card_id) * x.level);
+            int coins = cards.Sum(x => CommonKey(43, 10) * CardRarity(x.card_id) * CardLevel(x.card_id, x.exp));
             foreach (var card in cards) u.Cards.Remove(card);
-            AddItem(u, ItemCoin, coins);
+            AddItem(u, ItemSoul, coins);
             return Ok(new { card_info = CardInfo(u), item_list = ItemList(u) });
         }
 

@@ -109,7 +109,9 @@ namespace GameServer
             var unit = c.User.FindUnit(c.ULong("unit_id"));
             if (unit == null) throw Fail(4020001);   // ERROR_UNIT_NOT_FOUND
             string nickname = c.Str("nickname").Trim();
-            if (nickname.Length > NicknameMax) throw Fail(4020002);   // ERROR_UNIT_SET_NICKNAME
+            // The client never sends an empty name (Status.PushEnter puts the default one), so a
+            // blank one is refused as well as a long one.
+            if (nickname.Length == 0 || nickname.Length > NicknameMax) throw Fail(4020002);   // ERROR_UNIT_SET_NICKNAME
             unit.nickname = nickname;
             return Ok(new { unit_list = c.User.Units });
         }

@@ -30,7 +30,7 @@ namespace GameServer
                     md._tables[Key(line.Substring(1, line.Length - 2))] = cur;
                     continue;
                 }
-                if (cur == null || line.Length == 0 || line.StartsWith("#") || line.StartsWith("@"))
+                if (cur == null || line.Length == 0 || (line.StartsWith("#") && cur.Columns != null) || line.StartsWith("@"))
                 {
                     if (line.StartsWith("@")) cur = null;
                     continue;
@@ -43,6 +43,10 @@ namespace GameServer
                 }
                 else
                 {
+                    // A row goes at its "#" number, as the client's accessors read it; skipped numbers stay empty.
+                    int row;
+                    if (!int.TryParse(cells[0], out row) || row < cur.Rows.Count) row = cur.Rows.Count;
+                    while (cur.Rows.Count < row) cur.Rows.Add(new string[0]);
                     cur.Rows.Add(cells);
                 }
             }

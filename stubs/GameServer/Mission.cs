@@ -114,14 +114,14 @@ namespace GameServer
             throw Fail(9060001);   // ERROR_END_MISSION: no event mission was started
         }
 
-        /// <summary>A know task in state 1 pays its reward in stones (rewardItem, else 5) and goes to state 2.</summary>
+        /// <summary>A know task in state 1 pays one of its reward item (rewardItem; stones go to the free cash) and goes to state 2.</summary>
         Reply KnowReceipt(Call c)
         {
             var u = c.User;
             var k = u.Knows.Values.FirstOrDefault(x => x.id == c.ULong("know_id"));
             if (k == null || k.state != 1) throw Fail(c.Code + 9001);
             k.state = 2;
-            u.FreeCash += KnowParam(k.know_lid, "rewardItem", 5);
+            AddReward(u, CategoryItem, KnowParam(k.know_lid, "rewardItem", ItemStone), 1, c.Now);
             return Ok(new { know_list = u.Knows.Values.ToList(), cashpoint = Cashpoint(u) });
         }
 
@@ -218,12 +218,14 @@ namespace GameServer
             return null;
         }
 
-        /// <summary>The copy brush restores a fully dirty unit to clean.</summary>
+        /// <summary>The copy brush restores a unit in its dirty form (dirt at threshold 5) to clean.</summary>
         Reply NursingRestore(Call c)
         {
             var u = c.User;
             var unit = u.FindUnit(c.ULong("unit_id"));
             if (unit == null) throw Fail(7030000);
+            var dirt = Master.Get("DirtParam");
+            if (unit.dirt_value < (dirt == null ? 90 : dirt.Int(5, "threshold", 90))) throw Fail(7030002);   // ERROR_UNIT_RESTORE
             if (!PayItem(u, ItemCopyBrush, 1)) throw Fail(7030001);   // ERROR_COPY_BRUSH_LACK
             unit.dirt_value = 0;
             unit.dirt_data = "{}";

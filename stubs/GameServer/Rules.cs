@@ -309,9 +309,10 @@ namespace GameServer
             return u.Parties.Select(kv => new { party_id = kv.Key, member = kv.Value }).ToList();
         }
 
+        /// <summary>The open episodes; state as the client reads it: 1 new (kept as 0), 2 read (kept as 1).</summary>
         static object StoryListOf(UserState u)
         {
-            return u.Stories.Select(kv => new { id = (ulong)kv.Key, episode_id = kv.Key, state = kv.Value }).ToList();
+            return u.Stories.Select(kv => new { id = (ulong)kv.Key, episode_id = kv.Key, state = kv.Value + 1 }).ToList();
         }
 
         /// <summary>The voice list rows (voice ids) of a character that are not locked or were opened by the tree.</summary>

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 
 namespace GameServer
 {
@@ -62,9 +63,19 @@ namespace GameServer
             }).ToList();
         }
 
+        /// <summary>No birth date, or under 18 on the server's date: stones cannot be bought (ERROR_AGE).</summary>
+        static bool AgeRefused(UserState u, long now)
+        {
+            if (u.Birthday == null) return true;
+            DateTime today = DateTimeOffset.FromUnixTimeSeconds(now).UtcDateTime.Date;
+            int age = today.Year - u.Birthday.year;
+            if (today.Month < u.Birthday.month || (today.Month == u.Birthday.month && today.Day < u.Birthday.day)) age--;
+            return age < 18;
+        }
+
         Reply PaymentList(Call c)
         {
-            if (c.User.Birthday == null) throw Fail(17020001);   // ERROR_AGE
+            if (AgeRefused(c.User, c.Now)) throw Fail(17020001);   // ERROR_AGE
             return Ok(new { product_list = Products() });
         }
 
@@ -75,25 +86,45 @@ namespace GameServer
             int id = c.Int("platform_product_id");
             var product = StoneProducts.FirstOrDefault(p => p.Id == id);
             if (product == null) throw Fail(17030001);   // ERROR_PRODUCT
-            if (u.Birthday == null) throw Fail(17030002);   // ERROR_PAYING_LIMIT_OVER: no birth date, no purchase
+            if (AgeRefused(u, c.Now)) throw Fail(17020001);   // ERROR_AGE (the payment list's code; this call has none of its own)
             if ((long)u.FreeCash + u.PaidCash + product.Stones > StockLimit(ItemStone)) throw Fail(17030003);   // ERROR_CASHPOINT_OVER
             string payload = Guid.NewGuid().ToString("N");
             u.Payloads[payload] = id;
             return Ok(new { payload = payload });
         }
 
-        /// <summary>A receipt is accepted only when it holds a payload this server issued to this user, once.</summary>
+        /// <summary>The fields of the store's receipt that the check reads.</summary>
+        sealed class StoreReceipt
+        {
+            public string TransactionID;
+            public string ProductId;
+            public string Payload;
+        }
+
+        /// <summary>
+        /// A receipt is accepted only when it carries a payload this server issued to this user, for
+        /// the product the receipt names, once.
+        /// </summary>
         Reply PaymentAndroidFinish(Call c)
         {
             var u = c.User;
-            string receipt = c.Str("receipt");
-            string used = u.UsedPayloads.FirstOrDefault(p => receipt.Contains(p));
-            if (used != null) throw Fail(17040003);   // ERROR_USED_RECEIPT
-            string payload = u.Payloads.Keys.FirstOrDefault(p => receipt.Contains(p));
-            if (payload == null) throw Fail(17040001);   // ERROR_ILLEGAL_RECEIPT
-            var product = StoneProducts.First(p => p.Id == u.Payloads[payload]);
-            u.Payloads.Remove(payload);
-            u.UsedPayloads.Add(payload);
+            StoreReceipt receipt;
+            try
+            {
+                receipt = JsonConvert.DeserializeObject<StoreReceipt>(c.Str("receipt"));
+            }
+            catch (JsonException)
+            {
+                receipt = null;
+            }
+            if (receipt == null || string.IsNullOrEmpty(receipt.Payload)) throw Fail(17040001);   // ERROR_ILLEGAL_RECEIPT
+            if (u.UsedPayloads.Contains(receipt.Payload)) throw Fail(17040003);   // ERROR_USED_RECEIPT
+            int id;
+            if (!u.Payloads.TryGetValue(receipt.Payload, out id)) throw Fail(17040001);   // ERROR_ILLEGAL_RECEIPT
+            var product = StoneProducts.First(p => p.Id == id);
+            if (receipt.ProductId != product.Identifier) throw Fail(17040002);   // ERROR_PAYLOAD_MISMATCH
+            u.Payloads.Remove(receipt.Payload);
+            u.UsedPayloads.Add(receipt.Payload);
             u.PaidCash += product.Stones;
             return Ok(new { cashpoint = Cashpoint(u) });
         }
@@ -157,7 +188,7 @@ namespace GameServer
                 var t = Master.Get("ItemParam");
                 if (t != null) percent = t.Int(itemLid, "values", 1, 100);
             }
-            u.Ap += max * percent / 100;
+            u.Ap = Math.Min(max, u.Ap + max * percent / 100);
             u.ApUpdatedAt = c.Now;
             return Ok(new { user_info = UserInfo(u), item_list = ItemList(u), cashpoint = Cashpoint(u) });
         }
@@ -170,17 +201,19 @@ namespace GameServer
             public int CostType;    // 1 stones
             public int Cost;
             public int Count;
+            public int Limit;       // draws a user may make
         }
 
         static readonly GachaButton[] GachaButtons =
         {
-            new GachaButton { ButtonId = 1, CostType = 1, Cost = 30, Count = 1 },
-            new GachaButton { ButtonId = 2, CostType = 1, Cost = 300, Count = 10 },
+            new GachaButton { ButtonId = 1, CostType = 1, Cost = 30, Count = 1, Limit = 999 },
+            new GachaButton { ButtonId = 2, CostType = 1, Cost = 300, Count = 10, Limit = 99 },
         };
 
         const int GachaId = 1;
 
-        object GachaListOf()
+        /// <summary>The gacha list as this user sees it: executable_count is the draws left.</summary>
+        object GachaListOf(UserState u)
         {
             return new[]
             {
@@ -194,13 +227,13 @@ namespace GameServer
                     mascot_text = 0,
                     gacha_button = GachaButtons.Select(b => new
                     {
-                        sprite_id = b.Count == 1 ? 0 : 1,
+                        sprite_id = b.ButtonId,   // button set btnSet001, btnSet002
                         cost_type = b.CostType,
                         button_id = b.ButtonId,
                         cost = b.Cost,
                         obtain_card_num = b.Count,
                         ticket_list = new int[0],
-                        executable_count = 999,   // no draw limit
+                        executable_count = b.Limit - u.GachaDraws.GetValueOrDefault(b.ButtonId),
                     }).ToList(),
                     end_time = 0u,
                     top_image_url = string.Empty,
@@ -212,7 +245,7 @@ namespace GameServer
 
         Reply GachaList(Call c)
         {
-            return Ok(new { gacha_list = GachaListOf() });
+            return Ok(new { gacha_list = GachaListOf(c.User) });
         }
 
         /// <summary>Draws from the card table, weighted by rarity (60/30/8/2 for rarity 1-4).</summary>
@@ -223,8 +256,10 @@ namespace GameServer
             int buttonId = c.Int("button_id");
             var b = GachaButtons.FirstOrDefault(x => x.ButtonId == buttonId);
             if (gachaId != GachaId || b == null) throw Fail(14020004);   // ERROR_GACHA_INFO
+            if (u.GachaDraws.GetValueOrDefault(b.ButtonId) >= b.Limit) throw Fail(14020002);   // ERROR_NOT_EXECUTABLE
             if (u.Cards.Count + b.Count > u.CardHolder) throw Fail(14020007);   // ERROR_CARD_NUM_LIMIT
             if (!PayStones(u, b.Cost)) throw Fail(14020006);   // ERROR_ITEM_SHORTAGE
+            u.GachaDraws[b.ButtonId] = u.GachaDraws.GetValueOrDefault(b.ButtonId) + 1;
 
             var lids = CardLids();
             int[] weights = { 0, 60, 30, 8, 2 };
@@ -248,7 +283,7 @@ namespace GameServer
                 results.Add(new { card_id = lid, rarity = CardRarity(lid), state = owned ? 1 : 0 });
             }
             return Ok(
-                new { gacha_list = GachaListOf(), item_list = ItemList(u), card_info = CardInfo(u), cashpoint = Cashpoint(u) },
+                new { gacha_list = GachaListOf(u), item_list = ItemList(u), card_info = CardInfo(u), cashpoint = Cashpoint(u) },
                 new { result_list = results });
         }
     }

@@ -44,6 +44,7 @@ namespace GameServer
         public SortedSet<int> Voices = new SortedSet<int>();    // voice ids opened by the tree
         public Dictionary<int, int> LoginDays = new Dictionary<int, int>();   // login bonus event -> days
         public Dictionary<ulong, int> CareCounts = new Dictionary<ulong, int>();
+        public Dictionary<int, int> GachaDraws = new Dictionary<int, int>();   // gacha button id -> draws made
 
         public string RemovalCode;
         public string RemovalPassword;

@@ -67,7 +67,7 @@ public class UIBasicSprite : UIWidget
 public class UISprite : UIBasicSprite
 {
 	UIAtlas mAtlas;
-	string mSpriteName;
+	[SerializeField] string mSpriteName;
 
 	public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
 

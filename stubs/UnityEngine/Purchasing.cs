@@ -22,6 +22,8 @@ namespace UnityEngine.Purchasing
     {
         public static bool payNextPurchase;
         public static readonly List<string> confirmed = new List<string>();
+        // The product ids the store was last initialised with.
+        public static readonly List<string> products = new List<string>();
     }
 
     public static class GooglePlay { public const string Name = "GooglePlay"; }
@@ -137,6 +139,8 @@ namespace UnityEngine.Purchasing
     {
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
+            StandInStore.products.Clear();
+            StandInStore.products.AddRange(builder.products.ConvertAll(d => d.id));
             var store = new StandInController(listener, builder.products);
             listener.OnInitialized(store, store);
         }

@@ -718,9 +718,7 @@ namespace UI.RewardTree
 						{
 							s
 						}), new EventDelegate.Callback(CallBackRewardItemDlg), null, true);
-						// Local card count is adjusted here because the count from the server
-						// response is not copied to cardNum.
-						brivovio.TBsingleton<UserInfoManger>.Instance.GetUserData().cardNum += (int)rewardItemNum;
+						// cardNum already holds the server's count (InitCardInfo in ResponseTreeRelease).
 					}
 					else
 					{

@@ -126,9 +126,9 @@ namespace OutGame.Equip.Main
 						// instead of the card list.
 						if(slots[_slot_index] == -1)
 						{	// スロット解放ウィンドウ表示
-							// A negative item count means there is no unlock cost for this index,
-							// so nothing opens.
-							int release_num = UI.EquipReleaseSlotWindow.GetReleaseItemNum(_slot_index);
+							// Slots open in order, so the cost is the first locked slot's, as the
+							// window shows and charges. A negative count means no cost: nothing opens.
+							int release_num = UI.EquipReleaseSlotWindow.GetReleaseItemNum(System.Array.IndexOf(slots, -1L));
 							if(release_num < 0)
 							{
 								return;

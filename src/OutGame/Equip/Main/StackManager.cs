@@ -60,6 +60,16 @@ namespace OutGame.Equip.Main
 			return _elements[_elements.Count - 2];
 		}
 
+		/// <summary>Ends every element, the top first, and empties the stack.</summary>
+		public void Clear()
+		{
+			for (int i = _elements.Count - 1; i >= 0; i--)
+			{
+				_elements[i].End();
+			}
+			_elements.Clear();
+		}
+
 		public void Update()
 		{
 			BaseElement top = Peek();

@@ -1,0 +1,279 @@
+using System.Linq;
+using brivovio;
+using Flow;
+using OutGame.MainMenu;
+using UI;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The care screen and the thanks scene, driven from the started game against the server
+	/// stand-in; wiping goes through the stand-in's touch input.
+	/// </summary>
+	public class NursingTests
+	{
+		static bool At(FlowIDs.FlowID id)
+		{
+			var top = TBflowManager.Instance.GetTopFlowInfo();
+			return top != null && top.GetFlowID() == id && top.flow != null;
+		}
+
+		static T Panel<T>(OutGameManager.PanelID id) where T : PanelBase
+		{
+			return OutGameManager.Instance.GetPanelInstance<T>(id);
+		}
+
+		static GameObject Root(PanelBase panel)
+		{
+			return (GameObject)typeof(PanelBase).GetField("_panel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel);
+		}
+
+		/// <summary>Clicks a child of a panel's object, as a tap on it.</summary>
+		static void Tap(PanelBase panel, string path)
+		{
+			UICamera.StandInClick(Root(panel).transform.Find(path).gameObject);
+		}
+
+		/// <summary>Clicks a button of the open dialog: com_btn_L (yes), com_btn_R (no) or com_btn_C.</summary>
+		static void TapDialog(GameRun run, string button)
+		{
+			Transform btn = null;
+			Assert.True(run.RunUntil(() => (btn = UIDialogManager.GameObj.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == button)) != null));
+			UICamera.StandInClick(btn.gameObject);
+		}
+
+		static GameServer.UserState User(GameRun run)
+		{
+			return run.Server.GetUser(UserInfoManger.Instance.GetUUID());
+		}
+
+		static NursingPanel Nursing
+		{
+			get { return Panel<NursingPanel>(OutGameManager.PanelID.Nursing); }
+		}
+
+		static bool FlowIdle()
+		{
+			var flow = TBflowManager.Instance.GetTopFlow();
+			return flow != null && typeof(OutGame.Nursing.NursingFlow).GetField("_state", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(flow).ToString() == "Idle";
+		}
+
+		/// <summary>The started game, from the home screen's Nursing button to the idle care screen.</summary>
+		static GameRun Open(System.Action<GameRun> before = null)
+		{
+			var run = new GameRun(true);
+			run.ToMainMenu();
+			// The tutorial finished, as the login sets it, so its guides stay off the care screen.
+			UserInfoManger.Instance.SetTutorialProgress(4);
+			TutorialManager.Instance.Initialize();
+			var home = (MainMenuFlow)TBflowManager.Instance.GetTopFlow();
+			Assert.True(run.RunUntil(() => typeof(MainMenuFlow).GetField("_state", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(home).ToString() == "Idle", 30f));
+			if (before != null) {
+				before(run);
+			}
+			Tap(Panel<PanelBase>(OutGameManager.PanelID.MainMenu), "Footer/ButtonGrid/Nursing");
+			Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.Nursing) && FlowIdle() && Nursing._state == NursingPanel.State.MENU && FavoriteCharacter.Instance.IsShowCharacter()));
+			return run;
+		}
+
+		/// <summary>The clean button, then yes in the care dialog.</summary>
+		static void StartCare(GameRun run)
+		{
+			Tap(Panel<PanelBase>(OutGameManager.PanelID.NursingSumi), "sumi_btn");
+			TapDialog(run, "com_btn_L");
+			Assert.True(run.RunUntil(() => Nursing._state == NursingPanel.State.DIRT));
+		}
+
+		static void Touch(GameRun run, TouchPhase phase, Vector2 pos)
+		{
+			Input.StandInSetTouches(new Touch { fingerId = 0, phase = phase, position = pos });
+			StandInPlayer.Step();
+		}
+
+		/// <summary>
+		/// One stroke through the centres of the touch grid's cells (12 by 20 over the middle 80 %
+		/// of the virtual width), rows from the top; rows is how many rows it covers.
+		/// </summary>
+		static void Wipe(GameRun run, int rows)
+		{
+			UIRoot root = UIRootPanelManager.Instance.GetUIRoot();
+			Camera cam = root.transform.Find("Camera").GetComponent<Camera>();
+			float vw = root.manualWidth, vh = root.manualHeight, aspect = vw / vh;
+			bool first = true;
+			for (int y = 0; y < rows; y++) {
+				for (int x = 0; x < 12; x++) {
+					float fx = vw * 0.1f + (x + 0.5f) * vw * 0.8f / 12f;
+					float fy = (y + 0.5f) * vh / 20f;
+					float wx = (fx - vw * 0.5f) * 2f / (Screen.width / (aspect * Screen.height) * vw);
+					float wy = 1f - 2f * fy / vh;
+					Vector3 s = cam.WorldToScreenPoint(new Vector3(wx, wy, 0f));
+					Touch(run, first ? TouchPhase.Began : TouchPhase.Moved, new Vector2(s.x, s.y));
+					if (first) {
+						Touch(run, TouchPhase.Moved, new Vector2(s.x, s.y));
+						first = false;
+					}
+				}
+			}
+			Touch(run, TouchPhase.Ended, Vector2.zero);
+		}
+
+		[Fact]
+		public void AFullCareCleansTheCharacterOnTheServerAndTheClientAndPaysAp()
+		{
+			using (var run = Open()) {
+				var chara = Nursing.getCurrentCharData();
+				var unit = User(run).FindUnit(chara.id);
+				int ap = User(run).Ap, exp = unit.tie_exp;
+				StartCare(run);
+				Wipe(run, 20);
+				var care = Panel<CarePanel>(OutGameManager.PanelID.NursingCare);
+				Assert.True(run.RunUntil(() => care.active));
+				Assert.Equal(0, unit.dirt_value);
+				Assert.Equal(0, chara.dirtValue);
+				Assert.All(chara.dirtData, b => Assert.Equal(0, b));
+				Assert.Equal(ap - 10, User(run).Ap);
+				Assert.Equal(User(run).Ap, UserInfoManger.Instance.GetUserData().ap);
+				// 30 wiped off below 50 is a normal care: half of it plus 10.
+				Assert.Equal(exp + 25, unit.tie_exp);
+				Assert.Equal("+25", Root(care).transform.Find("Object/Txt_num_exp").GetComponent<UILabel>().text);
+			}
+		}
+
+		/// <summary>A single tap on the screen, then a frame without touches.</summary>
+		static void TapScreen(GameRun run)
+		{
+			Touch(run, TouchPhase.Began, new Vector2(10f, 10f));
+			StandInPlayer.Step();
+		}
+
+		[Fact]
+		public void ACancelledCareSendsTheRemainingPercentage()
+		{
+			using (var run = Open()) {
+				var chara = Nursing.getCurrentCharData();
+				// Dirt row 5 and below is out of reach of a stroke over the top ten touch rows.
+				int left = chara.dirtData.Skip(30).Count(b => b != 0);
+				Assert.True(0 < left && left < chara.dirtData.Count(b => b != 0));
+				StartCare(run);
+				Wipe(run, 10);
+				Tap(Panel<PanelBase>(OutGameManager.PanelID.NursingStop), "btn");
+				TapDialog(run, "com_btn_L");
+				var care = Panel<CarePanel>(OutGameManager.PanelID.NursingCare);
+				Assert.True(run.RunUntil(() => care.active));
+				// Every slot of the character's dirt table counts: 24 of them.
+				Assert.Equal(left * 100 / 24, User(run).FindUnit(chara.id).dirt_value);
+				Assert.Equal(left * 100 / 24, chara.dirtValue);
+				Assert.False(Root(care).transform.Find("Object/Grid").gameObject.activeSelf);
+			}
+		}
+
+		[Fact]
+		public void TooLittleApLeadsToTheApRecoveryPanel()
+		{
+			using (var run = Open()) {
+				UserInfoManger.Instance.GetUserData().ap = 5;
+				Tap(Panel<PanelBase>(OutGameManager.PanelID.NursingSumi), "sumi_btn");
+				TapDialog(run, "com_btn_L");
+				var recovery = Panel<RecoveryApPanel>(OutGameManager.PanelID.RecoveryAp);
+				Assert.True(run.RunUntil(() => recovery.active && Nursing._state == NursingPanel.State.APRECOVERY));
+			}
+		}
+
+		[Fact]
+		public void ARestoreUsesTheBrushAndThePickerChangesTheCharacter()
+		{
+			using (var run = Open(r => {
+				// The favourite in its dirty form, on both sides.
+				User(r).FindUnit(1).dirt_value = 95;
+				UserInfoManger.Instance.GetCharData(1).dirtValue = 95;
+			})) {
+				var chara = Nursing.getCurrentCharData();
+				Assert.Equal(5, NursingData.getDirtLevel(chara.dirtValue));
+				Tap(Panel<PanelBase>(OutGameManager.PanelID.NursingUtsushi), "utusihude_button");
+				TapDialog(run, "com_btn_L");
+				Assert.True(run.RunUntil(() => Nursing._state == NursingPanel.State.BOYENDVOICEWAIT || Nursing._state == NursingPanel.State.MENU && FlowIdle(), 30f));
+				Assert.Equal(0, User(run).ItemNum(4));
+				Assert.Equal(0, UserInfoManger.Instance.GetItemNum(4));
+				Assert.Equal(0, User(run).FindUnit(1).dirt_value);
+				Assert.Equal(0, chara.dirtValue);
+				Assert.True(run.RunUntil(() => Nursing._state == NursingPanel.State.MENU && FlowIdle(), 30f));
+				// Another character from the picker: its icons show a dirt mark, the current one not.
+				Tap(Panel<PanelBase>(OutGameManager.PanelID.NursingDanshi), "danshi_sentaku_button");
+				Assert.Equal(NursingPanel.State.SELECT, Nursing._state);
+				var icon = Root(Nursing).transform.Find("DanshiPanel/GameObject/Scroll View").GetComponentsInChildren<UIButton>().First(b => b.transform.Find("icon_yogore_01").gameObject.activeSelf);
+				UICamera.StandInClick(icon.gameObject);
+				Assert.True(run.RunUntil(() => Nursing._state == NursingPanel.State.MENU));
+				Assert.NotEqual(chara.charaId, Nursing.getCurrentCharData().charaId);
+				Assert.Equal(Nursing.getCurrentCharData().charaId, OutGameManager.Instance.getCurrentChara());
+			}
+		}
+
+		[Fact]
+		public void AThirdFullCareFromHalfDirtyIsGreatAndPlaysTheThanksSceneThenComesBack()
+		{
+			using (var run = Open(r => {
+				User(r).CareCounts[1] = 2;
+				User(r).FindUnit(1).dirt_value = 50;
+				UserInfoManger.Instance.GetCharData(1).dirtValue = 50;
+			})) {
+				var chara = Nursing.getCurrentCharData();
+				int souls = User(run).ItemNum(1);
+				StartCare(run);
+				Wipe(run, 20);
+				// Fully clean from 50: great, half of it plus 20.
+				var great = Panel<CareGreatPanel>(OutGameManager.PanelID.NursingCareGreat);
+				Assert.True(run.RunUntil(() => great.active));
+				Assert.Equal("+45", Root(great).transform.Find("Object/Txt_num_exp").GetComponent<UILabel>().text);
+				// The result and the bond rank-up each stay up for 7 s before a tap closes them.
+				var kansha = Panel<KanshaPanel>(OutGameManager.PanelID.KanshaPanel);
+				Assert.True(run.RunUntil(() => { TapScreen(run); return At(FlowIDs.FlowID.Thanks) && kansha.active; }, 40f));
+				Assert.Equal(souls + 100, User(run).ItemNum(1));
+				Assert.Equal(souls + 100, UserInfoManger.Instance.GetItemNum(1));
+				var dialog = Panel<KanshaDialogPanel>(OutGameManager.PanelID.KanshaDialog);
+				Assert.True(run.RunUntil(() => { TapScreen(run); return dialog.active; }, 30f));
+				Tap(dialog, "animation/button");
+				Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.Nursing) && FlowIdle() && Nursing._state == NursingPanel.State.MENU));
+				Assert.Equal(chara.charaId, Nursing.getCurrentCharData().charaId);
+			}
+		}
+
+		[Fact]
+		public void AFailedCareLeavesForTheHomeScreen()
+		{
+			using (var run = Open()) {
+				// The server has no AP left, the client still thinks it has.
+				User(run).Ap = 0;
+				StartCare(run);
+				Wipe(run, 20);
+				TapDialog(run, "com_btn_C");
+				Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.MainMenu)));
+				Assert.Equal(30, User(run).FindUnit(Nursing.getCurrentCharData().id).dirt_value);
+			}
+		}
+
+		[Fact]
+		public void DirtLevelsAndSpotsFollowTheMasterTables()
+		{
+			using (var run = Open()) {
+				// DirtParam thresholds 10, 30, 50, 70, 90.
+				Assert.Equal(new[] { 0, 1, 1, 2, 4, 5 }, new[] { 9, 10, 29, 30, 89, 90 }.Select(NursingData.getDirtLevel).ToArray());
+				// Character 1's dirt table allows the 24 slots 18..41; patterns are rows 1..3.
+				for (int n = 0; n < 100; n++) {
+					var c = new UserInfoManger.CHAR_DATA { charaId = 1, dirtValue = 30, dirtData = new System.Collections.Generic.List<byte>() };
+					NursingData.addDirtLevelData(c);
+					Assert.Equal(60, c.dirtData.Count);
+					// 24 slots at threshold 30: (24 * 30 + 76) / 100 = 7 spots.
+					Assert.Equal(7, c.dirtData.Count(b => b != 0));
+					Assert.All(Enumerable.Range(0, 60).Where(i => c.dirtData[i] != 0), i => Assert.InRange(i, 18, 41));
+					Assert.All(c.dirtData.Where(b => b != 0), b => Assert.InRange(b, 1, 3));
+					// A lower level clears the spots and draws (24 * 10 + 76) / 100 = 3 again.
+					c.dirtValue = 10;
+					NursingData.addDirtLevelData(c);
+					Assert.Equal(3, c.dirtData.Count(b => b != 0));
+				}
+			}
+		}
+	}
+}

@@ -54,7 +54,9 @@ namespace Initialize
 					AssetBundleFileManager.Instance.assetBundleFileAccessor = TBDBManager.Instance._assetBundleFileAccessor;
 					_titleCallVoice = TitleCallVoice.CreateInstance(TitleCallVoice.Mode.MakeList);
 					for (int group = 1; group < TBDBManager.Instance._messageGroupAccessor.GetSize(); group++) {
-						MessageManager.Instance.LoadGroup(group);
+						if (HasGroup(group)) {
+							MessageManager.Instance.LoadGroup(group);
+						}
 					}
 					BGPanel.Instance.LoadAssetBundle();
 					_state = State.Resources;
@@ -62,7 +64,7 @@ namespace Initialize
 				break;
 			case State.Resources:
 				for (int group = 1; group < TBDBManager.Instance._messageGroupAccessor.GetSize(); group++) {
-					if (!MessageManager.Instance.IsReadyGroup(group)) {
+					if (HasGroup(group) && !MessageManager.Instance.IsReadyGroup(group)) {
 						return;
 					}
 				}
@@ -84,6 +86,14 @@ namespace Initialize
 				}
 				break;
 			}
+		}
+
+		/// <summary>
+		/// Group numbers may skip: a row with no bundle is no group.
+		/// </summary>
+		static bool HasGroup(int group)
+		{
+			return 0 != TBDBManager.Instance._messageGroupAccessor.get_assetBundleFileLable(group, 0);
 		}
 
 		public override void Free()

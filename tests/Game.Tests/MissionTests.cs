@@ -27,9 +27,13 @@ namespace Game.Tests
 		{
 			var run = new GameRun(withServer: true);
 			run.ToMainMenu();
-			// Until the main menu's START button is joined, the flow is entered as it jumps there.
-			TBflowManager.Instance.nextFlowID = FlowIDs.FlowID.MissionSelect;
-			TBflowManager.Instance.JumpFlow();
+			// The tutorial over, as a login reports it, so START is the plain button.
+			UserInfoManger.Instance.SetTutorialProgress(4);
+			TutorialManager.Instance.Initialize();
+			Assert.True(run.RunUntil(() => {
+				UICamera.StandInClick(UnityEngine.GameObject.Find(GameRun.UI_ROOT + "mainmenupanel/Footer/null_start/StartButton"));
+				return At(FlowIDs.FlowID.MissionSelect);
+			}, 30f), "start");
 			Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.MissionSelect) && Panel.active && !OutGameManager.Instance.IsHide(OutGameManager.PanelID.MissionSelect)), "mission select");
 			return run;
 		}

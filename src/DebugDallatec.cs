@@ -74,7 +74,7 @@ public class DebugDallatec : TBmonoBehaviour
                         // panel. E.g. a panel at (0,0) with a 1280x720 clip gives x=-640, y=-360.
                         float x = _panel.transform.localPosition.x - (_panel.baseClipRegion.z * 0.5f);
                         float y = _panel.transform.localPosition.y - (_panel.baseClipRegion.w * 0.5f);   
-                        _drawRect = new Rect(x, y, x + _panel.baseClipRegion.z, y + _panel.baseClipRegion.w);
+                        _drawRect = new Rect(x, y, _panel.baseClipRegion.z, _panel.baseClipRegion.w);
 
                         _inkBrush = new InkBrush();
                         _inkBrush.Create(_camera);

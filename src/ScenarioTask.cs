@@ -1223,7 +1223,7 @@ public class ScenarioTask {
 
 			// The first letter waits one full _waitLetter period, just like every later letter.
 			_dispTime	= _waitLetter;
-			Debug.Log("Scenario: " + speakerName + ": " + _message);
+			Debug.Log("Scenario talk: " + _message);
 		}
 		// パネル解除のタイミングを待つ.
 		public	override	void	Execute( ScenarioTask entity, float delta_frame )

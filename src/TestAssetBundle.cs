@@ -32,7 +32,8 @@ public class TestAssetBundle : MonoBehaviour
 		// clip.
 		_audioSource2 = this.gameObject.AddComponent<AudioSource>() ;
 
-		// The manager has to exist before the built-in manifest is requested.
+		// The manager and its loading thread have to exist before the built-in manifest is requested.
+		ThreadWorker.CreateInstance() ;
 		AssetBundleFileManager.CreateInstance( Application.persistentDataPath ) ;
 		TBsingleton<AssetBundleFileManager>.Instance.LoadManifestFile( AssetBundleFileConfig._buildinManifestName ) ;
 	}
@@ -137,7 +138,7 @@ public class TestAssetBundle : MonoBehaviour
 			if( handle2.state == AssetBundleFileHandle.State.LOADED )
 			{
 				_audioSource2.clip = handle2.GetAsset<AudioClip>() ;
-				_audioSource.Play() ;
+				_audioSource2.Play() ;
 			}
 			if( GUI.Button( new Rect( 100, 200, 70, 70 ), "Voice解放" ) )
 			{

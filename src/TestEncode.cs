@@ -38,6 +38,7 @@ public class TestEncode : MonoBehaviour
 		// Decoding needs the original byte length, taken from base_length.
 		byte[] dec_byte_data = LZ4ps.LZ4Codec.Decode32(decrypt_data, 0, decrypt_data.Length, base_length);
 		string byte_to_string = System.Text.Encoding.UTF8.GetString(dec_byte_data);
+		Debug.Log(byte_to_string);
 	}
 	
 	// Update is called once per frame

@@ -105,13 +105,14 @@ public class TestPayment : MonoBehaviour
 	IEnumerator SendAppInit()
 	{
 		_apiAppInit = new ApiAppInit();
-		yield return _apiAppInit.Connecting(ResponseAppInit);
+		yield return _apiAppInit.Connecting<ApiAppInit>(ResponseAppInit);
 	}
 	void ResponseAppInit(ApiAppInit res)
 	{
 		switch (res.Result)
 		{
 			case ApiAppInit.RESULT_CODE.SUCCESS:
+				GlobalData.url = res._response.respace.url;
 				GlobalData.res_url = res._response.respace.res_url;
 				GlobalData.notice_url = res._response.respace.notice_url;
 				GlobalData.agreement_url = res._response.respace.agreement_url;
@@ -119,7 +120,7 @@ public class TestPayment : MonoBehaviour
 				GlobalData.res_version = res._response.respace.res_version;
 				GlobalData.banner_url = res._response.respace.banner_url;
 				break;
-			case ApiAppInit.RESULT_CODE.ERROR:
+			default:
 				break;
 		}
 		_apiAppInit = null;
@@ -139,12 +140,12 @@ public class TestPayment : MonoBehaviour
 		UserInfoManger.Instance.SetUUID(uuid);
 		_apiUserCreate = new ApiUserCreate();
 		_apiUserCreate.SetRequest(uuid);
-		yield return _apiUserCreate.Connecting(ResponseUserCreate);
+		yield return _apiUserCreate.Connecting<ApiUserCreate>(ResponseUserCreate);
 		// 生年月日同意設定
 		_apiPaymentAge = new ApiPaymentAge();
 		// Sends a fixed birth date so the purchase age check passes for the test account.
 		_apiPaymentAge.SetRequest(1970, 1, 1);
-		yield return _apiPaymentAge.Connecting(ResponsePaymentAge);
+		yield return _apiPaymentAge.Connecting<ApiPaymentAge>(ResponsePaymentAge);
 	}
 	void ResponseUserCreate(ApiUserCreate res)
 	{
@@ -156,7 +157,7 @@ public class TestPayment : MonoBehaviour
 				SaveData.SetString("uuid", UserInfoManger.Instance.GetUUID());
 				SaveData.Save();
 				break;
-			case ApiUserCreate.RESULT_CODE.ERROR:
+			default:
 				break;
 		}
 		_apiUserCreate = null;
@@ -167,7 +168,7 @@ public class TestPayment : MonoBehaviour
 		{
 			case ApiPaymentAge.RESULT_CODE.SUCCESS:
 				break;
-			case ApiPaymentAge.RESULT_CODE.ERROR:
+			default:
 				break;
 		}
 		_apiPaymentAge = null;
@@ -177,7 +178,7 @@ public class TestPayment : MonoBehaviour
 	IEnumerator SendUserLogin()
 	{
 		_apiUserLogin = new ApiUserLogin();
-		yield return _apiUserLogin.Connecting(ResponseUserLogin);
+		yield return _apiUserLogin.Connecting<ApiUserLogin>(ResponseUserLogin);
 	}
 	void ResponseUserLogin(ApiUserLogin res)
 	{
@@ -185,7 +186,7 @@ public class TestPayment : MonoBehaviour
 		{
 			case ApiUserLogin.RESULT_CODE.SUCCESS:
 				break;
-			case ApiUserLogin.RESULT_CODE.ERROR:
+			default:
 				break;
 		}
 		_apiUserLogin = null;
@@ -337,7 +338,7 @@ public class TestPayment : MonoBehaviour
 				_comm1 = false;	// 通信完了
 				break;
 
-			case ApiPaymentList.RESULT_CODE.ERROR:
+			default:
 				_comm1 = false;	// 通信完了
 				ErrorDialog dialog = new ErrorDialog(this, "通信に失敗しました。 error=" + res.Result, res._response.message_id, (int)res._response.control_code);
 				break;
@@ -399,7 +400,7 @@ public class TestPayment : MonoBehaviour
 				stoneBuyProductStart(_currenProductData.identifier, res._response.respace.payload );
 				break;
 
-			case ApiPaymentAndroidPurchase.RESULT_CODE.ERROR:
+			default:
 				ErrorDialog dialog = new ErrorDialog(this, "通信に失敗しました。 error=" + res.Result, res._response.message_id, (int)res._response.control_code);
 				break;
 		}
@@ -491,7 +492,7 @@ public class TestPayment : MonoBehaviour
 				UserInfoManger.Instance.SetPaymentDiamond(freeCash);
 				break;
 
-			case ApiPaymentAndroidFinish.RESULT_CODE.ERROR:
+			default:
 				ErrorDialog dialog = new ErrorDialog(this, "通信に失敗しました。 error=" + res.Result, res._response.message_id, (int)res._response.control_code);
 				break;
 		}

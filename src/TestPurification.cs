@@ -68,7 +68,7 @@ public class TestPurification : MonoBehaviour
 	{
 		Vector2 pos = new Vector2();
 
-		if (brivovio.TBinput.GetBeganPosition(0, out pos))
+		if (brivovio.TBinput.GetBeganPosition(0, ref pos))
 		{
 			_position = _camera.ScreenToWorldPoint(new Vector3(pos.x, pos.y, 0));
 			// Z is flattened to 0 so the trail stays in the DirtCamera's drawing plane whatever
@@ -87,7 +87,7 @@ public class TestPurification : MonoBehaviour
 	{
 		Vector2 pos = new Vector2();
 		
-		if (brivovio.TBinput.GetMovePosition(0, out pos))
+		if (brivovio.TBinput.GetMovePosition(0, ref pos))
 		{
 			_position = _camera.ScreenToWorldPoint(new Vector3(pos.x, pos.y, 0));
 			_position.z = 0.0f;

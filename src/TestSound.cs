@@ -78,7 +78,7 @@ public class TestSound : MonoBehaviour
 			
 			if (SoundManager.Instance.IsPlayBGM(_playCH))
 			{
-				SoundManager.Instance.StopBGM(_playCH);
+				SoundManager.Instance.StopBGM(_playCH, 1f);
 			}
 		}
 		if (GUI.Button(new Rect(280f, 180f, 200f, 20f), "SE_COMMON_KZN_UP"))
@@ -101,7 +101,7 @@ public class TestSound : MonoBehaviour
 				int ch = _playCH;
 				if (SoundManager.Instance.IsPlayBGM(_playCH))
 				{
-					SoundManager.Instance.StopBGM(_playCH);
+					SoundManager.Instance.StopBGM(_playCH, 1f);
 					ch += 1;
 				}
 				// Wraps the channel back to 0, so 1 becomes 2 and then returns to 0.

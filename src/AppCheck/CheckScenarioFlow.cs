@@ -1,9 +1,6 @@
 using UnityEngine;
 
-using ExitGames.Client.Photon;
-
 using brivovio;
-using RefMasterEnums;
 using UI;
 
 namespace AppCheck {

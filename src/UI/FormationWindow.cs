@@ -2,17 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ChrFilRes;
-using ChrRes;
-using CharaPanel_TypeA;
-using CharaPanel_TypeB;
-using AdvNetwork;
 using Effect;
-using StoryRes;
 using Flow;
 using Caltenex;
 using brivovio;
-using TBNetwork;
 using UI;
 using Caltenex.WebNetwork;
 

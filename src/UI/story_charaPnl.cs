@@ -157,11 +157,10 @@ namespace UI
 
                     // まず解除されているストーリーの数をカウントする
                     int foundCnt = 0;
-                    // Counts the character's scenarios before the row of the user's current
-                    // scenario ID (a uid, as the main and event lists read it).
-                    int scenarioId = TBsingleton<UserInfoManger>.Instance.GetScenarioId();
-                    uint dataMax = TBsingleton<TBDBManager>.Instance._scnarioAccessor.GetSize();
-                    for (int i = 0; i < dataMax && scenarioId != TBsingleton<TBDBManager>.Instance._scnarioAccessor.get_uid(i); i++)
+                    // Counts only scenarios below the user's current scenario ID, as the unlocked
+                    // ones.
+                    int dataMax = TBsingleton<UserInfoManger>.Instance.GetScenarioId();
+                    for (int i = 0; i < dataMax; i++)
                     {
                         int type = TBsingleton<TBDBManager>.Instance._scnarioAccessor.get_type(i);
                         if (type == (int)global::OutGame.Story.StoryFlow.StoryKind.Mission || type == (int)global::OutGame.Story.StoryFlow.StoryKind.Couple || type == (int)global::OutGame.Story.StoryFlow.StoryKind.Boys)

@@ -67,10 +67,16 @@ namespace Game.Tests
 			TutorialManager.Instance.Initialize();
 			var home = (OutGame.MainMenu.MainMenuFlow)TBflowManager.Instance.GetTopFlow();
 			Assert.True(run.RunUntil(() => Field<object>(home, "_state").ToString() == "Idle", 30f));
+			StoryFromHome(run);
+			return run;
+		}
+
+		/// <summary>Home's footer story button, tapped until home takes it: the root list.</summary>
+		static void StoryFromHome(GameRun run)
+		{
 			var footer = Go(Panel<PanelBase>(OutGameManager.PanelID.MainMenu)).transform.Find("Footer/ButtonGrid/Story").gameObject;
 			Assert.True(run.RunUntil(() => { Tap(footer); return At(FlowIDs.FlowID.Story); }));
 			Assert.True(run.RunUntil(() => Panel<story_rootPnl>(OutGameManager.PanelID.StoryRoot).ready));
-			return run;
 		}
 
 		static GameObject Row(PanelBase list, int index)
@@ -143,22 +149,41 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// The character list: a locked row gives its dialog and calls no server; once the episode
+		/// is open on the server (as a reward tree square opens it), the list fetched again shows
+		/// it new, and reading it returns to that character's list.
+		/// </summary>
 		[Fact]
-		public void ALockedRowShowsItsDialogAndCallsNoServer()
+		public void ACharacterStoryIsLockedUntilOpenedThenReadFromItsList()
 		{
 			using (var run = OpenStory()) {
-				Tap(Go(Panel<story_rootPnl>(OutGameManager.PanelID.StoryRoot)).transform.Find("Story/Grid/chara").gameObject);
+				run.Tap("story_rootpnl/Story/Grid/chara");
 				var chara = Panel<story_charaPnl>(OutGameManager.PanelID.StoryChar);
-				Assert.True(run.RunUntil(() => chara.ready && Panel<story_PopUpPnl>(OutGameManager.PanelID.StoryPopup).ready));
-				chara.selectBoy(1);
-				var row = Row(chara, 0);
-				Assert.True(row.transform.Find("Icn_lock").gameObject.activeSelf);
-				Tap(row);
+				run.Tap("story_popuppnl/animation/Scroll View/chara_Grid_01(Clone)/ogComChrSele_01(Clone)");
+				Assert.True(run.RunUntil(() => chara.ready && chara.currentCharId == 1));
+				Assert.True(Row(chara, 0).transform.Find("Icn_lock").gameObject.activeSelf);
+				Tap(Row(chara, 0));
 				Assert.True(run.RunUntil(() => UIDialogManager.Instance.IsShowDialog()));
 				run.RunUntil(() => false, 1f);
 				Assert.False(User(run).Stories.ContainsKey(2));
 				Assert.False(Panel<story_scenarioPnl>(OutGameManager.PanelID.StoryScenario).active);
-				Assert.True(((OutGame.Story.StoryFlow)TBflowManager.Instance.GetTopFlow()).isCharaPanel());
+				run.Tap("UIDialogManger/sys_dialogpnl/com_btn_C");
+				Assert.True(run.RunUntil(() => UIDialogManager.Instance.IsHideDialog()));
+
+				User(run).Stories[2] = 0;
+				var back = Go(Panel<PanelBase>(OutGameManager.PanelID.CommonButton)).transform.Find("btn_back").gameObject;
+				Tap(back);
+				Assert.True(run.RunUntil(() => Panel<story_rootPnl>(OutGameManager.PanelID.StoryRoot).ready));
+				Tap(back);
+				StoryFromHome(run);
+				run.Tap("story_rootpnl/Story/Grid/chara");
+				// The character chosen for a story is kept.
+				Assert.True(run.RunUntil(() => chara.ready && chara.currentCharId == 1 && Row(chara, 0).transform.Find("Icn_new").gameObject.activeSelf));
+				ReadRow(run, Row(chara, 0), chara, CharaLines);
+				Assert.Equal(1, User(run).Stories[2]);
+				Assert.Equal(1, chara.currentCharId);
+				Assert.False(Row(chara, 0).transform.Find("Icn_new").gameObject.activeSelf);
 			}
 		}
 

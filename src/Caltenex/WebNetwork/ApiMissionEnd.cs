@@ -45,7 +45,7 @@ namespace Caltenex.WebNetwork
       api_url = GlobalData.url + "/api/mission/end";
 
       request = new Request();
-      request.app_version = GlobalData.app_version;
+      request.app_version = TBversion.GetAppVersion();
       request.res_version = GlobalData.res_version;
       request.uuid        = UserInfoManger.Instance.GetUUID();
 
@@ -80,7 +80,7 @@ namespace Caltenex.WebNetwork
         long now_u_time = LocalTimeUtility.GetNowUnixTimeStamp();
         // Offset is server minus local, e.g. server 1000, local 990 gives +10, so adding it to
         // local time yields server time.
-        LocalTimeUtility.ServerUnixTimeOffset = _response.server_time - now_u_time;
+        LocalTimeUtility.ServerUnixTimeOffset = (long)_response.server_time - now_u_time;
       }
     }
     /// <summary>

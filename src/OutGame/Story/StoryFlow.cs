@@ -204,7 +204,9 @@ namespace OutGame.Story
 						break;
 					}
 					ShowCommon(true);
-					OpenList(_readList, true);
+					// The main and event lists scroll to the story read; the character list keeps
+					// its character (it reads the scenario id as a row, as the reward tree sets it).
+					OpenList(_readList, _readList != ListPanel.Chara);
 					_state = State.List;
 					break;
 				}

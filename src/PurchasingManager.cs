@@ -67,9 +67,6 @@ public class PurchasingManager : brivovio.TBsingleton<PurchasingManager>, IStore
 			
 			if ( product != null && product.availableToPurchase ) 
 			{
-				// Callbacks are set before the purchase starts, since a store may answer at once.
-				_userCallbackOK = callbackOK;
-				_userCallbackNG = callbackNG;
 				// A payload is sent only when longer than one character.
 				if( payload != null && 1 < payload.Length ) {
 					_controller.InitiatePurchase(product, payload );
@@ -77,6 +74,10 @@ public class PurchasingManager : brivovio.TBsingleton<PurchasingManager>, IStore
 				else {
 					_controller.InitiatePurchase(product);
 				}
+				// Callbacks are replaced only when a purchase starts, so a failed lookup keeps the
+				// previous ones.
+				_userCallbackOK = callbackOK;
+				_userCallbackNG = callbackNG;
 				return true;
 			}
 		}

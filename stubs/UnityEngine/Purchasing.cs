@@ -163,15 +163,16 @@ namespace UnityEngine.Purchasing
         public void InitiatePurchase(Product product, string payload)
         {
             if (product == null) return;
+            // As a store, it answers on a later frame.
             if (!StandInStore.payNextPurchase)
             {
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                StandInPlayer.nextFrame.Enqueue(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
                 return;
             }
             StandInStore.payNextPurchase = false;
             product.transactionID = Guid.NewGuid().ToString("N");
             product.receipt = JsonUtility.ToJson(new Receipt { Store = GooglePlay.Name, TransactionID = product.transactionID, ProductId = product.definition.id, Payload = payload ?? "" });
-            listener.ProcessPurchase(new PurchaseEventArgs(product));
+            StandInPlayer.nextFrame.Enqueue(() => listener.ProcessPurchase(new PurchaseEventArgs(product)));
         }
 
         public void ConfirmPendingPurchase(Product product)

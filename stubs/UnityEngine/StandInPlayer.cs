@@ -11,6 +11,8 @@ namespace UnityEngine
         internal static readonly List<GameObject> sceneObjects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Object> pendingDestroy = new List<Object>();
+        // Callbacks that an outside service (the store) sends on a later frame.
+        internal static readonly Queue<System.Action> nextFrame = new Queue<System.Action>();
 
         internal static void ScheduleDestroy(Object obj)
         {
@@ -22,6 +24,7 @@ namespace UnityEngine
         // One frame.
         public static void Step()
         {
+            for (int n = nextFrame.Count; n > 0; n--) nextFrame.Dequeue()();
             var snapshot = behaviours.ToArray();
             foreach (var mb in snapshot)
             {
@@ -53,6 +56,7 @@ namespace UnityEngine
             sceneObjects.Clear();
             behaviours.Clear();
             pendingDestroy.Clear();
+            nextFrame.Clear();
             Coroutines.Clear();
             Input.Clear();
             Time.Reset();

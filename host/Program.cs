@@ -22,7 +22,8 @@ public static class Program
 
 		// Input lines: "tap <object path>" clicks that object (retried each frame until it exists;
 		// "tap" alone taps nothing),
-		// "type <object path> <text>" types into its input, "wait <seconds>" lets the game run,
+		// "type <object path> <text>" types into its input, "gui <button text>" presses a debug GUI button,
+		// "wait <seconds>" lets the game run,
 		// "quit" stops.
 		var lines = new BlockingCollection<string>();
 		new Thread(() => {
@@ -67,6 +68,10 @@ public static class Program
 						Console.Error.WriteLine("not found: " + parts[0]);
 						pending = null;
 					}
+				} else if (pending.StartsWith("gui ")) {
+					// "gui <button text>": presses that button of a debug scene's OnGUI when it is next drawn.
+					GUI.StandInPress(pending.Substring(4));
+					pending = null;
 				} else if (pending == "tap") {
 					// A tap on nothing reaches the fall-through object.
 					UICamera.StandInClick(null);
@@ -94,13 +99,20 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The scene: its main camera, the mask camera that UIRootPanelManager finds by name, and the
-	/// start script.
+	/// The scene: its main camera, the mask camera that UIRootPanelManager finds by name, the objects
+	/// a debug scene's start script finds by name (data/scene/&lt;start script&gt;, in the bundle format),
+	/// and the start script.
 	/// </summary>
 	public static void LoadScene(Type startScript)
 	{
 		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		new GameObject("MaskCamera").AddComponent<Camera>();
+		AssetBundle scene = AssetBundle.LoadFromFile(System.IO.Path.Combine(Application.streamingAssetsPath, "scene", startScript.Name));
+		if (scene != null) {
+			foreach (UnityEngine.Object root in scene.LoadAllAssets()) {
+				UnityEngine.Object.Instantiate(root).name = root.name;
+			}
+		}
 		new GameObject(startScript.Name).AddComponent(startScript);
 	}
 

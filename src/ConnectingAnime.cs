@@ -96,8 +96,8 @@ public class ConnectingAnime : TBsingleton< ConnectingAnime >
 		switch( currentRequestInfo._request )
 		{
 		case Request.Play:
-			// Play waits for a full hide and Stop waits for a full show, so quick Play/Stop pairs
-			// never cut an animation short.
+			// Play waits for a full hide and Stop waits for a full show (a Stop on a hidden panel
+			// is done at once), so quick Play/Stop pairs never cut an animation short.
 			if( IsStop )
 			{
 				InnerPlay( currentRequestInfo._enableBg );
@@ -106,7 +106,7 @@ public class ConnectingAnime : TBsingleton< ConnectingAnime >
 			break;
 
 		case Request.Stop:
-			if( IsPlay )
+			if( IsPlay || IsStop )
 			{
 				InnerStop();
 				_execQueue.Dequeue();

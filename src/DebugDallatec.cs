@@ -21,6 +21,11 @@ public class DebugDallatec : TBmonoBehaviour
     private Camera _camera;
     private InkBrush               _inkBrush;
     private State                  _state;
+    /// <summary>
+    /// インクBrush, インクLine, インクReplaser assetbundlefileTypeID
+    /// </summary>
+    private static readonly int[] _inkLabels = { 151, 153, 155 };
+    private bool _loading;
 
     /// <summary>
     /// Gui用デバックスキン
@@ -60,6 +65,24 @@ public class DebugDallatec : TBmonoBehaviour
             case State.PRE:
                 if (TBsingletonMonoBehaviour<SystemManager>.Instance.IsInitialize())
                 {
+                    // The brush's prefabs are found by label through the master database, and
+                    // come from the downloaded bundles.
+                    if (!TBsingleton<TBDBManager>.Instance.Initialized())
+                    {
+                        if (!_loading) TBsingleton<TBDBManager>.Instance.Initialize();
+                        _loading = true;
+                        break;
+                    }
+                    if (null == TBsingleton<AssetBundleFileManager>.Instance.assetBundleFileAccessor)
+                    {
+                        TBsingleton<AssetBundleFileManager>.Instance.assetBundleFileAccessor = TBsingleton<TBDBManager>.Instance._assetBundleFileAccessor;
+                        foreach (int label in _inkLabels) TBsingleton<AssetBundleFileManager>.Instance.Load(label);
+                    }
+                    int errorno;
+                    foreach (int label in _inkLabels)
+                    {
+                        if (!TBsingleton<AssetBundleFileManager>.Instance.IsLoaded2(label, out errorno)) return;
+                    }
                     GameObject uiRoot = GameObject.Find("UI Root");
                     if (null != uiRoot)
                     {

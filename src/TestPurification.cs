@@ -44,6 +44,8 @@ public class TestPurification : MonoBehaviour
 	
 	void Update()
 	{
+		// No SystemManager runs in this scene, so the library's input is stepped here.
+		brivovio.BrivoVioInstance.Instance.Update(Time.deltaTime);
 		_touchPhase = brivovio.TBinput.GetTouchPhase(0);
 
 		switch(_touchPhase)

@@ -112,8 +112,13 @@ namespace UnityEngine
                 if (line.StartsWith("@asset ", StringComparison.Ordinal))
                 {
                     Close();
-                    var parts = line.Substring(7).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                    cur = new Section { name = parts[0], type = parts.Length > 1 ? parts[1] : "TextAsset", base64 = parts.Length > 2 && parts[2] == "base64" };
+                    // The name may hold spaces: the type, and "base64" after it, are the last words.
+                    var parts = line.Substring(7).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                    bool base64 = parts.Count > 2 && parts[parts.Count - 1] == "base64";
+                    if (base64) parts.RemoveAt(parts.Count - 1);
+                    string type = parts.Count > 1 ? parts[parts.Count - 1] : "TextAsset";
+                    if (parts.Count > 1) parts.RemoveAt(parts.Count - 1);
+                    cur = new Section { name = string.Join(" ", parts), type = type, base64 = base64 };
                 }
                 else if (cur != null) body.Add(line);
             }
@@ -200,7 +205,13 @@ namespace UnityEngine
         static Type FindType(string name)
         {
             if (types.TryGetValue(name, out var t)) return t;
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            // The loaded assemblies and those they reference (a type's assembly may not be loaded yet).
+            var asms = AppDomain.CurrentDomain.GetAssemblies().ToList();
+            foreach (var asm in asms.ToArray())
+                foreach (var r in asm.GetReferencedAssemblies())
+                    if (!asms.Exists(a => a.FullName == r.FullName))
+                        try { asms.Add(System.Reflection.Assembly.Load(r)); } catch (IOException) { }
+            foreach (var asm in asms)
             {
                 Type[] all;
                 try { all = asm.GetTypes(); }

@@ -23,7 +23,8 @@ namespace UnityEngine
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
-        public bool loop { get; set; }
+        [SerializeField] bool m_Loop;     // serialized, so that a prefab's payload can give it
+        public bool loop { get { return m_Loop; } set { m_Loop = value; } }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public int priority { get; set; } = 128;

@@ -1,4 +1,5 @@
-// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin, GUIUtility): no-ops returning defaults.
+// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin, GUIUtility): nothing is drawn; a button
+// answers pressed once after StandInPress named its text, and other controls return their defaults.
 namespace UnityEngine
 {
     public class GUIStyleState
@@ -39,12 +40,22 @@ namespace UnityEngine
         public static int depth { get; set; }
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
+        static string pressed;
+        // Stand-in: the next button drawn with this text answers pressed (null takes the press back).
+        public static void StandInPress(string text) { pressed = text; }
+        internal static bool Pressed(string text)
+        {
+            if (pressed == null || text != pressed) return false;
+            pressed = null;
+            return true;
+        }
+
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void Label(Rect position, Texture image) { }
         public static void Box(Rect position, string text) { }
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+        public static bool Button(Rect position, string text) { return Pressed(text); }
+        public static bool Button(Rect position, string text, GUIStyle style) { return Pressed(text); }
         public static string TextField(Rect position, string text) { return text; }
         public static string TextField(Rect position, string text, GUIStyle style) { return text; }
         public static void DrawTexture(Rect position, Texture image) { }
@@ -65,8 +76,8 @@ namespace UnityEngine
         public static void EndHorizontal() { }
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void EndVertical() { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Pressed(text); }
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static string TextField(string text, params GUILayoutOption[] options) { return text; }

@@ -64,7 +64,8 @@ namespace UnityEngine
 
         // The mouse is simulated from the first touch, as on a device.
         static bool FirstTouch(TouchPhase a, TouchPhase b) { return current.Length > 0 && (current[0].phase == a || current[0].phase == b); }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && FirstTouch(TouchPhase.Began, TouchPhase.Began); }
+        // The first touch is the left button; StandInKeyDown(KeyCode.Mouse1) presses the right one.
+        public static bool GetMouseButtonDown(int button) { return button == 0 && FirstTouch(TouchPhase.Began, TouchPhase.Began) || keysDown.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return button == 0 && FirstTouch(TouchPhase.Ended, TouchPhase.Canceled); }
         public static bool GetMouseButton(int button) { return button == 0 && current.Length > 0 && current[0].phase != TouchPhase.Ended && current[0].phase != TouchPhase.Canceled; }
         public static Vector3 mousePosition { get { return lastMouse; } }

@@ -24,7 +24,15 @@ namespace UnityEngine
         internal Transfer(string url, string method, byte[] body, List<KeyValuePair<string, string>> headers)
         {
             if (!IsHttp(url)) { ReadFile(url); return; }
-            task = Send(url, method, body, headers);
+            task = Send(Rewrite(url), method, body, headers);
+        }
+
+        // The setting UNITY_URL_REWRITE "<from>=<to>" points a fixed address that the code names at this machine.
+        static string Rewrite(string url)
+        {
+            string map = Environment.GetEnvironmentVariable("UNITY_URL_REWRITE");
+            int eq = map == null ? -1 : map.IndexOf('=');
+            return eq > 0 && url.StartsWith(map.Substring(0, eq), StringComparison.Ordinal) ? map.Substring(eq + 1) + url.Substring(eq) : url;
         }
 
         void ReadFile(string url)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop: StandInPlayer.Step runs one frame (Start, Update, coroutines, LateUpdate, FixedUpdate, destroys, time).
+// Stand-in for Unity's player loop: StandInPlayer.Step runs one frame (Start, Update, coroutines, LateUpdate, FixedUpdate, OnGUI, destroys, time).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -37,6 +37,7 @@ namespace UnityEngine
             Coroutines.RunFrame(false);
             foreach (var mb in snapshot) if (mb.started && Runs(mb)) Messages.Call(mb, "LateUpdate");
             foreach (var mb in snapshot) if (mb.started && Runs(mb)) Messages.Call(mb, "FixedUpdate");
+            foreach (var mb in snapshot) if (mb.started && Runs(mb)) Messages.Call(mb, "OnGUI");
             Coroutines.RunFrame(true);
             while (pendingDestroy.Count > 0)
             {
@@ -59,6 +60,7 @@ namespace UnityEngine
             nextFrame.Clear();
             Coroutines.Clear();
             Input.Clear();
+            GUI.StandInPress(null);
             Time.Reset();
         }
     }

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -24,6 +27,113 @@ namespace Game.Tests
 			}
 			Assert.Contains("速いアーカイバはなぜ嬉しいか。", log.ToString());
 			Assert.Contains("復旧速度に効いてくるからである。", log.ToString());
+		}
+
+		[Fact]
+		public void DebugDallatecDrawsAndErasesWithTheInkBrush()
+		{
+			using (var run = new GameRun(withServer: true)) {
+				// The brush's bundles and the master database come with a first launch's download.
+				run.ToMainMenu();
+				run.Restart(startScript: typeof(DebugDallatec));
+				GameObject tip = null;
+				Assert.True(run.RunUntil(() => (tip = GameObject.Find("UI Root/InkBrush/ef_ink_brush")) != null), "brush");
+				Vector3 parking = tip.transform.position;
+				var trail = GameObject.Find("UI Root/InkBrush/ef_ink_line").GetComponent<TrailRenderer>();
+				// The scene reads the input that SystemManager stepped the frame before, so each
+				// phase is held for two frames.
+				var from = new Vector2(Screen.width / 2f, Screen.height / 2f);
+				var to = from + new Vector2(30f, 10f);
+				Touch(TouchPhase.Began, from, 2);
+				Touch(TouchPhase.Moved, to, 2);
+				Assert.Equal(float.PositiveInfinity, trail.time);
+				Assert.Equal(GameObject.Find("UI Root/Camera").GetComponent<Camera>().ScreenToWorldPoint(to).x, tip.transform.position.x, 3);
+				Touch(TouchPhase.Ended, to, 2);
+
+				// A right click erases: the ink fades, the brush goes back to its parking spot and
+				// is ready to draw again.
+				Input.StandInKeyDown(KeyCode.Mouse1);
+				Assert.True(run.RunUntil(() => trail.time == 0f, 5f), "erased");
+				Assert.Equal(parking, tip.transform.position);
+			}
+		}
+
+		[Fact]
+		public void TestPurificationLeavesEachWipeBehind()
+		{
+			using (var run = new GameRun(startScript: "TestPurification")) {
+				Transform dirtPanel = GameObject.Find("DirtPanel").transform;
+				var from = new Vector2(Screen.width / 2f, Screen.height / 2f);
+				run.RunUntil(() => false, 0.2f);
+				Touch(TouchPhase.Began, from);
+				Touch(TouchPhase.Moved, from + new Vector2(40f, 0f));
+				Touch(TouchPhase.Ended, from + new Vector2(40f, 0f));
+				Touch(TouchPhase.Began, from);
+				Touch(TouchPhase.Ended, from);
+
+				// Each finished stroke stays on its towel; a copy carries the next one.
+				var towels = dirtPanel.GetComponentsInChildren<TrailRenderer>();
+				Assert.Equal(new[] { float.PositiveInfinity, float.PositiveInfinity, 0f }, towels.Select(t => t.time));
+				Assert.Equal(Camera.main.ScreenToWorldPoint(from + new Vector2(40f, 0f)).x, towels[0].transform.position.x, 3);
+				Assert.Equal(dirtPanel.Find("HandTowelSP").position, towels[1].transform.position);
+			}
+		}
+
+		[Fact]
+		public void TestSoundPlaysEachNewTitleOnTheOtherChannel()
+		{
+			using (var run = new GameRun(startScript: "TestSound")) {
+				Assert.True(run.RunUntil(() => SoundManager.InstanceExist() && SoundManager.Instance.initialized, 5f));
+				GUI.StandInPress("bgm_title");
+				Assert.True(run.RunUntil(() => SoundManager.Instance.IsPlayBGM(0), 5f));
+				GUI.StandInPress("bgm_main");
+				Assert.True(run.RunUntil(() => SoundManager.Instance.IsPlayBGM(1) && !SoundManager.Instance.IsPlayBGM(0), 5f));
+			}
+		}
+
+		[Fact]
+		public void TestFadePlaysAndStopsTheConnectingAnimation()
+		{
+			// Its start asks for a stop while nothing plays; the buttons still work after it.
+			using (var run = new GameRun(startScript: "TestFade")) {
+				Assert.True(run.RunUntil(() => ConnectingAnime.Instance.initialized && ConnectingAnime.Instance.IsStop, 5f));
+				run.RunUntil(() => false, 0.5f);
+				GUI.StandInPress("Fade In");
+				Assert.True(run.RunUntil(() => ConnectingAnime.Instance.IsPlay, 5f));
+				GUI.StandInPress("Fade Out");
+				Assert.True(run.RunUntil(() => ConnectingAnime.Instance.IsStop, 5f));
+			}
+		}
+
+		[Fact]
+		public void TestDirtFlowReadsTheCareScreenIntoADirtTable()
+		{
+			using (var run = new GameRun(true, "TestDirtFlow")) {
+				run.ToMainMenu();
+				UserInfoManger.Instance.SetTutorialProgress(4);
+				TutorialManager.Instance.Initialize();
+				var home = brivovio.TBflowManager.Instance.GetTopFlow();
+				Assert.True(run.RunUntil(() => home.GetType().GetField("_state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(home).ToString() == "Idle", 30f));
+				var panel = OutGameManager.Instance.GetPanelInstance<UI.PanelBase>(OutGameManager.PanelID.MainMenu);
+				var root = (GameObject)typeof(UI.PanelBase).GetField("_panel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+				UICamera.StandInClick(root.transform.Find("Footer/ButtonGrid/Nursing").gameObject);
+				Assert.True(run.RunUntil(() => GameRun.TopFlow == Flow.FlowIDs.FlowID.Nursing));
+				foreach (string button in new[] { "DirtDeb", "読込", "生成" }) {
+					GUI.StandInPress(button);
+					run.RunUntil(() => false, 0.5f);
+				}
+			}
+			// The stand-in draws nothing, so the screen reads dark: every cell from the start row
+			// (3) down is over the threshold, 60 tab-separated fields in all.
+			Assert.Equal(string.Join("\t", new string[18].Select(x => "").Concat(Enumerable.Repeat("1", 42))), GUIUtility.systemCopyBuffer);
+		}
+
+		static void Touch(TouchPhase phase, Vector2 position, int frames = 1)
+		{
+			for (int i = 0; i < frames; i++) {
+				Input.StandInSetTouches(new UnityEngine.Touch { position = position, phase = phase });
+				StandInPlayer.Step();
+			}
 		}
 
 		[Fact]

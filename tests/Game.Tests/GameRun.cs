@@ -50,16 +50,17 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The app closed and started again on the same device (keepData) or on a new one.
+		/// The app closed and started again on the same device (keepData) or on a new one, from the
+		/// game's start or from another start script.
 		/// </summary>
-		public void Restart(bool keepData = true)
+		public void Restart(bool keepData = true, Type startScript = null)
 		{
 			Start();
 			if (!keepData) {
 				Directory.Delete(Root, true);
 				Directory.CreateDirectory(Root);
 			}
-			Program.LoadScene(typeof(TestOutgameFlow));
+			Program.LoadScene(startScript ?? typeof(TestOutgameFlow));
 		}
 
 		public static string DataDir

@@ -163,8 +163,8 @@ namespace GameServer
                 present_num = u.Presents.Count(p => p.state == 0),
                 beginner_num = u.Beginners.Values.Count(b => b.state == 1),
                 beginner_all_received = u.Beginners.Values.All(b => b.state == 2) ? 1 : 0,
-                event_banner = new object[0],
-                shop_sale = new { balloon_text = string.Empty, start_date = 0L, end_date = 0L },
+                event_banner = Operation.event_banner,
+                shop_sale = Operation.shop_sale,
             });
         }
 

@@ -35,9 +35,27 @@ namespace GameServer
                     end_date = 0L,
                     know_list = c.User.Knows.Values.ToList(),
                 },
-                // No event is held: the client hides the event page when the id is 0.
-                event_mission = new { id = 0UL },
+                // With no event held the id is 0, and the client hides the event page.
+                event_mission = HeldEvent(c.Now) == null ? (object)new { id = 0UL } : EventInfo(HeldEvent(c.Now), c.User),
             });
+        }
+
+        EventMission HeldEvent(long now)
+        {
+            var ev = Operation.event_mission;
+            return ev != null && ev.start_date <= now && now < ev.end_date ? ev : null;
+        }
+
+        /// <summary>The event with the user's total and the score of the first reward not reached yet (0 when all are).</summary>
+        object EventInfo(EventMission ev, UserState u)
+        {
+            var next = ev.reward_list.FirstOrDefault(r => r.target_score > u.EventScore);
+            return new
+            {
+                ev.id, ev.difficulty_lid, new_chars_count = 0, unread_event_story_count = 0, ev.banner_file, detail_url = BaseUrl + ev.detail_url, ev.reward_message_id,
+                total_score = u.EventScore, next_reward_score = next == null ? 0 : next.target_score, ev.start_date, ev.end_date,
+                reward_list = ev.reward_list.Select((r, i) => new { r.target_score, r.category_lid, r.item_lid, r.item_num, acquired = u.EventRewards.Contains(i) ? 1 : 0 }),
+            };
         }
 
         Reply MissionStartNormal(Call c)
@@ -47,13 +65,20 @@ namespace GameServer
             int difficulty = c.Int("difficulty");
             c.Int("mission_type");
             if (!u.Parties.ContainsKey(party) || c.ULong("mission_id") != NormalMissionId) throw Fail(c.Code + 9001);
+            return StartMission(c, party, difficulty, false);
+        }
+
+        /// <summary>Pays the difficulty's AP and opens a result id; a word of the mission word table is dealt.</summary>
+        Reply StartMission(Call c, int party, int difficulty, bool isEvent)
+        {
+            var u = c.User;
             var table = Master.Get("DifficultyTable");
             int cost = table == null ? 10 : table.Int(difficulty, "ap", 10);
-            if (u.Ap < cost) throw Fail(9020001);   // ERROR_AP_LACK
+            if (u.Ap < cost) throw Fail(isEvent ? 9050002 : 9020001);   // ERROR_COST_SHORTAGE, ERROR_AP_LACK
             if (u.Ap >= MaxAp(u)) u.ApUpdatedAt = c.Now;
             u.Ap -= cost;
             u.ResultId = _nextResultId++;
-            u.ResultIsEvent = false;
+            u.ResultIsEvent = isEvent;
             u.ResultParty = party;
             var words = Master.Get("MissionWordParam");
             int wordId = words == null || words.Count == 0 ? 0 : _random.Next(words.Count);
@@ -77,6 +102,15 @@ namespace GameServer
             int score = c.Int("score");
             c.Str("log_data");
             if (u.ResultId == 0 || c.ULong("result_id") != u.ResultId || u.ResultIsEvent || score < 0) throw Fail(c.Code + 9001);
+            int soul = EndMission(u, score);
+            return Ok(
+                new { user_info = UserInfo(u), unit_list = u.Units, item_list = ItemList(u) },
+                new { soul = soul, reward_item_list = new object[0], reward_episode_list = new int[0] });
+        }
+
+        /// <summary>Closes the result id and pays for the score; returns the souls paid.</summary>
+        int EndMission(UserState u, int score)
+        {
             u.ResultId = 0;
             u.PlayCount++;
             AddUserExp(u, Math.Max(1, score / 100));
@@ -97,21 +131,42 @@ namespace GameServer
                 k.progress = Math.Max(k.progress, score);
                 if (k.state == 0 && k.progress >= KnowParam(k.know_lid, "target_value", 1000 * k.know_lid)) k.state = 1;
             }
-            return Ok(
-                new { user_info = UserInfo(u), unit_list = u.Units, item_list = ItemList(u) },
-                new { soul = soul, reward_item_list = new object[0], reward_episode_list = new int[0] });
+            return soul;
         }
 
+        /// <summary>The held event only, at its own difficulty.</summary>
         Reply MissionStartEvent(Call c)
         {
-            c.Int("party_id");
-            c.ULong("mission_id");
-            throw Fail(9050003);   // ERROR_EXPIRED_MISSION: no event is held
+            var u = c.User;
+            int party = c.Int("party_id");
+            ulong id = c.ULong("mission_id");
+            if (!u.Parties.ContainsKey(party)) throw Fail(c.Code + 9001);
+            var ev = HeldEvent(c.Now);
+            if (ev == null || ev.id != id) throw Fail(9050003);   // ERROR_EXPIRED_MISSION
+            return StartMission(c, party, ev.difficulty_lid, true);
         }
 
+        /// <summary>As a normal end; the score adds to the event's total, and each reward it reaches is paid once.</summary>
         Reply MissionEndEvent(Call c)
         {
-            throw Fail(9060001);   // ERROR_END_MISSION: no event mission was started
+            var u = c.User;
+            int score = c.Int("score");
+            c.Str("log_data");
+            if (u.ResultId == 0 || c.ULong("result_id") != u.ResultId || !u.ResultIsEvent || score < 0) throw Fail(9060001);   // ERROR_END_MISSION
+            int soul = EndMission(u, score);
+            var paid = new List<EventReward>();
+            var ev = Operation.event_mission;
+            u.EventScore += score;
+            for (int i = 0; ev != null && i < ev.reward_list.Count; i++)
+            {
+                var r = ev.reward_list[i];
+                if (r.target_score > u.EventScore || !u.EventRewards.Add(i)) continue;
+                AddReward(u, r.category_lid, r.item_lid, r.item_num, c.Now);
+                paid.Add(r);
+            }
+            return Ok(
+                new { user_info = UserInfo(u), unit_list = u.Units, item_list = ItemList(u) },
+                new { soul = soul, reward_list = new object[0], event_reward_list = paid, reward_episode_list = new int[0] });
         }
 
         /// <summary>A know task in state 1 pays one of its reward item (rewardItem; stones go to the free cash) and goes to state 2.</summary>

@@ -335,6 +335,22 @@ namespace GameServer
         }
 
         /// <summary>The table bundle, read again whenever the file changes.</summary>
+        Operation _operation;
+
+        /// <summary>The operators' data; a test may change it.</summary>
+        public Operation Operation
+        {
+            get
+            {
+                if (_operation == null)
+                {
+                    string path = Path.Combine(_dataDir, "server", "operation.json");
+                    _operation = File.Exists(path) ? JsonConvert.DeserializeObject<Operation>(File.ReadAllText(path)) : new Operation();
+                }
+                return _operation;
+            }
+        }
+
         MasterData Master
         {
             get

@@ -49,6 +49,9 @@ namespace GameServer
         public string RemovalCode;
         public string RemovalPassword;
 
+        public int EventScore;              // the held event's total score
+        public HashSet<int> EventRewards = new HashSet<int>();   // indexes of its rewards paid
+
         public ulong ResultId;              // the mission started and not ended yet
         public bool ResultIsEvent;
         public int ResultParty;

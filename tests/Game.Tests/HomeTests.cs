@@ -407,6 +407,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheServersSaleAndBannerShowAndTheBannerOpensItsScreen()
+		{
+			using (var run = Home()) {
+				// The server holds a sale and one banner to mission select (data/server/operation.json).
+				var main = Panel<UI.MainMenuPanel>(OutGameManager.PanelID.MainMenu);
+				Assert.True(Root(main).transform.Find("Footer/ButtonGrid/Shop_news").gameObject.activeSelf);
+				UITexture banner = null;
+				Assert.True(run.RunUntil(() => (banner = Root(main).GetComponentsInChildren<UITexture>().FirstOrDefault(t => t.name == "DownloadTex" && t.mainTexture != null)) != null));
+				UICamera.StandInClick(banner.transform.parent.gameObject);
+				Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.MissionSelect)));
+			}
+		}
+
+		[Fact]
 		public void NoticeOpensTheNoticePage()
 		{
 			using (var run = Home()) {

@@ -261,6 +261,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnEventMissionAddsToTheEventScoreAndPaysTheRewardsItReaches()
+		{
+			using (var run = OpenMissionSelect()) {
+				// The server holds an event (data/server/operation.json); a swipe to its page makes
+				// START an event mission at the event's difficulty.
+				var page = (GameObject)typeof(PanelBase).GetField("_panel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Panel);
+				page.transform.Find("GameObject").GetComponent<UIPanel>().clipOffset = new Vector2(780f, 0f);
+				Assert.True(run.RunUntil(() => Panel.MissionCategory == 2 && Field<UIButton>(Panel, "_startButton").isEnabled));
+				int coins = User(run).Items[3];
+				StartRound(run);
+				Assert.True(User(run).ResultIsEvent);
+				Assert.Equal(run.Server.Operation.event_mission.difficulty_lid, UserInfoManger.Instance.GetDifficultyId());
+				Trace(run, Mount(0));
+				Assert.True(run.RunUntil(() => Round.ScoreValue > 0), "score");
+				Assert.True(run.RunUntil(() => Field<ResultPanel>(Round, "_resultPanel") != null, 120f), "results");
+
+				// The first reward (score 1) is reached and paid; the second (100,000) is not.
+				Assert.Equal(Round.ScoreValue, User(run).EventScore);
+				Assert.Equal(new[] { 0 }, User(run).EventRewards);
+				Assert.Equal(coins + 100, User(run).Items[3]);
+				Assert.Equal(1, Field<int>(Round, "_eventRewardCount"));
+			}
+		}
+
+		[Fact]
 		public void AKnowTaskRewardIsReceivedAndASongPlays()
 		{
 			using (var run = OpenMissionSelect()) {

@@ -1,7 +1,6 @@
 // Stands in for the project's missing OutGame.Equip.Main.SellCardStackElement: the element of the card sell window.
 namespace OutGame.Equip
 {
-	using Flow;
 	using Caltenex.WebNetwork;
 
 	namespace Main
@@ -9,32 +8,22 @@ namespace OutGame.Equip
 		/// <summary>
 		/// カード売却 スタック要素 (the caller has set the cards with SellCardWinIns.InitData). Yes
 		/// sells them with ApiCardExchange; on success the owned list drops them and the window
-		/// closes.
+		/// closes. After an error, control_code 0 closes back to the list; others leave the flow.
 		/// </summary>
-		public class SellCardStackElement : EquipElement
+		public class SellCardStackElement : WindowStackElement
 		{
-			private enum State
+			private enum Step
 			{
-				Init,
-				WaitShow,
-				Update,
 				DecideTap,
 				NetworkWait,
 				WaitHideNetwork,
-				WaitOpenErrorDialog,
-				ErrorDialogUpdate,
-				CancelTap,
-				WaitHide,
-				End,
 			}
 
-			private State _state = State.Update;
+			private Step _step;
 
 			private long[] _card_data_ids;
 
 			private NetWorkCardSellTask _task = null;
-
-			private FlowIDs.FlowID _error_flow = FlowIDs.FlowID.Invalid;
 
 			/// <summary>
 			/// コンストラクタ
@@ -46,32 +35,22 @@ namespace OutGame.Equip
 			{
 			}
 
-			public override void PushInit()
+			protected override UI.PanelBase Win
 			{
-				_state = State.Init;
+				get { return SellCardWinIns; }
 			}
 
-			public override void Update()
+			protected override void SetCallbacks(bool set)
 			{
-				switch (_state)
+				SellCardWinIns.SetDecideBtnCallback(set ? OnDecideTap : null);
+				SellCardWinIns.SetCancelBtnCallback(set ? OnCloseTap : null);
+			}
+
+			protected override void UpdateStep()
+			{
+				switch (_step)
 				{
-					case State.Init:
-						SoundManager.Instance.PlaySE(3);
-						SellCardWinIns.Show(false);
-						_state = State.WaitShow;
-						break;
-					case State.WaitShow:
-						if (SellCardWinIns.ready)
-						{
-							SellCardWinIns.SetDecideBtnCallback(OnDecideTap);
-							SellCardWinIns.SetCancelBtnCallback(OnCancelTap);
-							_state = State.Update;
-						}
-						break;
-					case State.Update:
-						if (SystemManager.downBackKey) { OnCancelTap(); }
-						break;
-					case State.DecideTap:
+					case Step.DecideTap:
 						{
 							// The ids are longs, so they are joined as text rather than through
 							// SetRequest(int[]).
@@ -79,10 +58,10 @@ namespace OutGame.Equip
 							_task = new NetWorkCardSellTask(api);
 							TaskWorker.Instance.AddTask(api.Connecting<ApiCardExchange>(_task.Response));
 							SetNetworkTapLock(_task);
-							_state = State.NetworkWait;
+							_step = Step.NetworkWait;
 						}
 						break;
-					case State.NetworkWait:
+					case Step.NetworkWait:
 						if (_task == null)
 						{
 							_state = State.Update;
@@ -90,13 +69,12 @@ namespace OutGame.Equip
 						}
 						if (_task.IsNetworkEnd)
 						{
-							SellCardWinIns.SetDecideBtnCallback(null);
-							SellCardWinIns.SetCancelBtnCallback(null);
+							SetCallbacks(false);
 							SellCardWinIns.Show(true);
-							_state = State.WaitHideNetwork;
+							_step = Step.WaitHideNetwork;
 						}
 						break;
-					case State.WaitHideNetwork:
+					case Step.WaitHideNetwork:
 						if (!SellCardWinIns.active)
 						{
 							if (!_task.IsNetworkSucessed)
@@ -111,60 +89,12 @@ namespace OutGame.Equip
 							_state = State.End;
 						}
 						break;
-					case State.WaitOpenErrorDialog:
-						{
-							ushort message_id = 0;
-							string code = string.Empty;
-							if (_task != null && _task.GetApp() != null)
-							{
-								message_id = _task.GetApp()._response.message_id;
-								code = _task.GetApp()._response.result_code;
-							}
-							if (UI.UIDialogManager.Instance.CreateDialog(UI.UIDialogManager.DialogType.Button_Ok,
-								MessageManager.Instance.GetMessage(4715),
-								ApiCore.GetNetworkErrorMessage(message_id, code),
-								ErrorDlgClose))
-							{
-								SoundManager.Instance.PlaySE(3);
-								_state = State.ErrorDialogUpdate;
-							}
-						}
-						break;
-					case State.ErrorDialogUpdate:
-						break;
-					case State.CancelTap:
-						End();
-						_state = State.WaitHide;
-						break;
-					case State.WaitHide:
-						if (!SellCardWinIns.active)
-						{
-							_state = State.End;
-						}
-						break;
-					case State.End:
-						if (_error_flow == FlowIDs.FlowID.Invalid)
-						{
-							_stack.Pop(this);
-						}
-						else
-						{
-							_owner.SetNextFlow(_error_flow);
-						}
-						break;
 				}
-			}
-
-			public override void PopInit()
-			{
-				End();
 			}
 
 			public override void End()
 			{
-				SellCardWinIns.Show(true);
-				SellCardWinIns.SetDecideBtnCallback(null);
-				SellCardWinIns.SetCancelBtnCallback(null);
+				base.End();
 				if (_task != null)
 				{
 					_task.Final();
@@ -172,26 +102,10 @@ namespace OutGame.Equip
 				_task = null;
 			}
 
-			/// <summary>control_code 0 closes back to the list, 1 goes to the title, 2 to the main menu, others to the title.</summary>
-			private void ErrorDlgClose()
+			/// <summary>The reply of the sale, or NoReply while there is none.</summary>
+			protected override ApiCore.ResponseCore Reply
 			{
-				_error_flow = FlowIDs.FlowID.Invalid;
-				if (_task != null && _task.GetApp() != null)
-				{
-					switch (_task.GetApp()._response.control_code)
-					{
-						case (long)NetWorkElement.ERROR_TYPE.ERROR_SAME:
-							break;
-						case (long)NetWorkElement.ERROR_TYPE.ERROR_TO_MAIN:
-							_error_flow = FlowIDs.FlowID.MainMenu;
-							break;
-						default:
-							_error_flow = FlowIDs.FlowID.ToTitle;
-							break;
-					}
-				}
-				_state = State.End;
-				SoundManager.Instance.PlaySE(2);
+				get { return (_task != null && _task.GetApp() != null) ? _task.GetApp()._response : NoReply; }
 			}
 
 			private void OnDecideTap(long[] card_data_ids)
@@ -202,26 +116,8 @@ namespace OutGame.Equip
 				}
 				SoundManager.Instance.PlaySE(1);
 				_card_data_ids = card_data_ids;
-				_state = State.DecideTap;
-			}
-
-			private void OnCancelTap()
-			{
-				if (!CanTap())
-				{
-					return;
-				}
-				SoundManager.Instance.PlaySE(2);
-				_state = State.CancelTap;
-			}
-
-			public override bool CanTap()
-			{
-				if (_state != State.Update)
-				{
-					return false;
-				}
-				return base.CanTap();
+				_step = Step.DecideTap;
+				_state = State.Step;
 			}
 		}
 	}

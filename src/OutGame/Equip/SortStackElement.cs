@@ -9,20 +9,8 @@ namespace OutGame.Equip
 		/// 並び替え スタック要素: decide sorts the list of the element below (owned, equip or
 		/// costume list), then the window closes.
 		/// </summary>
-		public class SortStackElement : EquipElement
+		public class SortStackElement : WindowStackElement
 		{
-			private enum State
-			{
-				Init,
-				WaitShow,
-				Update,
-				CloseTap,
-				WaitHide,
-				End,
-			}
-
-			private State _state = State.Update;
-
 			/// <summary>
 			/// コンストラクタ
 			/// </summary>
@@ -33,57 +21,15 @@ namespace OutGame.Equip
 			{
 			}
 
-			public override void PushInit()
+			protected override UI.PanelBase Win
 			{
-				_state = State.Init;
+				get { return SortWinIns; }
 			}
 
-			public override void Update()
+			protected override void SetCallbacks(bool set)
 			{
-				switch (_state)
-				{
-					case State.Init:
-						SoundManager.Instance.PlaySE(3);
-						SortWinIns.Show(false, 0);
-						_state = State.WaitShow;
-						break;
-					case State.WaitShow:
-						if (SortWinIns.ready)
-						{
-							SortWinIns.SetDecideBtnCallback(OnDecideTap);
-							SortWinIns.SetCloseBtnCallback(OnCloseTap);
-							_state = State.Update;
-						}
-						break;
-					case State.Update:
-						if (SystemManager.downBackKey) { OnCloseTap(); }
-						break;
-					case State.CloseTap:
-						End();
-						_state = State.WaitHide;
-						break;
-					case State.WaitHide:
-						if (!SortWinIns.active)
-						{
-							_state = State.End;
-						}
-						break;
-					case State.End:
-						_stack.Pop(this);
-						break;
-				}
-			}
-
-			public override void PopInit()
-			{
-				End();
-			}
-
-			public override void End()
-			{
-				SortWinIns.Show(true, 0);
-				SortWinIns.SetDecideBtnCallback(null);
-				SortWinIns.SetCloseBtnCallback(null);
+				SortWinIns.SetDecideBtnCallback(set ? OnDecideTap : null);
+				SortWinIns.SetCloseBtnCallback(set ? OnCloseTap : null);
 			}
 
 			private void OnDecideTap(CategoryType category, OrderType order)
@@ -107,25 +53,6 @@ namespace OutGame.Equip
 					CostumeListWinIns.SetSort(category, order);
 				}
 				_state = State.CloseTap;
-			}
-
-			private void OnCloseTap()
-			{
-				if (!CanTap())
-				{
-					return;
-				}
-				SoundManager.Instance.PlaySE(2);
-				_state = State.CloseTap;
-			}
-
-			public override bool CanTap()
-			{
-				if (_state != State.Update)
-				{
-					return false;
-				}
-				return base.CanTap();
 			}
 		}
 	}

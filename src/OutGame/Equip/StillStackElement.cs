@@ -6,92 +6,26 @@ namespace OutGame.Equip
 		/// <summary>
 		/// カードスチル スタック要素 (the caller has set the card with CardStillWinIns.InitData).
 		/// </summary>
-		public class StillStackElement : EquipElement
+		public class StillStackElement : WindowStackElement
 		{
-			private enum State
-			{
-				Init,
-				WaitShow,
-				Update,
-				CloseTap,
-				WaitHide,
-				End,
-			}
-
-			private State _state = State.Update;
-
 			public StillStackElement(StackManager stack, MainFlow owner)
 				: base(stack, owner)
 			{
 			}
 
-			public override void PushInit()
+			protected override UI.PanelBase Win
 			{
-				_state = State.Init;
+				get { return CardStillWinIns; }
 			}
 
-			public override void Update()
+			protected override void SetCallbacks(bool set)
 			{
-				switch (_state)
-				{
-					case State.Init:
-						CardStillWinIns.Show(false, 0);
-						_state = State.WaitShow;
-						break;
-					case State.WaitShow:
-						if (CardStillWinIns.ready)
-						{
-							CardStillWinIns.SetTapCallback(OnCloseTap);
-							_state = State.Update;
-						}
-						break;
-					case State.Update:
-						if (SystemManager.downBackKey) { OnCloseTap(); }
-						break;
-					case State.CloseTap:
-						End();
-						_state = State.WaitHide;
-						break;
-					case State.WaitHide:
-						if (!CardStillWinIns.active)
-						{
-							_state = State.End;
-						}
-						break;
-					case State.End:
-						_stack.Pop(this);
-						break;
-				}
+				CardStillWinIns.SetTapCallback(set ? OnCloseTap : null);
 			}
 
-			public override void PopInit()
+			/// <summary>The still art opens without a sound.</summary>
+			protected override void PlayOpenSE()
 			{
-				End();
-			}
-
-			public override void End()
-			{
-				CardStillWinIns.Show(true, 0);
-				CardStillWinIns.SetTapCallback(null);
-			}
-
-			private void OnCloseTap()
-			{
-				if (!CanTap())
-				{
-					return;
-				}
-				SoundManager.Instance.PlaySE(2);
-				_state = State.CloseTap;
-			}
-
-			public override bool CanTap()
-			{
-				if (_state != State.Update)
-				{
-					return false;
-				}
-				return base.CanTap();
 			}
 		}
 	}

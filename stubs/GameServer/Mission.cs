@@ -25,6 +25,7 @@ namespace GameServer
 
         Reply MissionInfo(Call c)
         {
+            var ev = HeldEvent(c.Now);
             return Ok(new
             {
                 normal_mission = new
@@ -36,7 +37,7 @@ namespace GameServer
                     know_list = c.User.Knows.Values.ToList(),
                 },
                 // With no event held the id is 0, and the client hides the event page.
-                event_mission = HeldEvent(c.Now) == null ? (object)new { id = 0UL } : EventInfo(HeldEvent(c.Now), c.User),
+                event_mission = ev == null ? (object)new { id = 0UL } : EventInfo(ev, c.User),
             });
         }
 

@@ -61,25 +61,6 @@ namespace OutGame.MainMenu
 			}
 		}
 
-		/// <summary>
-		/// Runs an action of this flow; used for the buttons that have no callback class of their
-		/// own.
-		/// </summary>
-		private class ActionCallback : UI.ISimpleCallback
-		{
-			private Action _action;
-
-			public ActionCallback(Action action)
-			{
-				_action = action;
-			}
-
-			public void Excute()
-			{
-				_action();
-			}
-		}
-
 		private enum State
 		{
 			None,

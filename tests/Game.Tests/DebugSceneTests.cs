@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -114,9 +115,7 @@ namespace Game.Tests
 				TutorialManager.Instance.Initialize();
 				var home = brivovio.TBflowManager.Instance.GetTopFlow();
 				Assert.True(run.RunUntil(() => home.GetType().GetField("_state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(home).ToString() == "Idle", 30f));
-				var panel = OutGameManager.Instance.GetPanelInstance<UI.PanelBase>(OutGameManager.PanelID.MainMenu);
-				var root = (GameObject)typeof(UI.PanelBase).GetField("_panel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
-				UICamera.StandInClick(root.transform.Find("Footer/ButtonGrid/Nursing").gameObject);
+				Tap(Panel<UI.PanelBase>(OutGameManager.PanelID.MainMenu), "Footer/ButtonGrid/Nursing");
 				Assert.True(run.RunUntil(() => GameRun.TopFlow == Flow.FlowIDs.FlowID.Nursing));
 				foreach (string button in new[] { "DirtDeb", "読込", "生成" }) {
 					GUI.StandInPress(button);

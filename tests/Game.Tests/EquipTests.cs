@@ -4,6 +4,7 @@ using brivovio;
 using OutGame.Equip.Main;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -33,25 +34,10 @@ namespace Game.Tests
 			return run;
 		}
 
-		static GameServer.UserState User(GameRun run)
-		{
-			return run.Server.GetUser(UserInfoManger.Instance.GetUUID());
-		}
-
-		static Transform Root(UI.PanelBase panel)
-		{
-			return ((GameObject)typeof(UI.PanelBase).GetField("_panel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel)).transform;
-		}
-
-		static void Tap(UI.PanelBase panel, string path)
-		{
-			UICamera.StandInClick(Root(panel).Find(path).gameObject);
-		}
-
 		/// <summary>The collider of the i-th thumb under a grid (equip slots or a card list).</summary>
 		static GameObject Thumb(GameRun run, UI.PanelBase panel, string grid, int i)
 		{
-			Transform g = Root(panel).Find(grid);
+			Transform g = Root(panel).transform.Find(grid);
 			Assert.True(run.RunUntil(() => g.childCount > i));
 			return g.GetChild(i).Find("colider").gameObject;
 		}
@@ -117,10 +103,10 @@ namespace Game.Tests
 		public void EquippingACardInASlotReachesTheServerAndShowsOnTheMainPanel()
 		{
 			using (var run = OpenEquip()) {
-				long card = CardOf(User(run), 1);
+				long card = CardOf(run.User, 1);
 				EquipFirstCard(run);
 
-				Assert.Equal(new long[] { card, 0, -1, -1, -1 }, User(run).Units.First(u => u.unit_id == Chara).deck);
+				Assert.Equal(new long[] { card, 0, -1, -1, -1 }, run.User.Units.First(u => u.unit_id == Chara).deck);
 				Assert.Equal(card, UserInfoManger.Instance.GetCharData(Chara).cardSlots[0]);
 				var shown = (long[])typeof(UI.EquipMainPanel).GetField("_slot_card_data_ids", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(EquipElement.MainPanelIns);
 				Assert.Equal(card, shown[0]);
@@ -136,7 +122,7 @@ namespace Game.Tests
 				Tap(EquipElement.CardGrowWinIns, "GameObject/item01/plus_btn");
 				Tap(EquipElement.CardGrowWinIns, "GameObject/window/decide_btn");
 				TapDialog(run, "com_btn_L");
-				var user = User(run);
+				var user = run.User;
 				Assert.True(run.RunUntil(() => user.Cards.Any(c => c.exp == 200)));
 
 				var card = user.Cards.Single(c => c.exp == 200);
@@ -154,17 +140,17 @@ namespace Game.Tests
 		{
 			using (var run = OpenEquip()) {
 				OpenGrow(run);
-				var plus = Root(EquipElement.CardGrowWinIns).Find("GameObject/item01/plus_btn").GetComponent<UIButton>();
-				var decide = Root(EquipElement.CardGrowWinIns).Find("GameObject/window/decide_btn").GetComponent<UIButton>();
+				var plus = Root(EquipElement.CardGrowWinIns).transform.Find("GameObject/item01/plus_btn").GetComponent<UIButton>();
+				var decide = Root(EquipElement.CardGrowWinIns).transform.Find("GameObject/window/decide_btn").GetComponent<UIButton>();
 				Assert.False(decide.isEnabled);
-				Assert.False(Root(EquipElement.CardGrowWinIns).Find("GameObject/item02/plus_btn").GetComponent<UIButton>().isEnabled);
+				Assert.False(Root(EquipElement.CardGrowWinIns).transform.Find("GameObject/item02/plus_btn").GetComponent<UIButton>().isEnabled);
 				for (int i = 0; i < 6; i++) {
 					UICamera.StandInClick(plus.gameObject);
 				}
 				// 5 held: the fifth tap disables plus, the sixth is refused.
 				Assert.False(plus.isEnabled);
 				Assert.True(decide.isEnabled);
-				Assert.Equal("50", Root(EquipElement.CardGrowWinIns).Find("GameObject/window/decide_btn/num").GetComponent<UILabel>().text);
+				Assert.Equal("50", Root(EquipElement.CardGrowWinIns).transform.Find("GameObject/window/decide_btn/num").GetComponent<UILabel>().text);
 			}
 		}
 
@@ -172,7 +158,7 @@ namespace Game.Tests
 		public void SellingACardAddsCoinsAndRemovesTheCard()
 		{
 			using (var run = OpenEquip()) {
-				var user = User(run);
+				var user = run.User;
 				var before = user.Cards.ToList();
 				OpenHaveList(run);
 				Tap(EquipElement.HaveCardListIns, "GameObject/window/com_btn_004");
@@ -202,7 +188,7 @@ namespace Game.Tests
 					.GetField("_thumb_con_display_list", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(EquipElement.HaveCardListIns);
 				int index = list.FindIndex(c => ((UI.Equip.Thumbs.CardConvert)c).Data.CardData.dataId == equipped);
 				UICamera.StandInClick(Thumb(run, EquipElement.HaveCardListIns, ListGrid, index));
-				var decide = Root(EquipElement.HaveCardListIns).Find("GameObject/window/com_btn_005").GetComponent<UIButton>();
+				var decide = Root(EquipElement.HaveCardListIns).transform.Find("GameObject/window/com_btn_005").GetComponent<UIButton>();
 				Assert.False(decide.isEnabled);
 				UICamera.StandInClick(Thumb(run, EquipElement.HaveCardListIns, ListGrid, 1 - index));
 				Assert.True(decide.isEnabled);
@@ -219,7 +205,7 @@ namespace Game.Tests
 				TapDialog(run, "com_btn_C");
 				Assert.True(run.RunUntil(() => Top<MainStackElement>()));
 
-				var user = User(run);
+				var user = run.User;
 				Assert.Equal(new long[] { 0, 0, 0, -1, -1 }, user.Units.First(u => u.unit_id == Chara).deck);
 				Assert.Equal(0, user.ItemNum(14));
 				Assert.Equal(0, UserInfoManger.Instance.GetCharData(Chara).cardSlots[2]);
@@ -243,7 +229,7 @@ namespace Game.Tests
 				Assert.True(run.RunUntil(() => Top<ShortageReleaseSlotStackElement>()));
 				TapDialog(run, "com_btn_C");
 				Assert.True(run.RunUntil(() => Top<MainStackElement>()));
-				Assert.Equal(new long[] { 0, 0, 0, -1, -1 }, User(run).Units.First(u => u.unit_id == Chara).deck);
+				Assert.Equal(new long[] { 0, 0, 0, -1, -1 }, run.User.Units.First(u => u.unit_id == Chara).deck);
 			}
 		}
 
@@ -251,7 +237,7 @@ namespace Game.Tests
 		public void ExtendingTheCardHolderPaysStones()
 		{
 			using (var run = OpenEquip()) {
-				var user = User(run);
+				var user = run.User;
 				int stones = user.FreeCash + user.PaidCash;
 				Tap(EquipElement.MainPanelIns, "com_btn_002");
 				Assert.True(run.RunUntil(() => Top<ExtendNumStackElement>()));

@@ -7,6 +7,7 @@ using OutGame.MainMenu;
 using UI;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -16,27 +17,6 @@ namespace Game.Tests
 	/// </summary>
 	public class GachaTests
 	{
-		static bool At(FlowIDs.FlowID id)
-		{
-			var top = TBflowManager.Instance.GetTopFlowInfo();
-			return top != null && top.GetFlowID() == id && top.flow != null;
-		}
-
-		static T Panel<T>(OutGameManager.PanelID id) where T : PanelBase
-		{
-			return OutGameManager.Instance.GetPanelInstance<T>(id);
-		}
-
-		static GameObject Root(PanelBase panel)
-		{
-			return (GameObject)typeof(PanelBase).GetField("_panel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel);
-		}
-
-		static GameServer.UserState User(GameRun run)
-		{
-			return run.Server.GetUser(UserInfoManger.Instance.GetUUID());
-		}
-
 		/// <summary>The started game, on the idle home screen.</summary>
 		static GameRun Home(out MainMenuFlow flow)
 		{
@@ -107,18 +87,18 @@ namespace Game.Tests
 		{
 			GachaFlow gacha;
 			using (var run = Gacha(out gacha)) {
-				int stones = User(run).FreeCash + User(run).PaidCash;
-				int cards = User(run).Cards.Count;
+				int stones = run.User.FreeCash + run.User.PaidCash;
+				int cards = run.User.Cards.Count;
 				Draw(gacha, 1);
 				DialogButton(run, "com_btn_L");
 				var lottery = Panel<GachaDrawLotteriesPanel>(OutGameManager.PanelID.GachaDrawLotteries);
 				Assert.True(run.RunUntil(() => lottery._state == GachaDrawLotteriesPanel.State.DRAW01_START2, 20f));
 
-				Assert.Equal(stones - 30, User(run).FreeCash + User(run).PaidCash);
-				Assert.Equal(cards + 1, User(run).Cards.Count);
+				Assert.Equal(stones - 30, run.User.FreeCash + run.User.PaidCash);
+				Assert.Equal(cards + 1, run.User.Cards.Count);
 				Assert.Equal(cards + 1, UserInfoManger.Instance.GetCardNum());
 				Assert.Equal(stones - 30, UserInfoManger.Instance.GetDiamond());
-				Assert.Equal(User(run).Cards.Last().card_id, gacha.gachaResult[0].card_id);
+				Assert.Equal(run.User.Cards.Last().card_id, gacha.gachaResult[0].card_id);
 
 				Swipe(run);
 				var result = Panel<GachaResultPanel>(OutGameManager.PanelID.GachaResult);
@@ -132,8 +112,8 @@ namespace Game.Tests
 		{
 			GachaFlow gacha;
 			using (var run = Gacha(out gacha)) {
-				User(run).FreeCash = 600;
-				User(run).PaidCash = 0;
+				run.User.FreeCash = 600;
+				run.User.PaidCash = 0;
 				var result = Panel<GachaResultPanel>(OutGameManager.PanelID.GachaResult);
 				var lottery = Panel<GachaDrawLotteriesPanel>(OutGameManager.PanelID.GachaDrawLotteries);
 				var allShow = Root(result).transform.Find("com_btn_001").gameObject;
@@ -160,9 +140,9 @@ namespace Game.Tests
 						Assert.False(gacha.CanTryMore());
 					}
 				}
-				Assert.Equal(0, User(run).FreeCash + User(run).PaidCash);
+				Assert.Equal(0, run.User.FreeCash + run.User.PaidCash);
 				Assert.Equal(0, UserInfoManger.Instance.GetDiamond());
-				Assert.Equal(User(run).Cards.Count, UserInfoManger.Instance.GetCardNum());
+				Assert.Equal(run.User.Cards.Count, UserInfoManger.Instance.GetCardNum());
 			}
 		}
 
@@ -196,14 +176,14 @@ namespace Game.Tests
 				user.GetUserData().cardHolderNum = holder;
 
 				// The server holds too few stones: its refusal is shown, nothing is drawn.
-				User(run).FreeCash = 299;
-				int cards = User(run).Cards.Count;
+				run.User.FreeCash = 299;
+				int cards = run.User.Cards.Count;
 				DialogButton(run, "com_btn_L");
 				Assert.True(run.RunUntil(() => UIDialogManager.Instance.IsShowDialog() && UIDialogManager.GameObj.GetComponentsInChildren<Transform>().Any(t => t.name == "com_btn_C"), 20f));
 				DialogButton(run, "com_btn_C");
 				Assert.True(run.RunUntil(() => !UIDialogManager.Instance.IsShowDialog(), 10f));
-				Assert.Equal(cards, User(run).Cards.Count);
-				Assert.Equal(299, User(run).FreeCash);
+				Assert.Equal(cards, run.User.Cards.Count);
+				Assert.Equal(299, run.User.FreeCash);
 				Assert.True(menu.active);
 				Draw(gacha, 1);
 				Assert.True(run.RunUntil(() => UIDialogManager.Instance.IsShowDialog(), 10f));
@@ -216,8 +196,8 @@ namespace Game.Tests
 			MainMenuFlow home;
 			using (var run = Home(out home)) {
 				const int chara = 4;
-				int souls = User(run).ItemNum(1);
-				Assert.Null(User(run).FindUnit(chara));
+				int souls = run.User.ItemNum(1);
+				Assert.Null(run.User.FindUnit(chara));
 				var status = Panel<StatusWindow>(OutGameManager.PanelID.StatusWindow);
 				status.TargetCharId = chara;
 				status.IsNotRelease = true;
@@ -227,8 +207,8 @@ namespace Game.Tests
 
 				var open = Panel<CharaOpenPanel>(OutGameManager.PanelID.CharaOpenPanel);
 				Assert.True(run.RunUntil(() => open.IsPlayed, 30f));
-				Assert.NotNull(User(run).FindUnit(chara));
-				Assert.Equal(souls - 100, User(run).ItemNum(1));
+				Assert.NotNull(run.User.FindUnit(chara));
+				Assert.Equal(souls - 100, run.User.ItemNum(1));
 				Assert.Contains(chara, UserInfoManger.Instance.GetCharIdList());
 				Assert.Equal(souls - 100, UserInfoManger.Instance.GetSoulNum());
 				Assert.False(status.active);

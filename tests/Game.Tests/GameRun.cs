@@ -15,21 +15,21 @@ namespace Game.Tests
 	/// </summary>
 	public sealed class GameRun : IDisposable
 	{
-		public readonly string Root;
+		public readonly string Folder;
 		public readonly GameServer.Server Server;
 
 		public GameRun(bool withServer = false, string startScript = "TestOutgameFlow")
 		{
 			// One folder for the whole test process, emptied for each run: some game classes keep the
 			// paths they read first.
-			Root = Path.Combine(Path.GetTempPath(), "gamerun-" + Environment.ProcessId);
-			if (Directory.Exists(Root)) {
-				Directory.Delete(Root, true);
+			Folder = Path.Combine(Path.GetTempPath(), "gamerun-" + Environment.ProcessId);
+			if (Directory.Exists(Folder)) {
+				Directory.Delete(Folder, true);
 			}
-			Directory.CreateDirectory(Root);
+			Directory.CreateDirectory(Folder);
 			Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", DataDir);
-			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Root, "persistent"));
-			Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(Root, "cache"));
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Folder, "persistent"));
+			Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(Folder, "cache"));
 			Start();
 			if (withServer) {
 				Server = new GameServer.Server(FreePort(), DataDir);
@@ -57,8 +57,8 @@ namespace Game.Tests
 		{
 			Start();
 			if (!keepData) {
-				Directory.Delete(Root, true);
-				Directory.CreateDirectory(Root);
+				Directory.Delete(Folder, true);
+				Directory.CreateDirectory(Folder);
 			}
 			Program.LoadScene(startScript ?? typeof(TestOutgameFlow));
 		}
@@ -90,6 +90,36 @@ namespace Game.Tests
 		}
 
 		public const string UI_ROOT = "UIRootPanelManager/uiroot/";
+
+		/// <summary>The server's record of the user logged in.</summary>
+		public GameServer.UserState User
+		{
+			get { return Server.GetUser(UserInfoManger.Instance.GetUUID()); }
+		}
+
+		/// <summary>The flow on top is this one, and it is created.</summary>
+		public static bool At(Flow.FlowIDs.FlowID id)
+		{
+			var top = brivovio.TBflowManager.Instance.GetTopFlowInfo();
+			return top != null && top.GetFlowID() == id && top.flow != null;
+		}
+
+		public static T Panel<T>(OutGameManager.PanelID id) where T : UI.PanelBase
+		{
+			return OutGameManager.Instance.GetPanelInstance<T>(id);
+		}
+
+		/// <summary>A panel's object.</summary>
+		public static GameObject Root(UI.PanelBase panel)
+		{
+			return (GameObject)typeof(UI.PanelBase).GetField("_panel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+		}
+
+		/// <summary>Clicks a child of a panel's object, as a tap on it.</summary>
+		public static void Tap(UI.PanelBase panel, string path)
+		{
+			UICamera.StandInClick(Root(panel).transform.Find(path).gameObject);
+		}
 
 		public static Flow.FlowIDs.FlowID TopFlow
 		{
@@ -180,7 +210,7 @@ namespace Game.Tests
 			if (Server != null) {
 				Server.Stop();
 			}
-			try { Directory.Delete(Root, true); } catch (IOException) { }
+			try { Directory.Delete(Folder, true); } catch (IOException) { }
 		}
 	}
 }

@@ -6,6 +6,7 @@ using Flow;
 using OutGame.MainMenu;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -16,33 +17,6 @@ namespace Game.Tests
 	public class HomeTests
 	{
 		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
-		static bool At(FlowIDs.FlowID id)
-		{
-			var top = TBflowManager.Instance.GetTopFlowInfo();
-			return top != null && top.GetFlowID() == id && top.flow != null;
-		}
-
-		static T Panel<T>(OutGameManager.PanelID id) where T : UI.PanelBase
-		{
-			return OutGameManager.Instance.GetPanelInstance<T>(id);
-		}
-
-		static GameObject Root(UI.PanelBase panel)
-		{
-			return (GameObject)typeof(UI.PanelBase).GetField("_panel", Private).GetValue(panel);
-		}
-
-		/// <summary>Clicks a child of a panel's object, as a tap on it.</summary>
-		static void Tap(UI.PanelBase panel, string path)
-		{
-			UICamera.StandInClick(Root(panel).transform.Find(path).gameObject);
-		}
-
-		static GameServer.UserState User(GameRun run)
-		{
-			return run.Server.GetUser(UserInfoManger.Instance.GetUUID());
-		}
 
 		static MainMenuFlow HomeFlow
 		{
@@ -111,7 +85,7 @@ namespace Game.Tests
 			using (var run = Home()) {
 				var panel = Panel<UI.MainMenuPanel>(OutGameManager.PanelID.MainMenu);
 				Assert.True(panel.active);
-				int presents = User(run).Presents.Count;
+				int presents = run.User.Presents.Count;
 				Assert.True(presents > 0);
 				Assert.Equal((uint)presents, UserInfoManger.Instance.GetPresentNum());
 				Transform badge = Root(panel).transform.Find("Header/null_present/Present/NumOfNotice");
@@ -129,17 +103,17 @@ namespace Game.Tests
 			using (var run = Home()) {
 				var main = Panel<UI.MainMenuPanel>(OutGameManager.PanelID.MainMenu);
 				var present = Panel<UI.PresentPanel>(OutGameManager.PanelID.PresentMain);
-				GameServer.PresentData gift = User(run).Presents.First(p => p.category_id == 4);
-				int index = User(run).Presents.IndexOf(gift);
+				GameServer.PresentData gift = run.User.Presents.First(p => p.category_id == 4);
+				int index = run.User.Presents.IndexOf(gift);
 				int before = UserInfoManger.Instance.GetItemNum(gift.item_id);
 				Tap(main, "Header/null_present/Present");
-				Assert.True(run.RunUntil(() => present.active && Rows(present, "GameObject/Scroll View/Grid").Count == User(run).Presents.Count));
+				Assert.True(run.RunUntil(() => present.active && Rows(present, "GameObject/Scroll View/Grid").Count == run.User.Presents.Count));
 
 				UICamera.StandInClick(Rows(present, "GameObject/Scroll View/Grid")[index].Find("button").gameObject);
 				CloseDialog(run);
-				Assert.DoesNotContain(User(run).Presents, p => p.id == gift.id);
+				Assert.DoesNotContain(run.User.Presents, p => p.id == gift.id);
 				Assert.Equal(before + gift.item_num, UserInfoManger.Instance.GetItemNum(gift.item_id));
-				Assert.Equal((uint)User(run).Presents.Count, UserInfoManger.Instance.GetPresentNum());
+				Assert.Equal((uint)run.User.Presents.Count, UserInfoManger.Instance.GetPresentNum());
 
 				Tap(present, "GameObject/Close");
 				Assert.True(run.RunUntil(Idle));
@@ -152,8 +126,8 @@ namespace Game.Tests
 			using (var run = Home()) {
 				var main = Panel<UI.MainMenuPanel>(OutGameManager.PanelID.MainMenu);
 				var present = Panel<UI.PresentPanel>(OutGameManager.PanelID.PresentMain);
-				int stones = User(run).Presents.Where(p => p.item_id == 2 && p.category_id != 14).Sum(p => p.item_num);
-				int cards = User(run).Presents.Count(p => p.category_id == 14);
+				int stones = run.User.Presents.Where(p => p.item_id == 2 && p.category_id != 14).Sum(p => p.item_num);
+				int cards = run.User.Presents.Count(p => p.category_id == 14);
 				long diamonds = UserInfoManger.Instance.GetDiamond();
 				int cardNum = UserInfoManger.Instance.GetCardNum();
 				Tap(main, "Header/null_present/Present");
@@ -161,7 +135,7 @@ namespace Game.Tests
 
 				Tap(present, "GameObject/button");
 				CloseDialog(run);
-				Assert.Empty(User(run).Presents);
+				Assert.Empty(run.User.Presents);
 				Assert.Equal(diamonds + stones, UserInfoManger.Instance.GetDiamond());
 				Assert.Equal(cardNum + cards, UserInfoManger.Instance.GetCardNum());
 				Assert.Equal(0u, UserInfoManger.Instance.GetPresentNum());
@@ -178,7 +152,7 @@ namespace Game.Tests
 				Assert.True(run.RunUntil(() => present.active && Rows(present, "GameObject/Scroll View/Grid").Count > 0));
 				Dictionary<int, int> items = new Dictionary<int, int>(UserInfoManger.Instance.GetUserData().itemList);
 				// The presents expire on the server while the box is open.
-				foreach (var p in User(run).Presents) {
+				foreach (var p in run.User.Presents) {
 					p.period = 0;
 				}
 
@@ -237,12 +211,12 @@ namespace Game.Tests
 
 				UICamera.StandInClick(Rows(window, "animation/Mission_List/Scroll View/Grid_mission")[0].gameObject);
 				Assert.True(run.RunUntil(() => window._missionList.Any(m => m.mission_id == first && m.state == 1)));
-				Assert.Equal(1u, User(run).Beginners[first].state);
+				Assert.Equal(1u, run.User.Beginners[first].state);
 				Assert.Equal(1u, UserInfoManger.Instance.GetBeginnerNum());
 
 				UICamera.StandInClick(Rows(window, "animation/Mission_List/Scroll View/Grid_mission")[0].gameObject);
 				CloseDialog(run);
-				Assert.Equal(2u, User(run).Beginners[first].state);
+				Assert.Equal(2u, run.User.Beginners[first].state);
 				Assert.Equal(diamonds + 10, UserInfoManger.Instance.GetDiamond());
 				Assert.Equal(0u, UserInfoManger.Instance.GetBeginnerNum());
 
@@ -274,14 +248,14 @@ namespace Game.Tests
 
 				input.value = "Mimi";
 				input.Submit();
-				Assert.True(run.RunUntil(() => OutGameManager.Instance.Status.isFinished && User(run).Units.First(u => u.unit_id == charId).nickname == "Mimi"));
+				Assert.True(run.RunUntil(() => OutGameManager.Instance.Status.isFinished && run.User.Units.First(u => u.unit_id == charId).nickname == "Mimi"));
 				Assert.Equal("Mimi", UserInfoManger.Instance.GetCharData(charId).nickName);
 
 				input.value = "   ";
 				input.Submit();
 				CloseDialog(run);
 				Assert.True(OutGameManager.Instance.Status.isFinished);
-				Assert.Equal("Mimi", User(run).Units.First(u => u.unit_id == charId).nickname);
+				Assert.Equal("Mimi", run.User.Units.First(u => u.unit_id == charId).nickname);
 				Assert.Equal("Mimi", input.value);
 			}
 		}
@@ -294,16 +268,16 @@ namespace Game.Tests
 				int other = UserInfoManger.Instance.GetCharIdList().First(id => id != fav);
 				var status = OpenStatus(run, other);
 				// The server does not know the unit: the change is refused and the old favourite stays.
-				GameServer.UnitData unit = User(run).Units.First(u => u.unit_id == other);
-				User(run).Units.Remove(unit);
+				GameServer.UnitData unit = run.User.Units.First(u => u.unit_id == other);
+				run.User.Units.Remove(unit);
 				Tap(status, "GameObject/common/home_entry/btn");
 				CloseDialog(run);
 				Assert.True(OutGameManager.Instance.Status.isFinished);
 				Assert.Equal(fav, UserInfoManger.Instance.GetFavoriteCharId());
 
-				User(run).Units.Add(unit);
+				run.User.Units.Add(unit);
 				Tap(status, "GameObject/common/home_entry/btn");
-				Assert.True(run.RunUntil(() => OutGameManager.Instance.Status.isFinished && User(run).FavUnit == UserInfoManger.Instance.GetCharData(other).id));
+				Assert.True(run.RunUntil(() => OutGameManager.Instance.Status.isFinished && run.User.FavUnit == UserInfoManger.Instance.GetCharData(other).id));
 				Assert.Equal(other, UserInfoManger.Instance.GetFavoriteCharId());
 				Assert.True(run.RunUntil(() => FavoriteCharacter.Instance.FavoriteCharacterId == other && FavoriteCharacter.Instance.IsShowCharacter()));
 			}
@@ -379,7 +353,7 @@ namespace Game.Tests
 		{
 			using (var run = Home()) {
 				// The next launch comes a day later, with the tutorial done on the server.
-				GameServer.UserState user = User(run);
+				GameServer.UserState user = run.User;
 				user.LastLogin -= 24 * 3600;
 				user.TutorialProgress = 4;
 				run.Restart();
@@ -444,7 +418,7 @@ namespace Game.Tests
 				UIInput input = Root(user).transform.Find("null_User_info/user_base_01/null_fn_btn_01/com_fn_btn_01").GetComponent<UIInput>();
 				input.value = "Hero";
 				input.Submit();
-				Assert.True(run.RunUntil(() => User(run).Name == "Hero" && UserInfoManger.Instance.GetName() == "Hero"));
+				Assert.True(run.RunUntil(() => run.User.Name == "Hero" && UserInfoManger.Instance.GetName() == "Hero"));
 				Tap(user, "null_close_btn/com_btn_001");
 				Assert.True(run.RunUntil(() => OutGameManager.Instance.IsOptionUserFinished));
 			}

@@ -6,6 +6,7 @@ using InGame;
 using UI;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -16,12 +17,6 @@ namespace Game.Tests
 	/// </summary>
 	public class MissionTests
 	{
-		static bool At(FlowIDs.FlowID id)
-		{
-			var top = TBflowManager.Instance.GetTopFlowInfo();
-			return top != null && top.GetFlowID() == id && top.flow != null;
-		}
-
 		/// <summary>The started game at the main menu, then mission select.</summary>
 		static GameRun OpenMissionSelect()
 		{
@@ -43,23 +38,11 @@ namespace Game.Tests
 			get { return OutGameManager.Instance.GetPanelInstance<MissionSelectPanel>(OutGameManager.PanelID.MissionSelect); }
 		}
 
-		/// <summary>Clicks a child of a panel's object.</summary>
-		static void Tap(PanelBase panel, string path)
-		{
-			var go = (GameObject)typeof(PanelBase).GetField("_panel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel);
-			UICamera.StandInClick(go.transform.Find(path).gameObject);
-		}
-
 		static void TapDialog(GameRun run, string button)
 		{
 			Assert.True(run.RunUntil(() => UIDialogManager.Instance.IsShowDialog()), "dialog");
 			UICamera.StandInClick(UIDialogManager.GameObj.GetComponentsInChildren<Transform>().First(t => t.name == button).gameObject);
 			Assert.True(run.RunUntil(() => !UIDialogManager.Instance.IsShowDialog()), "dialog closed");
-		}
-
-		static GameServer.UserState User(GameRun run)
-		{
-			return run.Server.GetUser(UserInfoManger.Instance.GetUUID());
 		}
 
 		static InGameFlow Round
@@ -159,9 +142,9 @@ namespace Game.Tests
 				Assert.Equal(2, UserInfoManger.Instance.GetDifficultyId());
 				int ap = UserInfoManger.Instance.GetAp();
 				StartRound(run);
-				Assert.Equal(ap - TBDBManager.Instance._difficultyTableAccessor.get_ap(2), User(run).Ap);
-				Assert.Equal(User(run).Ap, UserInfoManger.Instance.GetAp());
-				Assert.Equal(User(run).ResultId, UserInfoManger.Instance.GetResultId());
+				Assert.Equal(ap - TBDBManager.Instance._difficultyTableAccessor.get_ap(2), run.User.Ap);
+				Assert.Equal(run.User.Ap, UserInfoManger.Instance.GetAp());
+				Assert.Equal(run.User.ResultId, UserInfoManger.Instance.GetResultId());
 				Assert.NotEqual(0UL, UserInfoManger.Instance.GetResultId());
 			}
 		}
@@ -234,17 +217,17 @@ namespace Game.Tests
 		{
 			using (var run = OpenMissionSelect()) {
 				StartRound(run);
-				int souls = User(run).Items[1], plays = User(run).PlayCount;
+				int souls = run.User.Items[1], plays = run.User.PlayCount;
 				Trace(run, Mount(0));
 				Assert.True(run.RunUntil(() => Round.ScoreValue > 0), "score");
 				int score = Round.ScoreValue;
 
 				Assert.True(run.RunUntil(() => Field<ResultPanel>(Round, "_resultPanel") != null, 120f), "results");
-				Assert.Equal(plays + 1, User(run).PlayCount);
-				Assert.Equal(souls + score / 10, User(run).Items[1]);
-				Assert.Equal(0UL, User(run).ResultId);
-				Assert.Equal(User(run).Exp, UserInfoManger.Instance.GetExp());
-				Assert.Equal(score, User(run).Knows[1].progress);
+				Assert.Equal(plays + 1, run.User.PlayCount);
+				Assert.Equal(souls + score / 10, run.User.Items[1]);
+				Assert.Equal(0UL, run.User.ResultId);
+				Assert.Equal(run.User.Exp, UserInfoManger.Instance.GetExp());
+				Assert.Equal(score, run.User.Knows[1].progress);
 
 				// Touches skip the counts and close the rank-up panels; OK goes back.
 				UIButton ok = Field<UIButton>(Field<ResultPanel>(Round, "_resultPanel"), "_button");
@@ -266,21 +249,20 @@ namespace Game.Tests
 			using (var run = OpenMissionSelect()) {
 				// The server holds an event (data/server/operation.json); a swipe to its page makes
 				// START an event mission at the event's difficulty.
-				var page = (GameObject)typeof(PanelBase).GetField("_panel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Panel);
-				page.transform.Find("GameObject").GetComponent<UIPanel>().clipOffset = new Vector2(780f, 0f);
+				Root(Panel).transform.Find("GameObject").GetComponent<UIPanel>().clipOffset = new Vector2(780f, 0f);
 				Assert.True(run.RunUntil(() => Panel.MissionCategory == 2 && Field<UIButton>(Panel, "_startButton").isEnabled));
-				int coins = User(run).Items[3];
+				int coins = run.User.Items[3];
 				StartRound(run);
-				Assert.True(User(run).ResultIsEvent);
+				Assert.True(run.User.ResultIsEvent);
 				Assert.Equal(run.Server.Operation.event_mission.difficulty_lid, UserInfoManger.Instance.GetDifficultyId());
 				Trace(run, Mount(0));
 				Assert.True(run.RunUntil(() => Round.ScoreValue > 0), "score");
 				Assert.True(run.RunUntil(() => Field<ResultPanel>(Round, "_resultPanel") != null, 120f), "results");
 
 				// The first reward (score 1) is reached and paid; the second (100,000) is not.
-				Assert.Equal(Round.ScoreValue, User(run).EventScore);
-				Assert.Equal(new[] { 0 }, User(run).EventRewards);
-				Assert.Equal(coins + 100, User(run).Items[3]);
+				Assert.Equal(Round.ScoreValue, run.User.EventScore);
+				Assert.Equal(new[] { 0 }, run.User.EventRewards);
+				Assert.Equal(coins + 100, run.User.Items[3]);
 				Assert.Equal(1, Field<int>(Round, "_eventRewardCount"));
 			}
 		}
@@ -289,7 +271,7 @@ namespace Game.Tests
 		public void AKnowTaskRewardIsReceivedAndASongPlays()
 		{
 			using (var run = OpenMissionSelect()) {
-				var know = User(run).Knows[1];
+				var know = run.User.Knows[1];
 				know.progress = TBDBManager.Instance._knowParamAccessor.get_target_value(1);
 				know.state = 1;
 				// Mission select again, to read the task list.
@@ -299,12 +281,12 @@ namespace Game.Tests
 				Tap(OutGameManager.Instance.GetPanelInstance<FormationWindow2>(OutGameManager.PanelID.FormationWindow), "GameObject/com_btn_003");
 				Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.MissionSelect) && !OutGameManager.Instance.IsHide(OutGameManager.PanelID.MissionSelect) && Panel._knowDataList.Count > 0 && Panel._knowDataList[0].state == 1), "know list");
 
-				int cash = User(run).FreeCash;
+				int cash = run.User.FreeCash;
 				Tap(Panel, "GameObject/MainSelect/kokoroe/Grid/mission_01/item_icn");
 				Assert.True(run.RunUntil(() => Panel._knowDataList[0].state == 2), "received");
 				Assert.Equal(2, know.state);
-				Assert.True(User(run).FreeCash > cash);
-				Assert.Equal((uint)User(run).FreeCash, UserInfoManger.Instance.GetUserData().freeDiamond);
+				Assert.True(run.User.FreeCash > cash);
+				Assert.Equal((uint)run.User.FreeCash, UserInfoManger.Instance.GetUserData().freeDiamond);
 
 				// The song list: the songs not locked, and a tap plays one as the BGM.
 				Tap(Panel, "button/song");
@@ -332,13 +314,13 @@ namespace Game.Tests
 				window.NowDeck[2] = 0;
 				Tap(window, "GameObject/com_btn_002");
 				TapDialog(run, "com_btn_C");
-				Assert.Equal(new ulong[] { 1, 2, 3 }, User(run).Parties[0]);
+				Assert.Equal(new ulong[] { 1, 2, 3 }, run.User.Parties[0]);
 
 				window.NowDeck[0] = 3;
 				window.NowDeck[2] = 1;
 				Tap(window, "GameObject/com_btn_002");
 				TapDialog(run, "com_btn_C");
-				Assert.Equal(new ulong[] { User(run).Units.First(u => u.unit_id == 3).id, 0, User(run).Units.First(u => u.unit_id == 1).id }, User(run).Parties[0]);
+				Assert.Equal(new ulong[] { run.User.Units.First(u => u.unit_id == 3).id, 0, run.User.Units.First(u => u.unit_id == 1).id }, run.User.Parties[0]);
 				Assert.Equal(new List<int> { 3, 0, 1 }, UserInfoManger.Instance.GetDeck());
 				Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.MissionSelect)), "back");
 			}

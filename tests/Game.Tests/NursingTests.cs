@@ -5,6 +5,7 @@ using OutGame.MainMenu;
 using UI;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -14,39 +15,12 @@ namespace Game.Tests
 	/// </summary>
 	public class NursingTests
 	{
-		static bool At(FlowIDs.FlowID id)
-		{
-			var top = TBflowManager.Instance.GetTopFlowInfo();
-			return top != null && top.GetFlowID() == id && top.flow != null;
-		}
-
-		static T Panel<T>(OutGameManager.PanelID id) where T : PanelBase
-		{
-			return OutGameManager.Instance.GetPanelInstance<T>(id);
-		}
-
-		static GameObject Root(PanelBase panel)
-		{
-			return (GameObject)typeof(PanelBase).GetField("_panel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel);
-		}
-
-		/// <summary>Clicks a child of a panel's object, as a tap on it.</summary>
-		static void Tap(PanelBase panel, string path)
-		{
-			UICamera.StandInClick(Root(panel).transform.Find(path).gameObject);
-		}
-
 		/// <summary>Clicks a button of the open dialog: com_btn_L (yes), com_btn_R (no) or com_btn_C.</summary>
 		static void TapDialog(GameRun run, string button)
 		{
 			Transform btn = null;
 			Assert.True(run.RunUntil(() => (btn = UIDialogManager.GameObj.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == button)) != null));
 			UICamera.StandInClick(btn.gameObject);
-		}
-
-		static GameServer.UserState User(GameRun run)
-		{
-			return run.Server.GetUser(UserInfoManger.Instance.GetUUID());
 		}
 
 		static NursingPanel Nursing
@@ -124,8 +98,8 @@ namespace Game.Tests
 		{
 			using (var run = Open()) {
 				var chara = Nursing.getCurrentCharData();
-				var unit = User(run).FindUnit(chara.id);
-				int ap = User(run).Ap, exp = unit.tie_exp;
+				var unit = run.User.FindUnit(chara.id);
+				int ap = run.User.Ap, exp = unit.tie_exp;
 				StartCare(run);
 				Wipe(run, 20);
 				var care = Panel<CarePanel>(OutGameManager.PanelID.NursingCare);
@@ -133,8 +107,8 @@ namespace Game.Tests
 				Assert.Equal(0, unit.dirt_value);
 				Assert.Equal(0, chara.dirtValue);
 				Assert.All(chara.dirtData, b => Assert.Equal(0, b));
-				Assert.Equal(ap - 10, User(run).Ap);
-				Assert.Equal(User(run).Ap, UserInfoManger.Instance.GetUserData().ap);
+				Assert.Equal(ap - 10, run.User.Ap);
+				Assert.Equal(run.User.Ap, UserInfoManger.Instance.GetUserData().ap);
 				// 30 wiped off below 50 is a normal care: half of it plus 10.
 				Assert.Equal(exp + 25, unit.tie_exp);
 				Assert.Equal("+25", Root(care).transform.Find("Object/Txt_num_exp").GetComponent<UILabel>().text);
@@ -163,7 +137,7 @@ namespace Game.Tests
 				var care = Panel<CarePanel>(OutGameManager.PanelID.NursingCare);
 				Assert.True(run.RunUntil(() => care.active));
 				// Every slot of the character's dirt table counts: 24 of them.
-				Assert.Equal(left * 100 / 24, User(run).FindUnit(chara.id).dirt_value);
+				Assert.Equal(left * 100 / 24, run.User.FindUnit(chara.id).dirt_value);
 				Assert.Equal(left * 100 / 24, chara.dirtValue);
 				Assert.False(Root(care).transform.Find("Object/Grid").gameObject.activeSelf);
 			}
@@ -186,7 +160,7 @@ namespace Game.Tests
 		{
 			using (var run = Open(r => {
 				// The favourite in its dirty form, on both sides.
-				User(r).FindUnit(1).dirt_value = 95;
+				r.User.FindUnit(1).dirt_value = 95;
 				UserInfoManger.Instance.GetCharData(1).dirtValue = 95;
 			})) {
 				var chara = Nursing.getCurrentCharData();
@@ -194,9 +168,9 @@ namespace Game.Tests
 				Tap(Panel<PanelBase>(OutGameManager.PanelID.NursingUtsushi), "utusihude_button");
 				TapDialog(run, "com_btn_L");
 				Assert.True(run.RunUntil(() => Nursing._state == NursingPanel.State.BOYENDVOICEWAIT || Nursing._state == NursingPanel.State.MENU && FlowIdle(), 30f));
-				Assert.Equal(0, User(run).ItemNum(4));
+				Assert.Equal(0, run.User.ItemNum(4));
 				Assert.Equal(0, UserInfoManger.Instance.GetItemNum(4));
-				Assert.Equal(0, User(run).FindUnit(1).dirt_value);
+				Assert.Equal(0, run.User.FindUnit(1).dirt_value);
 				Assert.Equal(0, chara.dirtValue);
 				Assert.True(run.RunUntil(() => Nursing._state == NursingPanel.State.MENU && FlowIdle(), 30f));
 				// Another character from the picker: its icons show a dirt mark, the current one not.
@@ -214,12 +188,12 @@ namespace Game.Tests
 		public void AThirdFullCareFromHalfDirtyIsGreatAndPlaysTheThanksSceneThenComesBack()
 		{
 			using (var run = Open(r => {
-				User(r).CareCounts[1] = 2;
-				User(r).FindUnit(1).dirt_value = 50;
+				r.User.CareCounts[1] = 2;
+				r.User.FindUnit(1).dirt_value = 50;
 				UserInfoManger.Instance.GetCharData(1).dirtValue = 50;
 			})) {
 				var chara = Nursing.getCurrentCharData();
-				int souls = User(run).ItemNum(1);
+				int souls = run.User.ItemNum(1);
 				StartCare(run);
 				Wipe(run, 20);
 				// Fully clean from 50: great, half of it plus 20.
@@ -229,7 +203,7 @@ namespace Game.Tests
 				// The result and the bond rank-up each stay up for 7 s before a tap closes them.
 				var kansha = Panel<KanshaPanel>(OutGameManager.PanelID.KanshaPanel);
 				Assert.True(run.RunUntil(() => { TapScreen(run); return At(FlowIDs.FlowID.Thanks) && kansha.active; }, 40f));
-				Assert.Equal(souls + 100, User(run).ItemNum(1));
+				Assert.Equal(souls + 100, run.User.ItemNum(1));
 				Assert.Equal(souls + 100, UserInfoManger.Instance.GetItemNum(1));
 				var dialog = Panel<KanshaDialogPanel>(OutGameManager.PanelID.KanshaDialog);
 				Assert.True(run.RunUntil(() => { TapScreen(run); return dialog.active; }, 30f));
@@ -244,12 +218,12 @@ namespace Game.Tests
 		{
 			using (var run = Open()) {
 				// The server has no AP left, the client still thinks it has.
-				User(run).Ap = 0;
+				run.User.Ap = 0;
 				StartCare(run);
 				Wipe(run, 20);
 				TapDialog(run, "com_btn_C");
 				Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.MainMenu)));
-				Assert.Equal(30, User(run).FindUnit(Nursing.getCurrentCharData().id).dirt_value);
+				Assert.Equal(30, run.User.FindUnit(Nursing.getCurrentCharData().id).dirt_value);
 			}
 		}
 

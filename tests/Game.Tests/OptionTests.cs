@@ -8,6 +8,7 @@ using OutGame;
 using UI;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -18,22 +19,6 @@ namespace Game.Tests
 	public class OptionTests
 	{
 		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
-		static bool At(FlowIDs.FlowID id)
-		{
-			var top = TBflowManager.Instance.GetTopFlowInfo();
-			return top != null && top.GetFlowID() == id && top.flow != null;
-		}
-
-		static T Panel<T>(OutGameManager.PanelID id) where T : PanelBase
-		{
-			return OutGameManager.Instance.GetPanelInstance<T>(id);
-		}
-
-		static GameObject Root(PanelBase panel)
-		{
-			return (GameObject)typeof(PanelBase).GetField("_panel", Private).GetValue(panel);
-		}
 
 		static Transform Find(PanelBase panel, string path)
 		{
@@ -59,11 +44,6 @@ namespace Game.Tests
 		static string FlowState
 		{
 			get { return typeof(OptionFlow).GetField("_state", Private).GetValue(Flow).ToString(); }
-		}
-
-		static GameServer.UserState User(GameRun run)
-		{
-			return run.Server.GetUser(UserInfoManger.Instance.GetUUID());
 		}
 
 		static GameObject Active(Transform root, string name)
@@ -177,10 +157,10 @@ namespace Game.Tests
 				Assert.True(run.RunUntil(HomeIdle, 30f));
 
 				// The same device started again: its save data is kept.
-				string saved = File.ReadAllText(Path.Combine(run.Root, "persistent", "savedata.json"));
+				string saved = File.ReadAllText(Path.Combine(run.Folder, "persistent", "savedata.json"));
 				using (var restart = new GameRun()) {
-					Directory.CreateDirectory(Path.Combine(restart.Root, "persistent"));
-					File.WriteAllText(Path.Combine(restart.Root, "persistent", "savedata.json"), saved);
+					Directory.CreateDirectory(Path.Combine(restart.Folder, "persistent"));
+					File.WriteAllText(Path.Combine(restart.Folder, "persistent", "savedata.json"), saved);
 					Assert.True(restart.RunUntil(() => SystemManager.InstanceExist() && SystemManager.Instance.IsInitialize()));
 					Assert.Equal(0.25f, SoundManager.Instance.GetBGMVolume(), 2);
 					Assert.Equal(0.5f, SoundManager.Instance.GetSEVolume(), 2);
@@ -201,12 +181,12 @@ namespace Game.Tests
 				var input = Find(user, "null_User_info/user_base_01/null_fn_btn_01/com_fn_btn_01").GetComponent<UIInput>();
 				input.value = "Renamed";
 				input.Submit();
-				Assert.True(run.RunUntil(() => User(run).Name == "Renamed" && UserInfoManger.Instance.GetName() == "Renamed"));
+				Assert.True(run.RunUntil(() => run.User.Name == "Renamed" && UserInfoManger.Instance.GetName() == "Renamed"));
 				// A name the server refuses shows its dialog and puts the old name back.
 				input.value = "   ";
 				input.Submit();
 				CloseDialog(run);
-				Assert.Equal("Renamed", User(run).Name);
+				Assert.Equal("Renamed", run.User.Name);
 				Assert.Equal("Renamed", input.value);
 				Tap(user, "null_close_btn/com_btn_001");
 				Assert.True(run.RunUntil(() => !user.active && FlowState == "Main"));
@@ -222,7 +202,7 @@ namespace Game.Tests
 		{
 			using (var run = Options()) {
 				string uuid = UserInfoManger.Instance.GetUUID();
-				long userId = User(run).UserId;
+				long userId = run.User.UserId;
 				Tap(Panel<Option_mainPnl>(OutGameManager.PanelID.OptionMain), string.Format(Other, 2));
 				var pass = Panel<Option_McngPass>(OutGameManager.PanelID.OptionMCngPass);
 				Assert.True(run.RunUntil(() => pass.ready));
@@ -232,9 +212,9 @@ namespace Game.Tests
 				Tap(pass, "animation/null_btn_set/com_btn_002");
 				var codePanel = Panel<Option_McngCode>(OutGameManager.PanelID.OptionMCngCode);
 				Assert.True(run.RunUntil(() => codePanel.ready));
-				string code = User(run).RemovalCode;
+				string code = run.User.RemovalCode;
 				Assert.Equal(12, code.Length);
-				Assert.Equal("abcd1234", User(run).RemovalPassword);
+				Assert.Equal("abcd1234", run.User.RemovalPassword);
 				Assert.EndsWith(code, Find(codePanel, "animation/null_contents_02/code_base/Txt_code").GetComponent<UILabel>().text);
 				Tap(codePanel, "animation/null_btn_set/com_btn_003");
 				// Registered now: the root menu opens, and its close button ends the transfer.
@@ -250,7 +230,7 @@ namespace Game.Tests
 					ToHome(fresh);
 					Assert.NotEqual(uuid, UserInfoManger.Instance.GetUUID());
 					Assert.Null(run.Server.GetUser(uuid));
-					Assert.Equal(userId, User(run).UserId);
+					Assert.Equal(userId, run.User.UserId);
 					Assert.Equal("Tester", UserInfoManger.Instance.GetName());
 				}
 			}
@@ -277,7 +257,7 @@ namespace Game.Tests
 				Assert.Equal(OutGameMessage.getMsgData(263), DialogText("Txt_contents"));
 				CloseDialog(run);
 				Assert.True(pass.active);
-				Assert.Null(User(run).RemovalPassword);
+				Assert.Null(run.User.RemovalPassword);
 			}
 		}
 
@@ -285,7 +265,7 @@ namespace Game.Tests
 		public void TheBelongingsListShowsTheServersItems()
 		{
 			using (var run = Options()) {
-				var items = User(run).Items;
+				var items = run.User.Items;
 				Assert.NotEmpty(items);
 				UserInfoManger.Instance.GetUserData().itemList.Clear();
 				Tap(Panel<Option_mainPnl>(OutGameManager.PanelID.OptionMain), string.Format(Other, 3));

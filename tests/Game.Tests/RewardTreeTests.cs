@@ -6,6 +6,7 @@ using UI;
 using UI.RewardTree;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -19,24 +20,9 @@ namespace Game.Tests
 	{
 		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
-		static T Panel<T>(OutGameManager.PanelID id) where T : PanelBase
-		{
-			return OutGameManager.Instance.GetPanelInstance<T>(id);
-		}
-
-		static GameObject Root(PanelBase panel)
-		{
-			return (GameObject)typeof(PanelBase).GetField("_panel", Private).GetValue(panel);
-		}
-
 		static object Field(object o, string name)
 		{
 			return o.GetType().GetField(name, Private).GetValue(o);
-		}
-
-		static GameServer.UserState User(GameRun run)
-		{
-			return run.Server.GetUser(UserInfoManger.Instance.GetUUID());
 		}
 
 		static RewardTree Tree
@@ -140,7 +126,7 @@ namespace Game.Tests
 		public void ReleasingASquarePaysItsItemsAndAddsItsReward()
 		{
 			using (var run = OpenTree()) {
-				var user = User(run);
+				var user = run.User;
 				int soul = user.ItemNum(1);
 				int apItem = user.ItemNum(5);
 
@@ -173,7 +159,7 @@ namespace Game.Tests
 				UICamera.StandInClick(Root(check).transform.Find("button_L").gameObject);
 				Assert.True(run.RunUntil(() => GameRun.TopFlow == Flow.FlowIDs.FlowID.StoryBoy));
 
-				Assert.Equal(0, User(run).Stories[2]);
+				Assert.Equal(0, run.User.Stories[2]);
 				Assert.Equal(1, UserInfoManger.Instance.GetScenarioId());
 				Assert.Equal(unread + 1, UserInfoManger.Instance.GetUnreadStoryNum());
 			}
@@ -212,7 +198,7 @@ namespace Game.Tests
 				Assert.False(TapSquare(run, 3).isEnabled);
 				UICamera.StandInClick(Root(Panel<UITreeSquareReleaseDlgPanel>(OutGameManager.PanelID.TreeSquareRelease)).transform.Find("button_R").gameObject);
 				Assert.True(run.RunUntil(TreeIdle));
-				var user = User(run);
+				var user = run.User;
 				int soul = user.ItemNum(1);
 				foreach (int square in new[] { 3, 4, 5 }) {
 					ApiTreeRelease api = null;

@@ -6,6 +6,7 @@ using OutGame.Shop;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -16,27 +17,6 @@ namespace Game.Tests
 	public class ShopTests
 	{
 		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
-		static bool At(FlowIDs.FlowID id)
-		{
-			var top = TBflowManager.Instance.GetTopFlowInfo();
-			return top != null && top.GetFlowID() == id && top.flow != null;
-		}
-
-		static T Panel<T>(OutGameManager.PanelID id) where T : UI.PanelBase
-		{
-			return OutGameManager.Instance.GetPanelInstance<T>(id);
-		}
-
-		static GameObject Root(UI.PanelBase panel)
-		{
-			return (GameObject)typeof(UI.PanelBase).GetField("_panel", Private).GetValue(panel);
-		}
-
-		static GameServer.UserState User(GameRun run)
-		{
-			return run.Server.GetUser(UserInfoManger.Instance.GetUUID());
-		}
 
 		static UI.Dialog Dialog()
 		{
@@ -95,7 +75,7 @@ namespace Game.Tests
 		{
 			ShopFlow shop;
 			using (var run = Shop(out shop)) {
-				var u = User(run);
+				var u = run.User;
 				int stones = u.FreeCash + u.PaidCash;
 				var product = shop.getItemProductData()[0];
 				int item = product.productSetList[0].item;
@@ -120,7 +100,7 @@ namespace Game.Tests
 		{
 			ShopFlow shop;
 			using (var run = Shop(out shop)) {
-				var u = User(run);
+				var u = run.User;
 				int paid = u.PaidCash;
 				long diamonds = UserInfoManger.Instance.GetDiamond();
 				StandInStore.payNextPurchase = false;
@@ -141,7 +121,7 @@ namespace Game.Tests
 		{
 			ShopFlow shop;
 			using (var run = Shop(out shop)) {
-				var u = User(run);
+				var u = run.User;
 				int paid = u.PaidCash;
 				long diamonds = UserInfoManger.Instance.GetDiamond();
 				StandInStore.payNextPurchase = true;
@@ -166,7 +146,7 @@ namespace Game.Tests
 				UserInfoManger.Instance.SetTutorialProgress(4);
 				TutorialManager.Instance.Initialize();
 				// AP spent, as after missions.
-				var u = User(run);
+				var u = run.User;
 				u.Ap = 0;
 				UserInfoManger.Instance.SetAp(0);
 				int items = u.ItemNum(5);
@@ -196,7 +176,7 @@ namespace Game.Tests
 		{
 			using (var run = new GameRun(true)) {
 				run.ToMainMenu();
-				User(run).Birthday = new GameServer.Birthday { year = System.DateTime.UtcNow.Year - 10, month = 1, day = 1 };
+				run.User.Birthday = new GameServer.Birthday { year = System.DateTime.UtcNow.Year - 10, month = 1, day = 1 };
 				var shop = OpenShop(run);
 
 				Assert.True(run.RunUntil(() => Dialog().IsShow() && DialogText().Contains("17020001")));
@@ -210,7 +190,7 @@ namespace Game.Tests
 		{
 			ShopFlow shop;
 			using (var run = Shop(out shop)) {
-				var u = User(run);
+				var u = run.User;
 				u.FreeCash = 0;
 				u.PaidCash = 0;
 				var product = shop.getItemProductData().Find(p => p.paymentItemCategory == 3);

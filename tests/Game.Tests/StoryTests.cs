@@ -6,6 +6,7 @@ using Flow;
 using UI;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -26,30 +27,9 @@ namespace Game.Tests
 			"Hm? Did you hear that? Someone is out there...",
 		};
 
-		static bool At(FlowIDs.FlowID id)
-		{
-			var top = TBflowManager.Instance.GetTopFlowInfo();
-			return top != null && top.GetFlowID() == id && top.flow != null;
-		}
-
 		static T Field<T>(object o, string name)
 		{
 			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-		}
-
-		static GameObject Go(PanelBase panel)
-		{
-			return (GameObject)typeof(PanelBase).GetField("_panel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
-		}
-
-		static T Panel<T>(OutGameManager.PanelID id) where T : PanelBase
-		{
-			return OutGameManager.Instance.GetPanelInstance<T>(id);
-		}
-
-		static GameServer.UserState User(GameRun run)
-		{
-			return run.Server.GetUser(UserInfoManger.Instance.GetUUID());
 		}
 
 		static void Tap(GameObject go)
@@ -74,14 +54,14 @@ namespace Game.Tests
 		/// <summary>Home's footer story button, tapped until home takes it: the root list.</summary>
 		static void StoryFromHome(GameRun run)
 		{
-			var footer = Go(Panel<PanelBase>(OutGameManager.PanelID.MainMenu)).transform.Find("Footer/ButtonGrid/Story").gameObject;
+			var footer = Root(Panel<PanelBase>(OutGameManager.PanelID.MainMenu)).transform.Find("Footer/ButtonGrid/Story").gameObject;
 			Assert.True(run.RunUntil(() => { Tap(footer); return At(FlowIDs.FlowID.Story); }));
 			Assert.True(run.RunUntil(() => Panel<story_rootPnl>(OutGameManager.PanelID.StoryRoot).ready));
 		}
 
 		static GameObject Row(PanelBase list, int index)
 		{
-			return Go(list).transform.Find("btn_set/Scroll View/Grid").GetChild(index).gameObject;
+			return Root(list).transform.Find("btn_set/Scroll View/Grid").GetChild(index).gameObject;
 		}
 
 		/// <summary>What the scenario panel showed while a story played.</summary>
@@ -129,23 +109,23 @@ namespace Game.Tests
 		public void ReadingAMainStoryPlaysItsScriptMarksItReadAndPaysOnce()
 		{
 			using (var run = OpenStory()) {
-				Tap(Go(Panel<story_rootPnl>(OutGameManager.PanelID.StoryRoot)).transform.Find("Story/Grid/main").gameObject);
+				Tap(Root(Panel<story_rootPnl>(OutGameManager.PanelID.StoryRoot)).transform.Find("Story/Grid/main").gameObject);
 				var main = Panel<story_mainPnl>(OutGameManager.PanelID.StoryMain);
 				Assert.True(run.RunUntil(() => main.ready));
 				Assert.True(Row(main, 0).transform.Find("Icn_new").gameObject.activeSelf);
 				Assert.Equal(1u, UserInfoManger.Instance.GetUnreadStoryNum());
-				int cash = User(run).FreeCash;
+				int cash = run.User.FreeCash;
 
 				var play = ReadRow(run, Row(main, 0), main, MainLines);
 				Assert.Equal(MainLines, play.texts.Where(t => MainLines.Contains(t)));
-				Assert.Equal(1, User(run).Stories[1]);
-				Assert.Equal(cash + 5, User(run).FreeCash);
+				Assert.Equal(1, run.User.Stories[1]);
+				Assert.Equal(cash + 5, run.User.FreeCash);
 				Assert.Equal((uint)(cash + 5), UserInfoManger.Instance.GetUserData().freeDiamond);
 				Assert.False(Row(main, 0).transform.Find("Icn_new").gameObject.activeSelf);
 				Assert.Equal(0u, UserInfoManger.Instance.GetUnreadStoryNum());
 
 				ReadRow(run, Row(main, 0), main, MainLines);
-				Assert.Equal(cash + 5, User(run).FreeCash);
+				Assert.Equal(cash + 5, run.User.FreeCash);
 			}
 		}
 
@@ -166,13 +146,13 @@ namespace Game.Tests
 				Tap(Row(chara, 0));
 				Assert.True(run.RunUntil(() => UIDialogManager.Instance.IsShowDialog()));
 				run.RunUntil(() => false, 1f);
-				Assert.False(User(run).Stories.ContainsKey(2));
+				Assert.False(run.User.Stories.ContainsKey(2));
 				Assert.False(Panel<story_scenarioPnl>(OutGameManager.PanelID.StoryScenario).active);
 				run.Tap("UIDialogManger/sys_dialogpnl/com_btn_C");
 				Assert.True(run.RunUntil(() => UIDialogManager.Instance.IsHideDialog()));
 
-				User(run).Stories[2] = 0;
-				var back = Go(Panel<PanelBase>(OutGameManager.PanelID.CommonButton)).transform.Find("btn_back").gameObject;
+				run.User.Stories[2] = 0;
+				var back = Root(Panel<PanelBase>(OutGameManager.PanelID.CommonButton)).transform.Find("btn_back").gameObject;
 				Tap(back);
 				Assert.True(run.RunUntil(() => Panel<story_rootPnl>(OutGameManager.PanelID.StoryRoot).ready));
 				Tap(back);
@@ -181,7 +161,7 @@ namespace Game.Tests
 				// The character chosen for a story is kept.
 				Assert.True(run.RunUntil(() => chara.ready && chara.currentCharId == 1 && Row(chara, 0).transform.Find("Icn_new").gameObject.activeSelf));
 				ReadRow(run, Row(chara, 0), chara, CharaLines);
-				Assert.Equal(1, User(run).Stories[2]);
+				Assert.Equal(1, run.User.Stories[2]);
 				Assert.Equal(1, chara.currentCharId);
 				Assert.False(Row(chara, 0).transform.Find("Icn_new").gameObject.activeSelf);
 			}
@@ -196,7 +176,7 @@ namespace Game.Tests
 		public void TalkTypesAtTheTextSpeedOrInBulkAndTheSceneChanges()
 		{
 			using (var run = OpenStory()) {
-				Tap(Go(Panel<story_rootPnl>(OutGameManager.PanelID.StoryRoot)).transform.Find("Story/Grid/main").gameObject);
+				Tap(Root(Panel<story_rootPnl>(OutGameManager.PanelID.StoryRoot)).transform.Find("Story/Grid/main").gameObject);
 				var main = Panel<story_mainPnl>(OutGameManager.PanelID.StoryMain);
 				Assert.True(run.RunUntil(() => main.ready));
 				var play = ReadRow(run, Row(main, 0), main, MainLines);

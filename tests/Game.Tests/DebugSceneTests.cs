@@ -113,8 +113,7 @@ namespace Game.Tests
 				run.ToMainMenu();
 				UserInfoManger.Instance.SetTutorialProgress(4);
 				TutorialManager.Instance.Initialize();
-				var home = brivovio.TBflowManager.Instance.GetTopFlow();
-				Assert.True(run.RunUntil(() => home.GetType().GetField("_state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(home).ToString() == "Idle", 30f));
+				Assert.True(run.RunUntil(HomeIdle, 30f));
 				Tap(Panel<UI.PanelBase>(OutGameManager.PanelID.MainMenu), "Footer/ButtonGrid/Nursing");
 				Assert.True(run.RunUntil(() => GameRun.TopFlow == Flow.FlowIDs.FlowID.Nursing));
 				foreach (string button in new[] { "DirtDeb", "読込", "生成" }) {

@@ -20,10 +20,7 @@ namespace Game.Tests
 		{
 			var run = new GameRun(withServer: true);
 			run.ToMainMenu();
-			Assert.True(run.RunUntil(() => {
-				var home = TBflowManager.Instance.GetTopFlow() as OutGame.MainMenu.MainMenuFlow;
-				return home != null && typeof(OutGame.MainMenu.MainMenuFlow).GetField("_state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(home).ToString() == "Idle";
-			}, 30f));
+			Assert.True(run.RunUntil(HomeIdle, 30f));
 			OutGameManager.Instance.setCurrentChara(Chara);
 			var status = OutGameManager.Instance.GetPanelInstance<UI.StatusWindow>(OutGameManager.PanelID.StatusWindow);
 			status.TargetCharId = Chara;

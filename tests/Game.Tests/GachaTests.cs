@@ -23,8 +23,7 @@ namespace Game.Tests
 			var run = new GameRun(true);
 			run.ToMainMenu();
 			flow = (MainMenuFlow)TBflowManager.Instance.GetTopFlow();
-			var home = flow;
-			Assert.True(run.RunUntil(() => typeof(MainMenuFlow).GetField("_state", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(home).ToString() == "Idle", 30f));
+			Assert.True(run.RunUntil(HomeIdle, 30f));
 			return run;
 		}
 

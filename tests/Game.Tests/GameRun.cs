@@ -121,6 +121,13 @@ namespace Game.Tests
 			UICamera.StandInClick(Root(panel).transform.Find(path).gameObject);
 		}
 
+		/// <summary>The home screen is on top and idle: its loads and replies are done.</summary>
+		public static bool HomeIdle()
+		{
+			var home = brivovio.TBflowManager.Instance.GetTopFlow() as OutGame.MainMenu.MainMenuFlow;
+			return home != null && typeof(OutGame.MainMenu.MainMenuFlow).GetField("_state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(home).ToString() == "Idle";
+		}
+
 		public static Flow.FlowIDs.FlowID TopFlow
 		{
 			get {

@@ -18,17 +18,6 @@ namespace Game.Tests
 	{
 		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
-		static MainMenuFlow HomeFlow
-		{
-			get { return TBflowManager.Instance.GetTopFlow() as MainMenuFlow; }
-		}
-
-		static bool Idle()
-		{
-			MainMenuFlow flow = HomeFlow;
-			return flow != null && typeof(MainMenuFlow).GetField("_state", Private).GetValue(flow).ToString() == "Idle";
-		}
-
 		/// <summary>
 		/// The started game, on the idle home screen. The tutorial is set finished as the login does
 		/// (its dialog and guides would cover the home screen and the status card ignores taps).
@@ -41,7 +30,7 @@ namespace Game.Tests
 				UserInfoManger.Instance.SetTutorialProgress(4);
 				TutorialManager.Instance.Initialize();
 			}
-			Assert.True(run.RunUntil(Idle, 30f));
+			Assert.True(run.RunUntil(HomeIdle, 30f));
 			return run;
 		}
 
@@ -116,7 +105,7 @@ namespace Game.Tests
 				Assert.Equal((uint)run.User.Presents.Count, UserInfoManger.Instance.GetPresentNum());
 
 				Tap(present, "GameObject/Close");
-				Assert.True(run.RunUntil(Idle));
+				Assert.True(run.RunUntil(HomeIdle));
 			}
 		}
 
@@ -161,7 +150,7 @@ namespace Game.Tests
 				Assert.Equal(items, UserInfoManger.Instance.GetUserData().itemList);
 				Assert.True(present.active);
 				Tap(present, "GameObject/Close");
-				Assert.True(run.RunUntil(Idle));
+				Assert.True(run.RunUntil(HomeIdle));
 				Assert.True(At(FlowIDs.FlowID.MainMenu));
 			}
 		}
@@ -221,7 +210,7 @@ namespace Game.Tests
 				Assert.Equal(0u, UserInfoManger.Instance.GetBeginnerNum());
 
 				Tap(window, "animation/close");
-				Assert.True(run.RunUntil(Idle));
+				Assert.True(run.RunUntil(HomeIdle));
 			}
 		}
 
@@ -302,7 +291,7 @@ namespace Game.Tests
 					Assert.True(run.RunUntil(() => At(b.flow)), b.path);
 					Assert.Equal(FlowIDs.FlowID.MainMenu, TBflowManager.Instance.GetFlowInfo(1).GetFlowID());
 					TBflowManager.Instance.ReturnFlow();
-					Assert.True(run.RunUntil(Idle), b.path);
+					Assert.True(run.RunUntil(HomeIdle), b.path);
 				}
 
 				// The header's diamond "+" opens the shop as well.
@@ -322,7 +311,7 @@ namespace Game.Tests
 
 				TBflowManager.Instance.nextFlowNeedOpenWindows = OutGameManager.PanelID.StatusWindow;
 				TBflowManager.Instance.ReturnFlow();
-				Assert.True(run.RunUntil(() => Idle() && status.active && status.IsLoadEnd));
+				Assert.True(run.RunUntil(() => HomeIdle() && status.active && status.IsLoadEnd));
 				Assert.Equal(charId, OutGameManager.Instance.getCurrentChara());
 
 				Tap(status, "GameObject/common/profile_status/Status/common_button/Grid/equip_button");
@@ -366,7 +355,7 @@ namespace Game.Tests
 				// Each tap moves the window on, until it closes and the home screen is idle.
 				Assert.True(run.RunUntil(() => {
 					UICamera.StandInClick(Root(window).transform.Find("null_col").gameObject);
-					return Idle();
+					return HomeIdle();
 				}, 30f));
 				Assert.False(window.active);
 				Assert.True(UserInfoManger.Instance.GetUserData().participateStatusData.IsDisplayed);
@@ -374,8 +363,8 @@ namespace Game.Tests
 				// Coming home again does not show it again.
 				TBflowManager.Instance.nextFlowID = FlowIDs.FlowID.MainMenu;
 				TBflowManager.Instance.JumpFlow();
-				Assert.True(run.RunUntil(() => !Idle()));
-				Assert.True(run.RunUntil(Idle));
+				Assert.True(run.RunUntil(() => !HomeIdle()));
+				Assert.True(run.RunUntil(HomeIdle));
 				Assert.False(window.active);
 			}
 		}
@@ -404,7 +393,7 @@ namespace Game.Tests
 				Assert.True(run.RunUntil(() => (view = (WebViewObject)web.GetType().GetField("_webViewObject", Private).GetValue(web)) != null && view.Url != null));
 				Assert.Equal(Caltenex.WebNetwork.GlobalData.notice_url, view.Url);
 				CloseDialog(run, "com_btn_close");
-				Assert.True(run.RunUntil(Idle));
+				Assert.True(run.RunUntil(HomeIdle));
 			}
 		}
 

@@ -42,8 +42,7 @@ namespace Game.Tests
 			// The tutorial finished, as the login sets it, so its guides stay off the care screen.
 			UserInfoManger.Instance.SetTutorialProgress(4);
 			TutorialManager.Instance.Initialize();
-			var home = (MainMenuFlow)TBflowManager.Instance.GetTopFlow();
-			Assert.True(run.RunUntil(() => typeof(MainMenuFlow).GetField("_state", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(home).ToString() == "Idle", 30f));
+			Assert.True(run.RunUntil(HomeIdle, 30f));
 			if (before != null) {
 				before(run);
 			}

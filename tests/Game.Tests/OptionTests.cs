@@ -77,12 +77,6 @@ namespace Game.Tests
 			Assert.True(run.RunUntil(() => Active(UIDialogManager.GameObj.transform, button) == null));
 		}
 
-		static bool HomeIdle()
-		{
-			var flow = TBflowManager.Instance.GetTopFlow() as OutGame.MainMenu.MainMenuFlow;
-			return flow != null && typeof(OutGame.MainMenu.MainMenuFlow).GetField("_state", Private).GetValue(flow).ToString() == "Idle";
-		}
-
 		/// <summary>The idle home screen of a started game.</summary>
 		static void ToHome(GameRun run)
 		{

@@ -55,12 +55,6 @@ namespace Game.Tests
 			return root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == "com_btn_C" && g.activeInHierarchy);
 		}
 
-		static bool HomeIdle()
-		{
-			var home = TBflowManager.Instance.GetTopFlow() as OutGame.MainMenu.MainMenuFlow;
-			return home != null && Field(home, "_state").ToString() == "Idle";
-		}
-
 		/// <summary>From the idle home, the character's status window and its tree button, up to the tree list.</summary>
 		static void OpenList(GameRun run, int charId)
 		{

@@ -56,16 +56,26 @@ namespace Game.Tests
 			return run;
 		}
 
+		/// <summary>
+		/// A panel's list of rows once this run has drawn it. Panels outlive a run, so a list left
+		/// from an earlier run holds destroyed rows until the panel draws again.
+		/// </summary>
+		static List<GameObject> Drawn(object rows)
+		{
+			var list = (List<GameObject>)rows;
+			return list != null && list.Count > 0 && list.TrueForAll(row => row) ? list : null;
+		}
+
 		/// <summary>The objects of one of the shop panel's lists (_tabObjList, _stoneObjList, _itemObjList).</summary>
 		static List<GameObject> Rows(string list)
 		{
-			return (List<GameObject>)typeof(UI.ShopPanel).GetField(list, Private).GetValue(Panel<UI.ShopPanel>(OutGameManager.PanelID.ShopMain));
+			return Drawn(typeof(UI.ShopPanel).GetField(list, Private).GetValue(Panel<UI.ShopPanel>(OutGameManager.PanelID.ShopMain)));
 		}
 
 		/// <summary>Taps the buy button of the first stone product and confirms.</summary>
 		static void BuyFirstStoneProduct(GameRun run)
 		{
-			Assert.True(run.RunUntil(() => Rows("_stoneObjList") != null && Rows("_stoneObjList").Count > 0));
+			Assert.True(run.RunUntil(() => Rows("_stoneObjList") != null));
 			UICamera.StandInClick(Rows("_stoneObjList")[0].transform.Find("button").gameObject);
 			TapDialog(run, "com_btn_L");
 		}
@@ -82,7 +92,7 @@ namespace Game.Tests
 				int before = u.ItemNum(item);
 				Assert.True(run.RunUntil(() => Panel<UI.ShopPanel>(OutGameManager.PanelID.ShopMain).ready));
 				UICamera.StandInClick(Rows("_tabObjList")[(int)UI.ShopPanel.PANEL.ITEM]);
-				Assert.True(run.RunUntil(() => Rows("_itemObjList") != null && Rows("_itemObjList").Count > 0));
+				Assert.True(run.RunUntil(() => Rows("_itemObjList") != null));
 				UICamera.StandInClick(Rows("_itemObjList")[0].transform.Find("buy_btn_stone").gameObject);
 				TapDialog(run, "com_btn_L");
 
@@ -157,9 +167,9 @@ namespace Game.Tests
 				var rows = typeof(UI.RecoveryApPanel).GetField("_staminaObjList", Private);
 				Assert.True(run.RunUntil(() => {
 					if (!panel.active) UICamera.StandInClick(gauge);
-					return panel.ready && rows.GetValue(panel) != null && ((List<GameObject>)rows.GetValue(panel)).Count == 4;
+					return panel.ready && Drawn(rows.GetValue(panel)) != null && Drawn(rows.GetValue(panel)).Count == 4;
 				}, 30f));
-				UICamera.StandInClick(((List<GameObject>)rows.GetValue(panel))[0].transform.Find("button").gameObject);
+				UICamera.StandInClick(Drawn(rows.GetValue(panel))[0].transform.Find("button").gameObject);
 				TapDialog(run, "com_btn_L");
 
 				int ap = max * TBDBManager.Instance._itemParamAccessor.get_values(5, 1) / 100;

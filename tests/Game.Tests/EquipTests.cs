@@ -120,14 +120,14 @@ namespace Game.Tests
 				Tap(EquipElement.CardGrowWinIns, "GameObject/window/decide_btn");
 				TapDialog(run, "com_btn_L");
 				var user = run.User;
-				Assert.True(run.RunUntil(() => user.Cards.Any(c => c.exp == 200)));
+				// The client's items change with the reply, so the server has finished the call.
+				Assert.True(run.RunUntil(() => UserInfoManger.Instance.GetItemNum(10) == 3));
 
 				var card = user.Cards.Single(c => c.exp == 200);
 				Assert.Equal(3, card.level);
 				Assert.Equal(3, user.ItemNum(10));
 				Assert.Equal(500 - 2 * 10, user.ItemNum(1));
 				Assert.True(run.RunUntil(() => UserInfoManger.Instance.GetCardDataByDataid(card.id).totalExp == 200));
-				Assert.Equal(3, UserInfoManger.Instance.GetItemNum(10));
 				Assert.Equal(480, UserInfoManger.Instance.GetItemNum(1));
 			}
 		}

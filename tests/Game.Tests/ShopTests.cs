@@ -137,7 +137,8 @@ namespace Game.Tests
 				StandInStore.payNextPurchase = true;
 				BuyFirstStoneProduct(run);
 
-				Assert.True(run.RunUntil(() => u.UsedPayloads.Count == 1));
+				// The stones are the server's last write for the purchase.
+				Assert.True(run.RunUntil(() => u.UsedPayloads.Count == 1 && u.PaidCash > paid));
 				int added = u.PaidCash - paid;
 				Assert.True(added > 0);
 				Assert.True(run.RunUntil(() => UserInfoManger.Instance.GetDiamond() == diamonds + added));

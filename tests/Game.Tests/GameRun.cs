@@ -121,6 +121,34 @@ namespace Game.Tests
 			UICamera.StandInClick(Root(panel).transform.Find(path).gameObject);
 		}
 
+		/// <summary>The active descendant of a root with the given name, found without creating objects.</summary>
+		public static GameObject Active(Transform root, string name)
+		{
+			for (int i = 0; i < root.childCount; i++) {
+				Transform child = root.GetChild(i);
+				if (!child.gameObject.activeInHierarchy) {
+					continue;
+				}
+				if (child.name == name) {
+					return child.gameObject;
+				}
+				GameObject found = Active(child, name);
+				if (found != null) {
+					return found;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>Taps the OK button of the open message dialog and waits until it is closed.</summary>
+		public static void CloseDialog(GameRun run, string button = "com_btn_C")
+		{
+			GameObject ok = null;
+			Assert.True(run.RunUntil(() => (ok = Active(UI.UIDialogManager.GameObj.transform, button)) != null));
+			UICamera.StandInClick(ok);
+			Assert.True(run.RunUntil(() => Active(UI.UIDialogManager.GameObj.transform, button) == null));
+		}
+
 		/// <summary>The home screen is on top and idle: its loads and replies are done.</summary>
 		public static bool HomeIdle()
 		{

@@ -34,34 +34,6 @@ namespace Game.Tests
 			return run;
 		}
 
-		/// <summary>The active descendant of a root with the given name, found without creating objects.</summary>
-		static GameObject Active(Transform root, string name)
-		{
-			for (int i = 0; i < root.childCount; i++) {
-				Transform child = root.GetChild(i);
-				if (!child.gameObject.activeInHierarchy) {
-					continue;
-				}
-				if (child.name == name) {
-					return child.gameObject;
-				}
-				GameObject found = Active(child, name);
-				if (found != null) {
-					return found;
-				}
-			}
-			return null;
-		}
-
-		/// <summary>Taps the OK button of the open message dialog and waits until it is closed.</summary>
-		static void CloseDialog(GameRun run, string button = "com_btn_C")
-		{
-			GameObject ok = null;
-			Assert.True(run.RunUntil(() => (ok = Active(UI.UIDialogManager.GameObj.transform, button)) != null));
-			UICamera.StandInClick(ok);
-			Assert.True(run.RunUntil(() => Active(UI.UIDialogManager.GameObj.transform, button) == null));
-		}
-
 		static List<Transform> Rows(UI.PanelBase panel, string grid)
 		{
 			Transform g = Root(panel).transform.Find(grid);

@@ -46,35 +46,9 @@ namespace Game.Tests
 			get { return typeof(OptionFlow).GetField("_state", Private).GetValue(Flow).ToString(); }
 		}
 
-		static GameObject Active(Transform root, string name)
-		{
-			for (int i = 0; i < root.childCount; i++) {
-				Transform child = root.GetChild(i);
-				if (!child.gameObject.activeInHierarchy) {
-					continue;
-				}
-				if (child.name == name) {
-					return child.gameObject;
-				}
-				GameObject found = Active(child, name);
-				if (found != null) {
-					return found;
-				}
-			}
-			return null;
-		}
-
 		static string DialogText(string label)
 		{
 			return Active(UIDialogManager.GameObj.transform, label).GetComponent<UILabel>().text;
-		}
-
-		static void CloseDialog(GameRun run, string button = "com_btn_C")
-		{
-			GameObject ok = null;
-			Assert.True(run.RunUntil(() => (ok = Active(UIDialogManager.GameObj.transform, button)) != null));
-			UICamera.StandInClick(ok);
-			Assert.True(run.RunUntil(() => Active(UIDialogManager.GameObj.transform, button) == null));
 		}
 
 		/// <summary>The idle home screen of a started game.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's click receivers (UIButton, UIEventListener, UIEventTrigger, UIToggle): each answers the OnPress/OnClick messages that UICamera sends.
+// Stand-in for NGUI's click receivers (UIButton, UIEventListener, UIEventTrigger, UIToggle): each answers the OnPress/OnClick (and the trigger's drag) messages that UICamera sends.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -76,6 +76,21 @@ public class UIEventTrigger : MonoBehaviour
 	void OnClick()
 	{
 		EventDelegate.Execute(onClick);
+	}
+
+	void OnDragStart()
+	{
+		EventDelegate.Execute(onDragStart);
+	}
+
+	void OnDrag(Vector2 delta)
+	{
+		EventDelegate.Execute(onDrag);
+	}
+
+	void OnDragEnd()
+	{
+		EventDelegate.Execute(onDragEnd);
 	}
 }
 

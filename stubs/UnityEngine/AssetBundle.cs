@@ -184,7 +184,8 @@ namespace UnityEngine
         }
 
         // A prefab is a placeholder; each payload line "<child path or .>[TAB<Component>[TAB<json>]]" adds a
-        // child, or a component with the serialized field values given, that the prefab carries.
+        // child, or a component with the serialized field values given, that the prefab carries
+        // ("Transform" carries the child's local position).
         static GameObject CreatePrefab(string stem, string payload)
         {
             var go = GameObject.CreatePlaceholder(stem);
@@ -194,6 +195,7 @@ namespace UnityEngine
                 if (parts[0].Length == 0) continue;
                 var t = parts[0] == "." ? go.transform : go.transform.Find(parts[0]);
                 if (parts.Length < 2) continue;
+                if (parts[1] == "Transform") { t.localPosition = JsonUtility.FromJson<Vector3>(parts[2]); continue; }
                 var c = t.gameObject.AddComponent(FindType(parts[1]));
                 if (parts.Length == 3) JsonUtility.FromJsonOverwrite(parts[2], c);
             }

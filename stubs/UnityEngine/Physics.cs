@@ -1,18 +1,35 @@
-// Stand-in for Unity's colliders and physics queries: colliders keep their values, raycasts and overlaps find nothing.
+// Stand-in for Unity's colliders and physics queries: a collider's ray test checks its box in world space; the scene-wide raycasts and overlaps find nothing.
 namespace UnityEngine
 {
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+
+        // The ray against the world-space box, slab by slab; a disabled collider is never hit.
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = new RaycastHit();
+            Vector3 min = bounds.min, max = bounds.max;
+            float near = 0f, far = maxDistance;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = ray.origin[i], d = ray.direction[i];
+                if (d == 0f) { if (o < min[i] || o > max[i]) return false; continue; }
+                float a = (min[i] - o) / d, b = (max[i] - o) / d;
+                near = Mathf.Max(near, Mathf.Min(a, b));
+                far = Mathf.Min(far, Mathf.Max(a, b));
+            }
+            return enabled && near <= far;
+        }
     }
 
     public class BoxCollider : Collider
     {
-        public Vector3 size { get; set; } = Vector3.one;
-        public Vector3 center { get; set; }
+        public Vector3 size = Vector3.one;
+        public Vector3 center;
+        public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
     }
 
     public class SphereCollider : Collider

@@ -88,8 +88,11 @@ namespace UnityEngine
             foreach (var part in n.Split('/'))
             {
                 if (part.Length == 0) continue;
+                // "name[n]" is the n-th child of that name (from 1), as the host's input lines name it.
+                int nth = 1, open = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+                string name = open > 0 && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out nth) ? part.Substring(0, open) : part;
                 Transform next = null;
-                foreach (var c in t.children) if (c.name == part && c) { next = c; break; }
+                foreach (var c in t.children) if (c.name == name && c && --nth == 0) { next = c; break; }
                 if (next == null) return null;
                 t = next;
             }

@@ -41,19 +41,13 @@ namespace Game.Tests
 				Assert.True(run.RunUntil(() => (tip = GameObject.Find("UI Root/InkBrush/ef_ink_brush")) != null), "brush");
 				Vector3 parking = tip.transform.position;
 				var trail = GameObject.Find("UI Root/InkBrush/ef_ink_line").GetComponent<TrailRenderer>();
-				// The scene reads the input that SystemManager stepped the frame before, so each
-				// phase is held for two frames.
-				var from = new Vector2(Screen.width / 2f, Screen.height / 2f);
-				var to = from + new Vector2(30f, 10f);
-				Touch(TouchPhase.Began, from, 2);
-				Touch(TouchPhase.Moved, to, 2);
+				Play("touch 360,640 > 390,650");
 				Assert.Equal(float.PositiveInfinity, trail.time);
-				Assert.Equal(GameObject.Find("UI Root/Camera").GetComponent<Camera>().ScreenToWorldPoint(to).x, tip.transform.position.x, 3);
-				Touch(TouchPhase.Ended, to, 2);
+				Assert.Equal(GameObject.Find("UI Root/Camera").GetComponent<Camera>().ScreenToWorldPoint(new Vector3(390, 650)).x, tip.transform.position.x, 3);
 
 				// A right click erases: the ink fades, the brush goes back to its parking spot and
 				// is ready to draw again.
-				Input.StandInKeyDown(KeyCode.Mouse1);
+				Play("key Mouse1");
 				Assert.True(run.RunUntil(() => trail.time == 0f, 5f), "erased");
 				Assert.Equal(parking, tip.transform.position);
 			}

@@ -64,10 +64,7 @@ namespace Game.Tests
 		/// <summary>One touch from the lower left to the upper right: the swipe of both draws.</summary>
 		static void Swipe(GameRun run)
 		{
-			Input.StandInSetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(100, 100) });
-			run.RunUntil(() => true);
-			Input.StandInSetTouches(new Touch { phase = TouchPhase.Ended, position = new Vector2(600, 1000) });
-			run.RunUntil(() => true);
+			Play("touch 100,100 > 600,1000");
 		}
 
 		/// <summary>Runs until the condition, with a tap whenever a rare card panel waits for one.</summary>

@@ -149,6 +149,12 @@ namespace Game.Tests
 			Assert.True(run.RunUntil(() => Active(UI.UIDialogManager.GameObj.transform, button) == null));
 		}
 
+		/// <summary>These lines typed into the host, run until they are done.</summary>
+		public static void Play(params string[] lines)
+		{
+			Program.Play(new StringReader(string.Join("\n", lines)));
+		}
+
 		/// <summary>The home screen is on top and idle: its loads and replies are done.</summary>
 		public static bool HomeIdle()
 		{

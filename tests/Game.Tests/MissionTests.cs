@@ -307,17 +307,17 @@ namespace Game.Tests
 				var window = OutGameManager.Instance.GetPanelInstance<FormationWindow2>(OutGameManager.PanelID.FormationWindow);
 				Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.Formation) && !OutGameManager.Instance.IsHide(OutGameManager.PanelID.FormationWindow)), "formation");
 
-				// The stand-in's colliders catch no drag, so the slots are emptied as a drop on
-				// the remove area would.
-				window.NowDeck[0] = 0;
-				window.NowDeck[1] = 0;
-				window.NowDeck[2] = 0;
+				// Each member dragged to the remove area leaves an empty party, which is refused.
+				string slot = UI_ROOT + "formationwindow2/GameObject/Position/Character/Grid/Chara_0";
+				Play(Enumerable.Range(1, 3).Select(i => "drag " + slot + i + " > " + UI_ROOT + "formationwindow2/GameObject/remove_area").ToArray());
 				Tap(window, "GameObject/com_btn_002");
 				TapDialog(run, "com_btn_C");
 				Assert.Equal(new ulong[] { 1, 2, 3 }, run.User.Parties[0]);
 
-				window.NowDeck[0] = 3;
-				window.NowDeck[2] = 1;
+				// The third character's box icon onto the first slot, the first's onto the second,
+				// then the second slot's member swapped onto the third.
+				string box = UI_ROOT + "formationwindow2/GameObject/Scroll View/chara_Grid_01(Clone)/ogComChrSele_01(Clone)";
+				Play("drag " + box + "[3] > " + slot + "1", "drag " + box + " > " + slot + "2", "drag " + slot + "2 > " + slot + "3");
 				Tap(window, "GameObject/com_btn_002");
 				TapDialog(run, "com_btn_C");
 				Assert.Equal(new ulong[] { run.User.Units.First(u => u.unit_id == 3).id, 0, run.User.Units.First(u => u.unit_id == 1).id }, run.User.Parties[0]);

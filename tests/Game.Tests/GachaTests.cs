@@ -194,10 +194,9 @@ namespace Game.Tests
 				const int chara = 4;
 				int souls = run.User.ItemNum(1);
 				Assert.Null(run.User.FindUnit(chara));
+				// The formation's fourth box icon is the first locked character's.
+				Play("tap " + UI_ROOT + "mainmenupanel/Footer/ButtonGrid/Formation", "tap " + UI_ROOT + "formationwindow2/GameObject/Scroll View/chara_Grid_01(Clone)/ogComChrSele_01(Clone)[4]");
 				var status = Panel<StatusWindow>(OutGameManager.PanelID.StatusWindow);
-				status.TargetCharId = chara;
-				status.IsNotRelease = true;
-				status.Show();
 				Assert.True(run.RunUntil(() => status.active && status.IsLoadEnd, 20f));
 				UICamera.StandInClick(Root(status).transform.Find("GameObject/unlock_button").gameObject);
 
@@ -209,9 +208,7 @@ namespace Game.Tests
 				Assert.Equal(souls - 100, UserInfoManger.Instance.GetSoulNum());
 				Assert.False(status.active);
 
-				Input.StandInSetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(360, 640) });
-				run.RunUntil(() => true);
-				Input.StandInSetTouches(new Touch { phase = TouchPhase.Ended, position = new Vector2(360, 640) });
+				Play("touch 360,640");
 				Assert.True(run.RunUntil(() => !open.active && open.CharacterId == 0, 20f));
 			}
 		}

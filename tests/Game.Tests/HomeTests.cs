@@ -376,9 +376,8 @@ namespace Game.Tests
 				Tap(Panel<UI.ogComHeader>(OutGameManager.PanelID.CommonHeader), "HeadPlate/gauge_Lv_base");
 				var user = Panel<UI.Option_UserPnl>(OutGameManager.PanelID.OptionUser);
 				Assert.True(run.RunUntil(() => user.active));
-				UIInput input = Root(user).transform.Find("null_User_info/user_base_01/null_fn_btn_01/com_fn_btn_01").GetComponent<UIInput>();
-				input.value = "Hero";
-				input.Submit();
+				string input = UI_ROOT + "option_userpnl/null_User_info/user_base_01/null_fn_btn_01/com_fn_btn_01";
+				Play("type " + input + " Hero", "submit " + input);
 				Assert.True(run.RunUntil(() => run.User.Name == "Hero" && UserInfoManger.Instance.GetName() == "Hero"));
 				Tap(user, "null_close_btn/com_btn_001");
 				Assert.True(run.RunUntil(() => OutGameManager.Instance.IsOptionUserFinished));

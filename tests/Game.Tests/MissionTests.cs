@@ -247,9 +247,9 @@ namespace Game.Tests
 		public void AnEventMissionAddsToTheEventScoreAndPaysTheRewardsItReaches()
 		{
 			using (var run = OpenMissionSelect()) {
-				// The server holds an event (data/server/operation.json); a swipe to its page makes
+				// The server holds an event (data/server/operation.json); the arrow to its page makes
 				// START an event mission at the event's difficulty.
-				Root(Panel).transform.Find("GameObject").GetComponent<UIPanel>().clipOffset = new Vector2(780f, 0f);
+				Play("tap " + UI_ROOT + "missionselectpanel/right");
 				Assert.True(run.RunUntil(() => Panel.MissionCategory == 2 && Field<UIButton>(Panel, "_startButton").isEnabled));
 				int coins = run.User.Items[3];
 				StartRound(run);

@@ -59,37 +59,17 @@ namespace Game.Tests
 			Assert.True(run.RunUntil(() => Nursing._state == NursingPanel.State.DIRT));
 		}
 
-		static void Touch(GameRun run, TouchPhase phase, Vector2 pos)
-		{
-			Input.StandInSetTouches(new Touch { fingerId = 0, phase = phase, position = pos });
-			StandInPlayer.Step();
-		}
-
 		/// <summary>
-		/// One stroke through the centres of the touch grid's cells (12 by 20 over the middle 80 %
-		/// of the virtual width), rows from the top; rows is how many rows it covers.
+		/// One finger through the host, left to right and back along each of the first rows of
+		/// the touch grid (20 down the screen): the screen's width reaches the middle touch
+		/// columns, where the dirt table puts the dirt.
 		/// </summary>
 		static void Wipe(GameRun run, int rows)
 		{
-			UIRoot root = UIRootPanelManager.Instance.GetUIRoot();
-			Camera cam = root.transform.Find("Camera").GetComponent<Camera>();
-			float vw = root.manualWidth, vh = root.manualHeight, aspect = vw / vh;
-			bool first = true;
-			for (int y = 0; y < rows; y++) {
-				for (int x = 0; x < 12; x++) {
-					float fx = vw * 0.1f + (x + 0.5f) * vw * 0.8f / 12f;
-					float fy = (y + 0.5f) * vh / 20f;
-					float wx = (fx - vw * 0.5f) * 2f / (Screen.width / (aspect * Screen.height) * vw);
-					float wy = 1f - 2f * fy / vh;
-					Vector3 s = cam.WorldToScreenPoint(new Vector3(wx, wy, 0f));
-					Touch(run, first ? TouchPhase.Began : TouchPhase.Moved, new Vector2(s.x, s.y));
-					if (first) {
-						Touch(run, TouchPhase.Moved, new Vector2(s.x, s.y));
-						first = false;
-					}
-				}
-			}
-			Touch(run, TouchPhase.Ended, Vector2.zero);
+			Play("touch " + string.Join(" > ", Enumerable.Range(0, rows).SelectMany(r => {
+				string y = (Screen.height - Screen.height / 20 * (r + 0.5f)).ToString(System.Globalization.CultureInfo.InvariantCulture);
+				return r % 2 == 0 ? new[] { "0," + y, Screen.width + "," + y } : new[] { Screen.width + "," + y, "0," + y };
+			})));
 		}
 
 		[Fact]
@@ -117,8 +97,7 @@ namespace Game.Tests
 		/// <summary>A single tap on the screen, then a frame without touches.</summary>
 		static void TapScreen(GameRun run)
 		{
-			Touch(run, TouchPhase.Began, new Vector2(10f, 10f));
-			StandInPlayer.Step();
+			Play("touch 10,10");
 		}
 
 		[Fact]
@@ -135,9 +114,9 @@ namespace Game.Tests
 				TapDialog(run, "com_btn_L");
 				var care = Panel<CarePanel>(OutGameManager.PanelID.NursingCare);
 				Assert.True(run.RunUntil(() => care.active));
-				// Every slot of the character's dirt table counts: 24 of them.
-				Assert.Equal(left * 100 / 24, run.User.FindUnit(chara.id).dirt_value);
-				Assert.Equal(left * 100 / 24, chara.dirtValue);
+				// Every slot of the character's dirt table counts: 20 of them.
+				Assert.Equal(left * 100 / 20, run.User.FindUnit(chara.id).dirt_value);
+				Assert.Equal(left * 100 / 20, chara.dirtValue);
 				Assert.False(Root(care).transform.Find("Object/Grid").gameObject.activeSelf);
 			}
 		}
@@ -232,19 +211,19 @@ namespace Game.Tests
 			using (var run = Open()) {
 				// DirtParam thresholds 10, 30, 50, 70, 90.
 				Assert.Equal(new[] { 0, 1, 1, 2, 4, 5 }, new[] { 9, 10, 29, 30, 89, 90 }.Select(NursingData.getDirtLevel).ToArray());
-				// Character 1's dirt table allows the 24 slots 18..41; patterns are rows 1..3.
+				// Character 1's dirt table allows the 20 slots of columns 2 and 3; patterns are rows 1..3.
 				for (int n = 0; n < 100; n++) {
 					var c = new UserInfoManger.CHAR_DATA { charaId = 1, dirtValue = 30, dirtData = new System.Collections.Generic.List<byte>() };
 					NursingData.addDirtLevelData(c);
 					Assert.Equal(60, c.dirtData.Count);
-					// 24 slots at threshold 30: (24 * 30 + 76) / 100 = 7 spots.
-					Assert.Equal(7, c.dirtData.Count(b => b != 0));
-					Assert.All(Enumerable.Range(0, 60).Where(i => c.dirtData[i] != 0), i => Assert.InRange(i, 18, 41));
+					// 20 slots at threshold 30: (20 * 30 + 76) / 100 = 6 spots.
+					Assert.Equal(6, c.dirtData.Count(b => b != 0));
+					Assert.All(Enumerable.Range(0, 60).Where(i => c.dirtData[i] != 0), i => Assert.InRange(i % 6, 2, 3));
 					Assert.All(c.dirtData.Where(b => b != 0), b => Assert.InRange(b, 1, 3));
-					// A lower level clears the spots and draws (24 * 10 + 76) / 100 = 3 again.
+					// A lower level clears the spots and draws (20 * 10 + 76) / 100 = 2 again.
 					c.dirtValue = 10;
 					NursingData.addDirtLevelData(c);
-					Assert.Equal(3, c.dirtData.Count(b => b != 0));
+					Assert.Equal(2, c.dirtData.Count(b => b != 0));
 				}
 			}
 		}

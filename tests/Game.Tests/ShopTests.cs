@@ -91,7 +91,8 @@ namespace Game.Tests
 				int item = product.productSetList[0].item;
 				int before = u.ItemNum(item);
 				Assert.True(run.RunUntil(() => Panel<UI.ShopPanel>(OutGameManager.PanelID.ShopMain).ready));
-				UICamera.StandInClick(Rows("_tabObjList")[(int)UI.ShopPanel.PANEL.ITEM]);
+				// The item tab is the second of the two tabs of one name.
+				Play("tap " + UI_ROOT + "shoppanel/animation/Tab/tab_01(Clone)[2]");
 				Assert.True(run.RunUntil(() => Rows("_itemObjList") != null));
 				UICamera.StandInClick(Rows("_itemObjList")[0].transform.Find("buy_btn_stone").gameObject);
 				TapDialog(run, "com_btn_L");
@@ -170,7 +171,8 @@ namespace Game.Tests
 					if (!panel.active) UICamera.StandInClick(gauge);
 					return panel.ready && Drawn(rows.GetValue(panel)) != null && Drawn(rows.GetValue(panel)).Count == 4;
 				}, 30f));
-				UICamera.StandInClick(Drawn(rows.GetValue(panel))[0].transform.Find("button").gameObject);
+				// The recovery panel is the second object named shoppanel.
+				Play("tap " + UI_ROOT + "shoppanel[2]/animation/Shop_List/Scroll View/Grid_AP/Shop_AP(Clone)/button");
 				TapDialog(run, "com_btn_L");
 
 				int ap = max * TBDBManager.Instance._itemParamAccessor.get_values(5, 1) / 100;

@@ -1,4 +1,4 @@
-// Stands in for the project's missing CardUtility (global): card levels, prices and effects, and their display names.
+// CardUtility (global): card levels, prices and effects, and their display names.
 // The formulas are not in the code: levels, grow items and prices are computed from master-table values in
 // data/ (common keys 40-43, the grow items' ItemParam values); effects stay bare (no card-to-effect column).
 

@@ -1,4 +1,4 @@
-// Stands in for the project's missing CharaCostumeData (global): which costume a character wears, and its stand bundles.
+// CharaCostumeData (global): which costume a character wears, and its stand bundles.
 
 /// <summary>
 /// A costume comes from the costume card equipped on the character (CardParam costume), else the

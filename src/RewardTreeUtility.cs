@@ -1,4 +1,4 @@
-// Stands in for the project's missing RewardTreeUtility (global): names and ids of reward tree square rewards.
+// RewardTreeUtility (global): names and ids of reward tree square rewards.
 
 /// <summary>
 /// Reads a square's reward (category, type) from the square table. Categories: items 2-6, 13,

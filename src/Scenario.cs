@@ -1,4 +1,4 @@
-// Stands in for the missing scenario player that owns a ScenarioTask and the panels it draws on.
+// The scenario player that owns a ScenarioTask and the panels it draws on.
 using System.Collections.Generic;
 using brivovio;
 

@@ -1,4 +1,4 @@
-// Stands in for the missing scenario constants that ScenarioTask names.
+// The scenario constants that ScenarioTask uses.
 
 /// <summary>
 /// ScenarioTask's state indexes; READ_TASK reads the next task slot.

@@ -1,4 +1,4 @@
-// Stands in for the missing scenario script holder that ScenarioTask reads.
+// The scenario script holder that ScenarioTask reads.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;

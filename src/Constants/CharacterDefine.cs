@@ -1,4 +1,4 @@
-// Stands in for the project's missing CharacterDefine and ColorId (global): character release and word colour values.
+// CharacterDefine and ColorId (global): character release and word colour values.
 
 public static class CharacterDefine
 {

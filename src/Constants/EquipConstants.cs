@@ -1,4 +1,4 @@
-// Stands in for the project's missing equipment and card constants (global): message ids, key-value table keys, item ids, tween groups.
+// Equipment and card constants (global): message ids, key-value table keys, item ids, tween groups.
 // Values marked "inferred" are not in the code; they only have to agree with data/.
 
 /// <summary>funcParam ids of the card effect table (_cardEffectFuncParamAccessor). Inferred: the

@@ -1,4 +1,4 @@
-// Stands in for the missing in-game constant classes that the HUD panels name.
+// The in-game constant classes that the HUD panels use.
 
 /// <summary>
 /// Tween groups of the in-game prefabs.

@@ -1,4 +1,4 @@
-// Stands in for the missing out-game constant classes that the panels name.
+// The out-game constant classes that the panels use.
 
 public static class CharaCall
 {

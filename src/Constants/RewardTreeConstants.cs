@@ -1,5 +1,5 @@
-// Stands in for the project's missing reward constants (global): reward categories, tree square types and conditions.
-// Values marked "inferred" are not in the code; they only have to agree with data/ and the server stand-in.
+// Reward constants (global): reward categories, tree square types and conditions.
+// Values marked "inferred" are not in the code; they only have to agree with data/ and stubs/GameServer.
 
 /// <summary>Reward category ids (reward tree squares, shop product sets). Items are 4 and cards
 /// 14, as the reward dialogs use them; the others are inferred free ids.</summary>

@@ -1,4 +1,4 @@
-// Stands in for the missing sound label classes that panels pass to SoundManager.PlaySE (1 decide, 2 cancel, 3 dialog).
+// The sound label classes that panels pass to SoundManager.PlaySE (1 decide, 2 cancel, 3 dialog).
 
 public enum SE
 {

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table AssetBundleFile (asset-bundle label -> bundle path).
+// Accessor of the master table AssetBundleFile (asset-bundle label -> bundle path).
 namespace DBaccessor
 {
 	public class AssetBundleFile_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table BeginnerMissionParam (row = beginner mission id).
+// Accessor of the master table BeginnerMissionParam (row = beginner mission id).
 namespace DBaccessor
 {
 	public class BeginnerMissionParam_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table CardEffectFuncParam (row = card effect parameter).
+// Accessor of the master table CardEffectFuncParam (row = card effect parameter).
 namespace DBaccessor
 {
 	public class CardEffectFuncParam_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table CardEffectFunc (row = card effect function).
+// Accessor of the master table CardEffectFunc (row = card effect function).
 namespace DBaccessor
 {
 	public class CardEffectFunc_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table CardParam (row = card id).
+// Accessor of the master table CardParam (row = card id).
 namespace DBaccessor
 {
 	public class CardParam_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table CharacterCostume (row = costume id).
+// Accessor of the master table CharacterCostume (row = costume id).
 namespace DBaccessor
 {
 	public class CharacterCostume_accessor : TableAccessorBase

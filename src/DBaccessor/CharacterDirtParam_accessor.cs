@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table CharacterDirtParam (row = dirt table id; dirtTables holds the 60 cells).
+// Accessor of the master table CharacterDirtParam (row = dirt table id; dirtTables holds the 60 cells).
 namespace DBaccessor
 {
 	public class CharacterDirtParam_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table CharacterExpTable (bond exp per level).
+// Accessor of the master table CharacterExpTable (bond exp per level).
 namespace DBaccessor
 {
 	public class CharacterExpTable_accessor : TableAccessorBase

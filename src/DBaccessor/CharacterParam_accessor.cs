@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table CharacterParam (row = character id).
+// Accessor of the master table CharacterParam (row = character id).
 namespace DBaccessor
 {
 	public class CharacterParam_accessor : TableAccessorBase

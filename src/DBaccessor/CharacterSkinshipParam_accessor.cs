@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table CharacterSkinshipParam (touch reactions).
+// Accessor of the master table CharacterSkinshipParam (touch reactions).
 namespace DBaccessor
 {
 	public class CharacterSkinshipParam_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table CharacterUnlock (row = unlock condition).
+// Accessor of the master table CharacterUnlock (row = unlock condition).
 namespace DBaccessor
 {
 	public class CharacterUnlock_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table CharacterVoice (row = voice table; cells are sound labels).
+// Accessor of the master table CharacterVoice (row = voice table; cells are sound labels).
 namespace DBaccessor
 {
 	public class CharacterVoice_accessor : TableAccessorBase

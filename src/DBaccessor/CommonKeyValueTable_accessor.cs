@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table CommonKeyValueTable (row = key). Callers pass the key as int or uint.
+// Accessor of the master table CommonKeyValueTable (row = key). Callers pass the key as int or uint.
 namespace TBdb
 {
 	public class _CommonKeyValueTableAccesser : DBaccessor.TableAccessorBase

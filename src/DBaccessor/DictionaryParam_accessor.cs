@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table DictionaryParam (row = dictionary entry; word = word ids ended by 0).
+// Accessor of the master table DictionaryParam (row = dictionary entry; word = word ids ended by 0).
 namespace DBaccessor
 {
 	public class DictionaryParam_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table DifficultyTable (row = difficulty id).
+// Accessor of the master table DifficultyTable (row = difficulty id).
 namespace DBaccessor
 {
 	public class DifficultyTable_accessor : TableAccessorBase

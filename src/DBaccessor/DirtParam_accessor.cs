@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table DirtParam (row = dirt level).
+// Accessor of the master table DirtParam (row = dirt level).
 namespace DBaccessor
 {
 	public class DirtParam_accessor : TableAccessorBase

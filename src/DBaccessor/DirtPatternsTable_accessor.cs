@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table DirtPatternsTable (row = dirt pattern).
+// Accessor of the master table DirtPatternsTable (row = dirt pattern).
 namespace DBaccessor
 {
 	public class DirtPatternsTable_accessor : TableAccessorBase

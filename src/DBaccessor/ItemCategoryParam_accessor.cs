@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table ItemCategoryParam (row = item category).
+// Accessor of the master table ItemCategoryParam (row = item category).
 namespace DBaccessor
 {
 	public class ItemCategoryParam_accessor : TableAccessorBase

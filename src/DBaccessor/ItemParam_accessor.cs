@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table ItemParam (row = item id).
+// Accessor of the master table ItemParam (row = item id).
 namespace DBaccessor
 {
 	public class ItemParam_accessor : TableAccessorBase

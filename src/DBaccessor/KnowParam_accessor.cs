@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table KnowParam (row = know task id).
+// Accessor of the master table KnowParam (row = know task id).
 namespace DBaccessor
 {
 	public class KnowParam_accessor : TableAccessorBase

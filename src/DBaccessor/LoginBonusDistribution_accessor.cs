@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table LoginBonusDistribution (row = login bonus reward).
+// Accessor of the master table LoginBonusDistribution (row = login bonus reward).
 namespace DBaccessor
 {
 	public class LoginBonusDistribution_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table LoginBonusTable (row = login bonus event id).
+// Accessor of the master table LoginBonusTable (row = login bonus event id).
 namespace DBaccessor
 {
 	public class LoginBonusTable_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table MessageGroup (message group -> asset-bundle label per language).
+// Accessor of the master table MessageGroup (message group -> asset-bundle label per language).
 namespace DBaccessor
 {
 	public class MessageGroup_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table MissionWordParam (row = mission word record; words = dictionary row per colour).
+// Accessor of the master table MissionWordParam (row = mission word record; words = dictionary row per colour).
 namespace DBaccessor
 {
 	public class MissionWordParam_accessor : TableAccessorBase

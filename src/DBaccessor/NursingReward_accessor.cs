@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table NursingReward (row = thanks reward).
+// Accessor of the master table NursingReward (row = thanks reward).
 namespace DBaccessor
 {
 	public class NursingReward_accessor : TableAccessorBase

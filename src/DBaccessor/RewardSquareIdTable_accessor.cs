@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table RewardSquareIdTable (row = square label (row 0 unused)).
+// Accessor of the master table RewardSquareIdTable (row = square label (row 0 unused)).
 namespace DBaccessor
 {
 	public class RewardSquareIdTable_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table RewardTreeInfoTable (row = tree id (row 0 unused)).
+// Accessor of the master table RewardTreeInfoTable (row = tree id (row 0 unused)).
 namespace DBaccessor
 {
 	public class RewardTreeInfoTable_accessor : TableAccessorBase

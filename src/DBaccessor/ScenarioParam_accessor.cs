@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table ScenarioParam (scenario task codes and resources).
+// Accessor of the master table ScenarioParam (scenario task codes and resources).
 namespace DBaccessor
 {
 	public class ScenarioParam_accessor : TableAccessorBase

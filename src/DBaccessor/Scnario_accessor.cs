@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table Scnario (row = story episode).
+// Accessor of the master table Scnario (row = story episode).
 namespace DBaccessor
 {
 	public class Scnario_accessor : TableAccessorBase

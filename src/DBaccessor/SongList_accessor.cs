@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table SongList (row = song).
+// Accessor of the master table SongList (row = song).
 namespace DBaccessor
 {
 	public class SongList_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table SoundLabel (sound label -> asset-bundle label).
+// Accessor of the master table SoundLabel (sound label -> asset-bundle label).
 namespace DBaccessor
 {
 	public class SoundLabel_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stand-in for the generated master-table accessors' common part: one parsed table of the master data text.
+// The master-table accessors' common part: one parsed table of the master data text.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

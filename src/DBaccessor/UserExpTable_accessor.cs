@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table UserExpTable (row = user level).
+// Accessor of the master table UserExpTable (row = user level).
 namespace DBaccessor
 {
 	public class UserExpTable_accessor : TableAccessorBase

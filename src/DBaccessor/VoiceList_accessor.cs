@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table VoiceList (row = voice of the status screen).
+// Accessor of the master table VoiceList (row = voice of the status screen).
 namespace DBaccessor
 {
 	public class VoiceList_accessor : TableAccessorBase

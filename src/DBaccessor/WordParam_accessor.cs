@@ -1,4 +1,4 @@
-// Stand-in for the generated accessor of the master table WordParam (row = word id).
+// Accessor of the master table WordParam (row = word id).
 namespace DBaccessor
 {
 	public class WordParam_accessor : TableAccessorBase

@@ -1,4 +1,4 @@
-// Stands in for the missing login bonus helpers that UserInfoManger and LoginBonusWindow name.
+// The login bonus helpers that UserInfoManger and LoginBonusWindow use.
 using brivovio;
 namespace GameInfo
 {

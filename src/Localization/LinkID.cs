@@ -1,4 +1,4 @@
-// Stands in for the missing message id table that StatusWindow names.
+// The message id table that StatusWindow uses.
 namespace Localization
 {
 	public static class Message

@@ -1,4 +1,4 @@
-// Stands in for the missing options flow (FlowID.Option) and its account-transfer steps.
+// The options flow (FlowID.Option) and its account-transfer steps.
 using System;
 using brivovio;
 using Caltenex.WebNetwork;

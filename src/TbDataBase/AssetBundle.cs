@@ -1,4 +1,4 @@
-// Stands in for the project's missing TbDataBase.AssetBundle: asset bundle labels the gacha panels load by name.
+// TbDataBase.AssetBundle: asset bundle labels the gacha panels load by name.
 namespace TbDataBase
 {
 	public static class AssetBundle

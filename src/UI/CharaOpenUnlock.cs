@@ -1,4 +1,4 @@
-// Stands in for the missing owner of StatusWindow's unlock callback: the unit release request and the CharaOpenPanel reveal after it.
+// The owner of StatusWindow's unlock callback: the unit release request and the CharaOpenPanel reveal after it.
 using System.Collections;
 using brivovio;
 using Caltenex.WebNetwork;

@@ -1,4 +1,4 @@
-// Stands in for the missing server constants that the event reward and formation panels name.
+// The server constants that the event reward and formation panels use.
 namespace WebNetwork
 {
 	public static class ConstValue

@@ -1,4 +1,4 @@
-// Stand-in for the project's master data manager: loads the table asset and builds the DBaccessor accessors.
+// The master data manager: loads the table asset and builds the DBaccessor accessors.
 // Callers name it both as brivovio.TBDBManager and, in files without `using brivovio;`, as plain
 // TBDBManager; this alias makes both spellings the one class (and one TBsingleton instance).
 global using TBDBManager = brivovio.TBDBManager;

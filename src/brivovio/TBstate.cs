@@ -1,4 +1,4 @@
-// Stands in for the project's missing brivovio.TBstate<T>: one state of a TBstateMachine<T>.
+// brivovio.TBstate<T>: one state of a TBstateMachine<T>.
 namespace brivovio
 {
 	/// <summary>

@@ -1,4 +1,4 @@
-// Stands in for the project's missing brivovio.TBstateMachine<T>: runs the current TBstate<T> of its owner.
+// brivovio.TBstateMachine<T>: runs the current TBstate<T> of its owner.
 namespace brivovio
 {
 	/// <summary>

@@ -1,4 +1,4 @@
-// Stands in for the missing character list id that TopPanel compares deck slots with.
+// The character list id that TopPanel compares deck slots with.
 namespace wvcore
 {
 	public enum CHARALIST_ID

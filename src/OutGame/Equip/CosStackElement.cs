@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.Main.CosStackElement: the element of the costume card list.
+// OutGame.Equip.Main.CosStackElement: the element of the costume card list.
 namespace OutGame.Equip
 {
 	using Caltenex.WebNetwork;

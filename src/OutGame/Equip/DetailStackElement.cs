@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.Main.DetailStackElement: the element of the card detail window.
+// OutGame.Equip.Main.DetailStackElement: the element of the card detail window.
 namespace OutGame.Equip
 {
 	namespace Main

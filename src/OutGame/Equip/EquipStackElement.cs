@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.Main.EquipStackElement: the element of the card list that fills the equip slots.
+// OutGame.Equip.Main.EquipStackElement: the element of the card list that fills the equip slots.
 namespace OutGame.Equip
 {
 	using Caltenex.WebNetwork;

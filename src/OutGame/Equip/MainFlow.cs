@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.MainFlow: the equip flow that FlowFactory creates.
+// OutGame.Equip.MainFlow: the equip flow that FlowFactory creates.
 namespace OutGame.Equip
 {
 	/// <summary>

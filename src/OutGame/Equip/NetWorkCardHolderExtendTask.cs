@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.NetWorkCardHolderExtendTask: the card holder extension request.
+// OutGame.Equip.NetWorkCardHolderExtendTask: the card holder extension request.
 using Caltenex.WebNetwork;
 
 namespace OutGame.Equip

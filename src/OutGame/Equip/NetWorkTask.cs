@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.NetWorkTask: base of the equip screen's request tasks.
+// OutGame.Equip.NetWorkTask: base of the equip screen's request tasks.
 using Caltenex.WebNetwork;
 
 namespace OutGame.Equip

@@ -1,4 +1,4 @@
-// Stands in for the project's missing task of ApiUnitChangeDeck: the request that sets a character's card slots and costume card.
+// The task of ApiUnitChangeDeck: the request that sets a character's card slots and costume card.
 using System;
 using System.Collections.Generic;
 using Caltenex.WebNetwork;

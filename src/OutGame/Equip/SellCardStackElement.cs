@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.Main.SellCardStackElement: the element of the card sell window.
+// OutGame.Equip.Main.SellCardStackElement: the element of the card sell window.
 namespace OutGame.Equip
 {
 	using Caltenex.WebNetwork;

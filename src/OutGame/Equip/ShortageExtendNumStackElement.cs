@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.Main.ShortageExtendNumStackElement: the dialog shown when the diamonds for a holder extension are short.
+// OutGame.Equip.Main.ShortageExtendNumStackElement: the dialog shown when the diamonds for a holder extension are short.
 namespace OutGame.Equip
 {
 	namespace Main

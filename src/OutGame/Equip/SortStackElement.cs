@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.Main.SortStackElement: the element of the sort window.
+// OutGame.Equip.Main.SortStackElement: the element of the sort window.
 namespace OutGame.Equip
 {
 	using UI.Equip.Sort;

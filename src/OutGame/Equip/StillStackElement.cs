@@ -1,4 +1,4 @@
-// Stands in for the project's missing still-art element of the equip screen: the card's still art, closed by a tap.
+// The still-art element of the equip screen: the card's still art, closed by a tap.
 namespace OutGame.Equip
 {
 	namespace Main

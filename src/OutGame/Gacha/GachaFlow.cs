@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Gacha.GachaFlow: the gacha screen's flow.
+// OutGame.Gacha.GachaFlow: the gacha screen's flow.
 using System.Collections.Generic;
 using brivovio;
 using Caltenex.WebNetwork;

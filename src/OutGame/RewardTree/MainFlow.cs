@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.RewardTree.MainFlow: the reward tree screen's flow.
+// OutGame.RewardTree.MainFlow: the reward tree screen's flow.
 using brivovio;
 using Caltenex.WebNetwork;
 using Flow;

@@ -1,4 +1,4 @@
-// Stands in for the missing shop flow (FlowID.Shop) that drives UI.ShopPanel.
+// The shop flow (FlowID.Shop) that drives UI.ShopPanel.
 using System.Collections.Generic;
 using brivovio;
 using Caltenex.WebNetwork;

@@ -1,4 +1,4 @@
-// Stands in for the missing story flow (FlowID.Story, StoryMain, StoryBoy, StoryEvent): the story lists and the reading of a story.
+// The story flow (FlowID.Story, StoryMain, StoryBoy, StoryEvent): the story lists and the reading of a story.
 using System;
 using System.Collections.Generic;
 using brivovio;

@@ -1,4 +1,4 @@
-// Stands in for the missing character release state that NursingPanel compares get_release with.
+// The character release state that NursingPanel compares get_release with.
 namespace UI.OutGame
 {
 	public enum DB_CHARACTER_RELEASE

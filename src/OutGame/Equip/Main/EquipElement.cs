@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.Main.EquipElement: base of the equip screen's stack elements.
+// OutGame.Equip.Main.EquipElement: base of the equip screen's stack elements.
 using brivovio;
 
 namespace OutGame.Equip.Main

@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.Main.MainFlow: the equip screen's flow, owner of its stack elements.
+// OutGame.Equip.Main.MainFlow: the equip screen's flow, owner of its stack elements.
 using System.Collections.Generic;
 using brivovio;
 using Caltenex.WebNetwork;

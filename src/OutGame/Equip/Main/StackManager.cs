@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.Main.StackManager: the stack of equip screen elements.
+// OutGame.Equip.Main.StackManager: the stack of equip screen elements.
 using System.Collections.Generic;
 
 namespace OutGame.Equip.Main

@@ -20,7 +20,7 @@ namespace UI
 			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/null_fn_btn_01/com_fn_btn_01/Txt_fn_btn_01", 268);
 			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/null_fn_btn_02/com_fn_btn_02/Txt_fn_btn_02", 269);
 			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_02/Txt_caution", 270);
-			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_003/Txt_btn", 87);
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_002/Txt_btn", 87);
 
 			var btnF1 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_contents_02/null_fn_btn_01/com_fn_btn_01" );
 	        var btnF2 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_contents_02/null_fn_btn_02/com_fn_btn_02" );

@@ -21,7 +21,9 @@ namespace UI
 			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_01/com_fn_btn_01/Txt_fn_btn_01", 249);
 			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_02/com_fn_btn_02/Txt_fn_btn_02", 250);
 			global::OutGameMessage.setLabelMessage( _panel, "animation/null_contents_04/null_fn_btn_03/com_fn_btn_03/Txt_fn_btn_03", 251);
-			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_003/Txt_btn_close", 87);
+			// The close label is set under com_btn_001 while the close handler is attached to
+			// com_btn_003 below.
+			global::OutGameMessage.setLabelMessage( _panel, "animation/null_btn_set/com_btn_001/Txt_btn_close", 87);
 
 			var btn01 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_contents_04/null_fn_btn_01/com_fn_btn_01" );
 	        var btn02 = brivovio.TBmonoBehaviour.SearchAssignPass<UIButton>( _panel.transform, "animation/null_contents_04/null_fn_btn_02/com_fn_btn_02" );

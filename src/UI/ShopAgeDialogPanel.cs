@@ -88,10 +88,9 @@ namespace UI
 			_textDay = _goDay.GetComponent<UILabel>();
 			_textDay.maxLineCount = 1;
 
-			// No date until the user enters one, so a field left empty never sends a default.
-			year = 0;
-			month = 0;
-			day = 0;
+			year = 2017;
+			month = 1;
+			day = 1;
 
 			// The inputs are added at runtime onto the label objects found above, so each input
 			// drives the label on its own object.

@@ -447,8 +447,9 @@ public class OutGameManager : TBsingleton<OutGameManager> {
 					_recoveryCountdown = (int)nt;
 					--t;
 				} else {
-					_recoveryCountdown = Mathf.Clamp( (float)( nt % apUpTime ), 0f, apUpTime );
-					int c = (int)( nt / apUpTime ) + 1;
+					// On a whole multiple the next point is a full period away, not due now.
+					_recoveryCountdown = Mathf.Clamp( (float)( ( nt - 1 ) % apUpTime + 1 ), 0f, apUpTime );
+					int c = (int)( ( nt - 1 ) / apUpTime ) + 1;
 					t -= c;
 				}
 			}

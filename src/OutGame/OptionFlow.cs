@@ -470,17 +470,7 @@ namespace OutGame
 
 		private void OnErrorClose()
 		{
-			switch (_errorControl) {
-			case 0:
-				_errorClose();
-				break;
-			case 2:
-				Leave(FlowIDs.FlowID.MainMenu);
-				break;
-			default:
-				Leave(FlowIDs.FlowID.ToTitle);
-				break;
-			}
+			FlowNetwork.ErrorClose(_errorControl, _errorClose, Leave);
 		}
 
 		private void OnItemList(ApiItemList api)

@@ -132,11 +132,7 @@ namespace OutGame
 		private void Request<T>(T api, Action<T> callback) where T : ApiCore
 		{
 			_state = State.Wait;
-			ConnectingAnime.Instance.Play(true);
-			TaskWorker.Instance.AddTask(api.Connecting<T>((T res) => {
-				ConnectingAnime.Instance.Stop();
-				callback(res);
-			}), false);
+			FlowNetwork.Request(api, () => true, callback);
 		}
 
 		private void Refused(ApiCore.ResponseCore response, Action onRefused)

@@ -113,18 +113,7 @@ namespace UI
 		private void ErrorDialogClose(long controlCode)
 		{
 			_busy = false;
-			switch ((ApiCore.NetWorkReturnStatusCode)controlCode)
-			{
-				case ApiCore.NetWorkReturnStatusCode.Continue:
-					break;
-				case ApiCore.NetWorkReturnStatusCode.DisposeCloseAndIntroInit:
-					TBflowManager.Instance.ReturnFlow(FlowIDs.FlowID.MainMenu);
-					break;
-				default:
-					TBflowManager.Instance.nextFlowID = FlowIDs.FlowID.ToTitle;
-					TBflowManager.Instance.JumpFlow();
-					break;
-			}
+			global::OutGame.FlowNetwork.ErrorClose(controlCode, () => { }, () => TBflowManager.Instance.ReturnFlow(FlowIDs.FlowID.MainMenu), () => { });
 		}
 	}
 }

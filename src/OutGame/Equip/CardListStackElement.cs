@@ -81,19 +81,13 @@ namespace OutGame.Equip
 							ApiUnitChangeDeck api = CreateDeckApi(chara);
 							_task = new NetWorkUnitChangeDeckTask(api);
 							SetListLock(true);
-							TaskWorker.Instance.AddTask(api.Connecting<ApiUnitChangeDeck>(_task.Response));
-							SetNetworkTapLock(_task);
+							Send(api, _task);
 							_step = Step.NetworkWait;
 							_state = State.Step;
 						}
 						break;
 					case Step.NetworkWait:
-						if (_task == null)
-						{
-							_state = State.Update;
-							return;
-						}
-						if (_task.IsNetworkEnd)
+						if (NetworkEnded(_task))
 						{
 							SetListLock(false);
 							if (!_task.IsNetworkSucessed)

@@ -56,18 +56,12 @@ namespace OutGame.Equip
 							// SetRequest(int[]).
 							ApiCardExchange api = new ApiCardExchange(string.Join(",", _card_data_ids));
 							_task = new NetWorkCardSellTask(api);
-							TaskWorker.Instance.AddTask(api.Connecting<ApiCardExchange>(_task.Response));
-							SetNetworkTapLock(_task);
+							Send(api, _task);
 							_step = Step.NetworkWait;
 						}
 						break;
 					case Step.NetworkWait:
-						if (_task == null)
-						{
-							_state = State.Update;
-							return;
-						}
-						if (_task.IsNetworkEnd)
+						if (NetworkEnded(_task))
 						{
 							SetCallbacks(false);
 							SellCardWinIns.Show(true);

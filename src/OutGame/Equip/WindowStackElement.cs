@@ -74,6 +74,24 @@ namespace OutGame.Equip
 				return State.End;
 			}
 
+			/// <summary>Sends the request; task takes its reply, and taps wait for it.</summary>
+			protected void Send(ApiCore api, NetWorkTask task)
+			{
+				TaskWorker.Instance.AddTask(api.Connecting<ApiCore>(task.Response));
+				SetNetworkTapLock(task);
+			}
+
+			/// <summary>Whether task's reply has come; with no task the window takes taps again.</summary>
+			protected bool NetworkEnded(NetWorkTask task)
+			{
+				if (task == null)
+				{
+					_state = State.Update;
+					return false;
+				}
+				return task.IsNetworkEnd;
+			}
+
 			/// <summary>Back or close: hides the window before the element pops.</summary>
 			protected virtual void Close()
 			{
@@ -156,18 +174,7 @@ namespace OutGame.Equip
 			/// <summary>control_code 0 stays (Invalid), 1 goes to the title, 2 to the main menu, others to the title.</summary>
 			private void ErrorDlgClose()
 			{
-				switch (Reply.control_code)
-				{
-					case (long)NetWorkElement.ERROR_TYPE.ERROR_SAME:
-						_error_flow = FlowIDs.FlowID.Invalid;
-						break;
-					case (long)NetWorkElement.ERROR_TYPE.ERROR_TO_MAIN:
-						_error_flow = FlowIDs.FlowID.MainMenu;
-						break;
-					default:
-						_error_flow = FlowIDs.FlowID.ToTitle;
-						break;
-				}
+				FlowNetwork.ErrorClose(Reply.control_code, () => _error_flow = FlowIDs.FlowID.Invalid, to => _error_flow = to);
 				_state = StateAfterError();
 				SoundManager.Instance.PlaySE(2);
 			}

@@ -527,20 +527,7 @@ namespace OutGame.Gacha
 
 		private void ErrorDialogClose(long controlCode, System.Action stay)
 		{
-			switch ((ApiCore.NetWorkReturnStatusCode)controlCode)
-			{
-				case ApiCore.NetWorkReturnStatusCode.Continue:
-					stay();
-					break;
-				case ApiCore.NetWorkReturnStatusCode.DisposeCloseAndIntroInit:
-					ReturnHome();
-					break;
-				default:
-					_state = STATE.END;
-					TBflowManager.Instance.nextFlowID = FlowIDs.FlowID.ToTitle;
-					TBflowManager.Instance.JumpFlow();
-					break;
-			}
+			FlowNetwork.ErrorClose(controlCode, stay, ReturnHome, () => _state = STATE.END);
 		}
 		#endregion
 	}

@@ -101,9 +101,7 @@ namespace OutGame.MainMenu
 		private FlowIDs.FlowID _leaveTo;
 
 		private ApiCore _reply;
-		private ushort _errorMessageId;
-		private string _errorResultCode;
-		private long _errorControlCode;
+		private ApiCore.ResponseCore _error;
 
 		private List<NwoPresentList> _presents;
 		private List<NwoReceiptedData> _received;
@@ -312,7 +310,7 @@ namespace OutGame.MainMenu
 			case State.NoticeOpen:
 				break;
 			case State.ErrorDialog:
-				if (UIDialogManager.Instance.CreateDialog(UIDialogManager.DialogType.Button_Ok, MessageManager.Instance.GetMessage(MSG_ERROR_TITLE), ApiCore.GetNetworkErrorMessage(_errorMessageId, _errorResultCode), OnErrorClose))
+				if (UIDialogManager.Instance.CreateDialog(UIDialogManager.DialogType.Button_Ok, MessageManager.Instance.GetMessage(MSG_ERROR_TITLE), ApiCore.GetNetworkErrorMessage(_error.message_id, _error.result_code), OnErrorClose))
 				{
 					_state = State.WaitErrorDialog;
 				}
@@ -535,16 +533,8 @@ namespace OutGame.MainMenu
 
 		private void Request<T>(T api, Action<T> callback) where T : ApiCore
 		{
-			ConnectingAnime.Instance.Play(true);
 			_reply = null;
-			TaskWorker.Instance.AddTask(api.Connecting<T>((T res) => {
-				ConnectingAnime.Instance.Stop();
-				// A reply that comes after the flow was freed is dropped.
-				if (_state != State.None)
-				{
-					callback(res);
-				}
-			}), false);
+			FlowNetwork.Request(api, () => _state != State.None, callback);
 		}
 
 		private ApiCore TakeReply()
@@ -556,9 +546,7 @@ namespace OutGame.MainMenu
 
 		private void ShowError(ApiCore.ResponseCore response, State back)
 		{
-			_errorMessageId = response.message_id;
-			_errorResultCode = response.result_code;
-			_errorControlCode = response.control_code;
+			_error = response;
 			_errorBack = back;
 			_state = State.ErrorDialog;
 		}
@@ -569,21 +557,11 @@ namespace OutGame.MainMenu
 		/// </summary>
 		private void OnErrorClose()
 		{
-			FlowIDs.FlowID to;
-			switch (_errorControlCode)
-			{
-			case 0: to = FlowIDs.FlowID.Invalid; break;
-			case 2: to = FlowIDs.FlowID.MainMenu; break;
-			default: to = FlowIDs.FlowID.ToTitle; break;
-			}
-			if (to == FlowIDs.FlowID.Invalid)
-			{
-				_state = _errorBack;
-				return;
-			}
-			HideSubWindows();
-			_state = State.Idle;
-			Leave(to);
+			FlowNetwork.ErrorClose(_error.control_code, () => _state = _errorBack, to => {
+				HideSubWindows();
+				_state = State.Idle;
+				Leave(to);
+			});
 		}
 
 		private void HideSubWindows()

@@ -92,9 +92,7 @@ namespace OutGame.Nursing
 		private Action _answer;
 		private bool _answered;
 
-		private ushort _errorMessageId;
-		private string _errorResultCode;
-		private long _errorControlCode;
+		private ApiCore.ResponseCore _error;
 		private bool _errorLeave;
 
 		public NursingFlow()
@@ -148,7 +146,7 @@ namespace OutGame.Nursing
 				}
 				break;
 			case State.ErrorDialog:
-				if (UIDialogManager.Instance.CreateDialog(UIDialogManager.DialogType.Button_Ok, MessageManager.Instance.GetMessage(MSG_ERROR_TITLE), ApiCore.GetNetworkErrorMessage(_errorMessageId, _errorResultCode), OnErrorClose))
+				if (UIDialogManager.Instance.CreateDialog(UIDialogManager.DialogType.Button_Ok, MessageManager.Instance.GetMessage(MSG_ERROR_TITLE), ApiCore.GetNetworkErrorMessage(_error.message_id, _error.result_code), OnErrorClose))
 				{
 					_state = State.WaitErrorDialog;
 				}
@@ -336,7 +334,7 @@ namespace OutGame.Nursing
 				api.SetTutorialFlag(1);
 			}
 			_state = State.Busy;
-			Request(api, OnCare);
+			FlowNetwork.Request(api, () => _state != State.None, OnCare);
 		}
 
 		private void OnCare(ApiNursingCare api)
@@ -382,7 +380,7 @@ namespace OutGame.Nursing
 			UserInfoManger.CHAR_DATA charData = _panel.getCurrentCharData();
 			_panel.returnBoyStart();
 			_state = State.Busy;
-			Request(new ApiNursingRestore(charData.id), OnRestore);
+			FlowNetwork.Request(new ApiNursingRestore(charData.id), () => _state != State.None, OnRestore);
 		}
 
 		private void OnRestore(ApiNursingRestore api)
@@ -466,19 +464,6 @@ namespace OutGame.Nursing
 		//--------------------
 		// Network
 
-		private void Request<T>(T api, Action<T> callback) where T : ApiCore
-		{
-			ConnectingAnime.Instance.Play(true);
-			TaskWorker.Instance.AddTask(api.Connecting<T>((T res) => {
-				ConnectingAnime.Instance.Stop();
-				// A reply that comes after the flow was freed is dropped.
-				if (_state != State.None)
-				{
-					callback(res);
-				}
-			}), false);
-		}
-
 		/// <summary>
 		/// The user record (AP, care count) and, when sent, the items.
 		/// </summary>
@@ -494,9 +479,7 @@ namespace OutGame.Nursing
 
 		private void ShowError(ApiCore.ResponseCore response, bool leave)
 		{
-			_errorMessageId = response.message_id;
-			_errorResultCode = response.result_code;
-			_errorControlCode = response.control_code;
+			_error = response;
 			_errorLeave = leave;
 			_state = State.ErrorDialog;
 		}
@@ -507,9 +490,7 @@ namespace OutGame.Nursing
 		/// </summary>
 		private void OnErrorClose()
 		{
-			switch (_errorControlCode)
-			{
-			case 0:
+			FlowNetwork.ErrorClose(_error.control_code, () => {
 				if (_errorLeave)
 				{
 					Leave(FlowIDs.FlowID.MainMenu);
@@ -518,14 +499,7 @@ namespace OutGame.Nursing
 				{
 					_state = State.Idle;
 				}
-				break;
-			case 2:
-				Leave(FlowIDs.FlowID.MainMenu);
-				break;
-			default:
-				Leave(FlowIDs.FlowID.ToTitle);
-				break;
-			}
+			}, Leave);
 		}
 	}
 }

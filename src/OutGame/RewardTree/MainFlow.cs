@@ -92,18 +92,7 @@ namespace OutGame.RewardTree
 		private void OnErrorDialogClose()
 		{
 			SoundManager.Instance.PlaySE(2);
-			switch (_tree_list_api._response.control_code)
-			{
-				case 0:
-					_phase = Phase.TreeListRequest;
-					break;
-				case 2:
-					BackFromWindow(FlowIDs.FlowID.MainMenu);
-					break;
-				default:
-					BackFromWindow(FlowIDs.FlowID.ToTitle);
-					break;
-			}
+			FlowNetwork.ErrorClose(_tree_list_api._response.control_code, () => _phase = Phase.TreeListRequest, BackFromWindow);
 		}
 
 		/// <summary>

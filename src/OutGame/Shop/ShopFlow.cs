@@ -503,20 +503,7 @@ namespace OutGame.Shop
 
 		private void errorDialogClose(long controlCode)
 		{
-			switch ((ApiCore.NetWorkReturnStatusCode)controlCode)
-			{
-				case ApiCore.NetWorkReturnStatusCode.Continue:
-					unlockControl();
-					break;
-				case ApiCore.NetWorkReturnStatusCode.DisposeCloseAndIntroInit:
-					returnHome();
-					break;
-				default:
-					_state = STATE.END;
-					TBflowManager.Instance.nextFlowID = FlowIDs.FlowID.ToTitle;
-					TBflowManager.Instance.JumpFlow();
-					break;
-			}
+			FlowNetwork.ErrorClose(controlCode, unlockControl, returnHome, () => _state = STATE.END);
 		}
 		#endregion
 	}

@@ -93,10 +93,7 @@ namespace OutGame.Story
 		/// </summary>
 		private Dictionary<int, int> _readData = new Dictionary<int, int>();
 
-		private ApiCore _reply;
-		private int _errorMessageId;
-		private string _errorResultCode;
-		private long _errorControlCode;
+		private ApiCore.ResponseCore _error;
 		private State _errorBack;
 
 		private int _readRow;
@@ -117,7 +114,6 @@ namespace OutGame.Story
 			_state = State.WaitList;
 			_listPanel = ListPanel.None;
 			_readData.Clear();
-			_reply = null;
 			_scenario = null;
 			_fadePnl = null;
 			_fadeHandle = null;
@@ -132,7 +128,7 @@ namespace OutGame.Story
 			ShowCommon(true);
 
 			Kpi.KpiManager.sendKPI(Kpi.KpiManager.EVENT.StoryOpen);
-			Request(new ApiStoryList(), (ApiStoryList api) => _reply = api);
+			FlowNetwork.Request(new ApiStoryList(), () => _state != State.None, OnStoryList);
 			return true;
 		}
 
@@ -140,40 +136,6 @@ namespace OutGame.Story
 		{
 			switch (_state)
 			{
-			case State.WaitList:
-				{
-					ApiStoryList api = TakeReply() as ApiStoryList;
-					if (api == null)
-					{
-						break;
-					}
-					if (api.Result != ApiStoryList.RESULT_CODE.SUCCESS)
-					{
-						// With no list there is nothing to stay on: a stay goes back home.
-						ShowError(api._response, State.None);
-						break;
-					}
-					SetStoryList(api._response.respace.story_list);
-					_state = State.List;
-					OpenStart();
-					break;
-				}
-			case State.WaitRead:
-				{
-					ApiStoryRead api = TakeReply() as ApiStoryRead;
-					if (api == null)
-					{
-						break;
-					}
-					if (api.Result != ApiStoryRead.RESULT_CODE.SUCCESS)
-					{
-						ShowError(api._response, State.List);
-						break;
-					}
-					ApplyRead(api._response);
-					StartScenario();
-					break;
-				}
 			case State.LoadScenario:
 				{
 					int errorno;
@@ -213,8 +175,8 @@ namespace OutGame.Story
 			case State.ErrorDialog:
 				{
 					UIDialogManager.NetworkDialogConfig config = new UIDialogManager.NetworkDialogConfig.Builder(UIDialogManager.DialogType.Button_Ok)
-						.messageId((ushort)_errorMessageId)
-						.resultCode(_errorResultCode)
+						.messageId(_error.message_id)
+						.resultCode(_error.result_code)
 						.btnMessageId(MSG_OK)
 						.callback(OnErrorClose)
 						.build();
@@ -505,7 +467,31 @@ namespace OutGame.Story
 			int episode = TBDBManager.Instance._scnarioAccessor.get_uid(row);
 			Kpi.KpiManager.sendKPI(Kpi.KpiManager.EVENT.StoryReadStart, "Story", episode);
 			_state = State.WaitRead;
-			Request(new ApiStoryRead(episode, getReadData(row)), (ApiStoryRead api) => _reply = api);
+			FlowNetwork.Request(new ApiStoryRead(episode, getReadData(row)), () => _state != State.None, OnStoryRead);
+		}
+
+		private void OnStoryList(ApiStoryList api)
+		{
+			if (api.Result != ApiStoryList.RESULT_CODE.SUCCESS)
+			{
+				// With no list there is nothing to stay on: a stay goes back home.
+				ShowError(api._response, State.None);
+				return;
+			}
+			SetStoryList(api._response.respace.story_list);
+			_state = State.List;
+			OpenStart();
+		}
+
+		private void OnStoryRead(ApiStoryRead api)
+		{
+			if (api.Result != ApiStoryRead.RESULT_CODE.SUCCESS)
+			{
+				ShowError(api._response, State.List);
+				return;
+			}
+			ApplyRead(api._response);
+			StartScenario();
 		}
 
 		private void ApplyRead(ApiStoryRead.Response response)
@@ -589,32 +575,9 @@ namespace OutGame.Story
 		//--------------------
 		// Network
 
-		private void Request<T>(T api, Action<T> callback) where T : ApiCore
-		{
-			ConnectingAnime.Instance.Play(true);
-			_reply = null;
-			TaskWorker.Instance.AddTask(api.Connecting<T>((T res) => {
-				ConnectingAnime.Instance.Stop();
-				// A reply that comes after the flow was freed is dropped.
-				if (_state != State.None)
-				{
-					callback(res);
-				}
-			}), false);
-		}
-
-		private ApiCore TakeReply()
-		{
-			ApiCore reply = _reply;
-			_reply = null;
-			return reply;
-		}
-
 		private void ShowError(ApiCore.ResponseCore response, State back)
 		{
-			_errorMessageId = response.message_id;
-			_errorResultCode = response.result_code;
-			_errorControlCode = response.control_code;
+			_error = response;
 			_errorBack = back;
 			_state = State.ErrorDialog;
 		}
@@ -625,25 +588,13 @@ namespace OutGame.Story
 		private void OnErrorClose()
 		{
 			SoundManager.Instance.PlaySE(2);
-			switch (_errorControlCode)
-			{
-			case 0:
+			FlowNetwork.ErrorClose(_error.control_code, () => {
 				_state = _errorBack;
 				if (_errorBack == State.None)
 				{
-					_state = State.List;
 					Leave(FlowIDs.FlowID.MainMenu);
 				}
-				break;
-			case 2:
-				_state = State.List;
-				Leave(FlowIDs.FlowID.MainMenu);
-				break;
-			default:
-				_state = State.List;
-				Leave(FlowIDs.FlowID.ToTitle);
-				break;
-			}
+			}, Leave);
 		}
 	}
 }

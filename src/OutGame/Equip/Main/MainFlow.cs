@@ -120,18 +120,7 @@ namespace OutGame.Equip.Main
 		private void OnErrorDialogClose()
 		{
 			SoundManager.Instance.PlaySE(2);
-			switch (_card_info_api._response.control_code)
-			{
-				case (long)EquipElement.NetWorkElement.ERROR_TYPE.ERROR_SAME:
-					_phase = Phase.CardInfoRequest;
-					break;
-				case (long)EquipElement.NetWorkElement.ERROR_TYPE.ERROR_TO_MAIN:
-					SetNextFlow(FlowIDs.FlowID.MainMenu);
-					break;
-				default:
-					SetNextFlow(FlowIDs.FlowID.ToTitle);
-					break;
-			}
+			FlowNetwork.ErrorClose(_card_info_api._response.control_code, () => _phase = Phase.CardInfoRequest, SetNextFlow);
 		}
 
 		/// <summary>Whether the main screen is on top and idle, the only time back and home act.</summary>

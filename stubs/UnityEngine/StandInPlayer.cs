@@ -49,7 +49,7 @@ namespace UnityEngine
             Time.Advance();
         }
 
-        // Destroys every object and clears coroutines, input and time (test isolation).
+        // Destroys every object and clears coroutines, input, time and the store's pay switch (test isolation).
         public static void Reset()
         {
             foreach (var g in sceneObjects.ToArray()) if (g && g.transform.parent == null) g.DestroyNow();
@@ -62,6 +62,7 @@ namespace UnityEngine
             Input.Clear();
             GUI.StandInPress(null);
             Time.Reset();
+            Purchasing.StandInStore.payNextPurchase = false;
         }
     }
 

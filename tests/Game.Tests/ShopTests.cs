@@ -113,7 +113,6 @@ namespace Game.Tests
 				var u = run.User;
 				int paid = u.PaidCash;
 				long diamonds = UserInfoManger.Instance.GetDiamond();
-				StandInStore.payNextPurchase = false;
 				BuyFirstStoneProduct(run);
 
 				Assert.True(run.RunUntil(() => Dialog().IsShow() && DialogText().Contains(PurchaseFailureReason.PaymentDeclined.ToString())));

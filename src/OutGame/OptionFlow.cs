@@ -1,4 +1,4 @@
-// Stands in for the missing options flow (FlowID.Option) and its account-transfer steps.
+// The options flow (FlowID.Option) and its account-transfer steps.
 using System;
 using brivovio;
 using Caltenex.WebNetwork;
@@ -470,17 +470,7 @@ namespace OutGame
 
 		private void OnErrorClose()
 		{
-			switch (_errorControl) {
-			case 0:
-				_errorClose();
-				break;
-			case 2:
-				Leave(FlowIDs.FlowID.MainMenu);
-				break;
-			default:
-				Leave(FlowIDs.FlowID.ToTitle);
-				break;
-			}
+			FlowNetwork.ErrorClose(_errorControl, _errorClose, Leave);
 		}
 
 		private void OnItemList(ApiItemList api)

@@ -1,4 +1,4 @@
-// Stands in for the missing owner of StatusWindow's unlock callback: the unit release request and the CharaOpenPanel reveal after it.
+// The owner of StatusWindow's unlock callback: the unit release request and the CharaOpenPanel reveal after it.
 using System.Collections;
 using brivovio;
 using Caltenex.WebNetwork;
@@ -113,18 +113,7 @@ namespace UI
 		private void ErrorDialogClose(long controlCode)
 		{
 			_busy = false;
-			switch ((ApiCore.NetWorkReturnStatusCode)controlCode)
-			{
-				case ApiCore.NetWorkReturnStatusCode.Continue:
-					break;
-				case ApiCore.NetWorkReturnStatusCode.DisposeCloseAndIntroInit:
-					TBflowManager.Instance.ReturnFlow(FlowIDs.FlowID.MainMenu);
-					break;
-				default:
-					TBflowManager.Instance.nextFlowID = FlowIDs.FlowID.ToTitle;
-					TBflowManager.Instance.JumpFlow();
-					break;
-			}
+			global::OutGame.FlowNetwork.ErrorClose(controlCode, () => { }, () => TBflowManager.Instance.ReturnFlow(FlowIDs.FlowID.MainMenu), () => { });
 		}
 	}
 }

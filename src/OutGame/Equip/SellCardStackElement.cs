@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Equip.Main.SellCardStackElement: the element of the card sell window.
+// OutGame.Equip.Main.SellCardStackElement: the element of the card sell window.
 namespace OutGame.Equip
 {
 	using Caltenex.WebNetwork;
@@ -56,18 +56,12 @@ namespace OutGame.Equip
 							// SetRequest(int[]).
 							ApiCardExchange api = new ApiCardExchange(string.Join(",", _card_data_ids));
 							_task = new NetWorkCardSellTask(api);
-							TaskWorker.Instance.AddTask(api.Connecting<ApiCardExchange>(_task.Response));
-							SetNetworkTapLock(_task);
+							Send(api, _task);
 							_step = Step.NetworkWait;
 						}
 						break;
 					case Step.NetworkWait:
-						if (_task == null)
-						{
-							_state = State.Update;
-							return;
-						}
-						if (_task.IsNetworkEnd)
+						if (NetworkEnded(_task))
 						{
 							SetCallbacks(false);
 							SellCardWinIns.Show(true);

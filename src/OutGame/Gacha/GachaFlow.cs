@@ -1,4 +1,4 @@
-// Stands in for the project's missing OutGame.Gacha.GachaFlow: the gacha screen's flow.
+// OutGame.Gacha.GachaFlow: the gacha screen's flow.
 using System.Collections.Generic;
 using brivovio;
 using Caltenex.WebNetwork;
@@ -527,20 +527,7 @@ namespace OutGame.Gacha
 
 		private void ErrorDialogClose(long controlCode, System.Action stay)
 		{
-			switch ((ApiCore.NetWorkReturnStatusCode)controlCode)
-			{
-				case ApiCore.NetWorkReturnStatusCode.Continue:
-					stay();
-					break;
-				case ApiCore.NetWorkReturnStatusCode.DisposeCloseAndIntroInit:
-					ReturnHome();
-					break;
-				default:
-					_state = STATE.END;
-					TBflowManager.Instance.nextFlowID = FlowIDs.FlowID.ToTitle;
-					TBflowManager.Instance.JumpFlow();
-					break;
-			}
+			FlowNetwork.ErrorClose(controlCode, stay, ReturnHome, () => _state = STATE.END);
 		}
 		#endregion
 	}

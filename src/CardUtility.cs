@@ -1,6 +1,6 @@
 // Stands in for the project's missing CardUtility (global): card levels, prices and effects, and their display names.
 // The formulas are not in the code: levels, grow items and prices are computed from master-table values in
-// data/ (common keys 40-43, the grow items' ItemParam values); effects stay bare (no card-to-effect column).
+// data/ (common keys 40-43, the grow items' ItemParam values); effects from the CardEffect table and CardParam's tp.
 
 /// <summary>
 /// Card rules from the master data.
@@ -101,16 +101,25 @@ public static class CardUtility
 		return KeyValue(KEY_SELL_PER_RARITY_LV) * TBDBManager.Instance._cardParamAccessor.get_rarity(card_lid) * GetLv(card_lid, total_exp);
 	}
 
-	/// <summary>Effects of a card at a level. Bare: none.</summary>
+	/// <summary>Effects of a card at a level: its CardEffect rows in order, each the funcParam and values[lv-1].</summary>
 	public static EffectData[] GetEffectData(CardData data)
 	{
-		return new EffectData[0];
+		DBaccessor.CardEffect_accessor effects = TBDBManager.Instance._cardEffectAccessor;
+		System.Collections.Generic.List<EffectData> list = new System.Collections.Generic.List<EffectData>();
+		for (int i = 1; i < effects.GetSize(); i++)
+		{
+			if (effects.get_card(i) == data.lid)
+			{
+				list.Add(new EffectData { funcParam = effects.get_funcParam(i), value = effects.get_values(i, data.lv - 1) });
+			}
+		}
+		return list.ToArray();
 	}
 
-	/// <summary>Whether the card shows its TP: every user card carries one (CARD_DATA.tp).</summary>
+	/// <summary>Whether the card shows its TP (CARD_DATA.tp): CardParam's tp is not 0.</summary>
 	public static bool HaveTpEffect(int card_lid)
 	{
-		return true;
+		return TBDBManager.Instance._cardParamAccessor.get_tp(card_lid) != 0;
 	}
 
 	/// <summary>

@@ -14,5 +14,6 @@ namespace DBaccessor
 		public int get_thumbAtlas(int index) { return (int)Num(index, "thumbAtlas"); }
 		public int get_detailAtlas(int index) { return (int)Num(index, "detailAtlas"); }
 		public int get_stillAtlas(int index) { return (int)Num(index, "stillAtlas"); }
+		public int get_tp(int index) { return (int)Num(index, "tp"); }
 	}
 }

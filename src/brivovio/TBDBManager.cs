@@ -32,6 +32,7 @@ namespace brivovio
 		public CardParam_accessor _cardParamAccessor;
 		public CardEffectFunc_accessor _cardEffectFuncAccessor;
 		public CardEffectFuncParam_accessor _cardEffectFuncParamAccessor;
+		public CardEffect_accessor _cardEffectAccessor;
 		public Scnario_accessor _scnarioAccessor;
 		public ScenarioParam_accessor _scenarioParamAccessor;
 		public SongList_accessor _songListAccessor;
@@ -99,6 +100,7 @@ namespace brivovio
 			_cardParamAccessor = new CardParam_accessor(t["CardParam"]);
 			_cardEffectFuncAccessor = new CardEffectFunc_accessor(t["CardEffectFunc"]);
 			_cardEffectFuncParamAccessor = new CardEffectFuncParam_accessor(t["CardEffectFuncParam"]);
+			_cardEffectAccessor = new CardEffect_accessor(t["CardEffect"]);
 			_scnarioAccessor = new Scnario_accessor(t["Scnario"]);
 			_scenarioParamAccessor = new ScenarioParam_accessor(t["ScenarioParam"]);
 			_songListAccessor = new SongList_accessor(t["SongList"]);

@@ -133,6 +133,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheGrowWindowShowsACardsEffectAtItsLevelAndTheNextFromTheData()
+		{
+			using (var run = OpenEquip()) {
+				// The owned list's first card is card 1 (the older of two at level 1): its CardEffect
+				// row is funcParam 1 (message 21401), 10 at level 1 and 14 at level 3.
+				OpenGrow(run);
+				Tap(EquipElement.CardGrowWinIns, "GameObject/item01/plus_btn");
+				Tap(EquipElement.CardGrowWinIns, "GameObject/item01/plus_btn");
+				Transform effect = Root(EquipElement.CardGrowWinIns).transform.Find("GameObject/effect01/01");
+				Assert.Equal(new[] { "Score", "10", "14" }, new[] { "effectname", "num_before", "num_after" }.Select(l => effect.Find(l).GetComponent<UILabel>().text));
+			}
+		}
+
+		[Fact]
 		public void GrowItemsStopAtTheHeldCountAndTheCostAddsUp()
 		{
 			using (var run = OpenEquip()) {

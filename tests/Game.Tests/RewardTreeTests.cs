@@ -13,8 +13,9 @@ namespace Game.Tests
 	/// <summary>
 	/// The reward tree, entered from the started game's status window, against the server stand-in.
 	/// Tree 1 (character 1): root 1; square 2 (items 1×200, gives item 5) and square 3 (items 1×300
-	/// and 3×1) under it; square 4 (no cost, gives card 1) under square 2; square 5 (bond level 5).
-	/// Their table rows (square labels) are 2, 3, 5 and 6. Tree 2 (character 2): square 2 gives a story.
+	/// and 3×1) under it; square 4 (no cost, gives card 1) under square 2; square 5 (bond level 5);
+	/// square 6 (no cost, gives character 1's locked story, episode 2). Their table rows (square
+	/// labels) are 2, 3, 5, 6 and 7.
 	/// </summary>
 	public class RewardTreeTests
 	{
@@ -75,13 +76,13 @@ namespace Game.Tests
 			Assert.True(run.RunUntil(TreeIdle), "tree");
 		}
 
-		/// <summary>The started game, on the open tree of the character (tree 1 for character 1).</summary>
-		static GameRun OpenTree(int charId = 1)
+		/// <summary>The started game, on character 1's open tree (tree 1).</summary>
+		static GameRun OpenTree()
 		{
 			var run = new GameRun(true);
 			run.ToMainMenu();
 			Assert.True(run.RunUntil(HomeIdle, 30f));
-			OpenList(run, charId);
+			OpenList(run, 1);
 			ChooseTree(run);
 			return run;
 		}
@@ -145,9 +146,9 @@ namespace Game.Tests
 		[Fact]
 		public void AStoryRewardReadNowGoesToTheStory()
 		{
-			using (var run = OpenTree(2)) {
+			using (var run = OpenTree()) {
 				uint unread = UserInfoManger.Instance.GetUnreadStoryNum();
-				UICamera.StandInClick(TapSquare(run, 2).gameObject);
+				UICamera.StandInClick(TapSquare(run, 6).gameObject);
 				var check = Panel<UITreeSquareCheckDlgPanel>(OutGameManager.PanelID.RewardTreeCheckDlg);
 				Assert.True(run.RunUntil(() => check.active), "story dialog");
 				UICamera.StandInClick(Root(check).transform.Find("button_L").gameObject);

@@ -150,6 +150,13 @@ namespace InGame
 		/// <summary>Frames of the score display and between tile deletions.</summary>
 		private const int SCORE_WAIT_FRAME = 20;
 		private const int DELETE_WAIT_FRAME = 2;
+		/// <summary>
+		/// Mini characters (chosen, the code names no rule): one at a time, this many seconds of
+		/// play after the last is gone, at a random tile slot, as a random deck member; a tap adds
+		/// MINI_GAUGE to that member's gauge.
+		/// </summary>
+		private const float MINI_INTERVAL = 5f;
+		private const int MINI_GAUGE = 10;
 
 		private const int MSG_PAUSE = 3170;
 		private const int MSG_DIRT_MAX = 3171;
@@ -178,6 +185,7 @@ namespace InGame
 		private int _poolCount;
 		private bool _paused;
 		private float _skillTime;
+		private float _miniTime;
 		private bool _threeCombo;
 		private Camera _camera;
 
@@ -213,6 +221,7 @@ namespace InGame
 			_selected = new List<Word>();
 			_paused = false;
 			_skillTime = 0f;
+			_miniTime = 0f;
 			_threeCombo = false;
 			_resultPanel = null;
 			_stateResult = new StateResult(this);
@@ -273,6 +282,7 @@ namespace InGame
 				UpdatePanels(deltaTime);
 				_timer.Update(deltaTime);
 				UpdateSkill(deltaTime);
+				UpdateMiniChara(deltaTime);
 				UpdateTouch();
 				if (_timer.IsCountDown()) {
 					BotPanel.PlayCountDownAnime();
@@ -526,6 +536,34 @@ namespace InGame
 				if (System.Array.IndexOf(words, _slots[i]) >= 0) {
 					_slots[i] = CreateWord(i, true);
 				}
+			}
+		}
+
+		private void UpdateMiniChara(float deltaTime)
+		{
+			CharacterManager characters = TBsingleton<CharacterManager>.Instance;
+			_miniTime = characters.MiniCharaNum > 0 ? 0f : _miniTime + deltaTime;
+			if (_miniTime < MINI_INTERVAL) {
+				return;
+			}
+			_miniTime = 0f;
+			List<int> members = _deck.FindAll(id => id != 0);
+			new MiniChara(BotPanel.gameObject.transform, SLOTS[Random.Range(0, SLOTS.Length)], members[Random.Range(0, members.Count)]).SetCallback(TapMiniChara);
+			characters.MiniCharaNum++;
+		}
+
+		/// <summary>
+		/// A tapped mini character (MiniChara logs it) scores common key 3, the bonus its label shows.
+		/// </summary>
+		private void TapMiniChara(int charId)
+		{
+			InGameManager game = InGameManager.Instance;
+			game.Score += TBsingleton<TBDBManager>.Instance._commonKeyValueTableAccessor.get_value(3);
+			ScoreValue = game.Score;
+			CharacterManager characters = TBsingleton<CharacterManager>.Instance;
+			characters.AddSkillGaugeMini(charId, MINI_GAUGE);
+			if (characters.IsThreeComboSkill && !_threeCombo) {
+				StartThreeCombo();
 			}
 		}
 

@@ -244,6 +244,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATappedMiniCharacterScoresFillsItsMembersGaugeAndIsLogged()
+		{
+			using (var run = OpenMissionSelect()) {
+				StartRound(run);
+				Transform field = null;
+				Assert.True(run.RunUntil(() => (field = Find(Round.BotPanel.gameObject.transform, "MiniCharField")) != null && field.childCount > 0), "mini");
+				// The host's "tap UIRootPanelManager/uiroot/ingame_botpnl(Clone)/MiniCharField/ingame_minichara(Clone)".
+				UICamera.StandInClick(field.GetChild(0).gameObject);
+				int id = InGameManager.Instance.GameData.miniCharBombList.Single();
+				int[] gauges = new int[3];
+				gauges[UserInfoManger.Instance.GetDeck().IndexOf(id)] = 10; // InGameFlow.MINI_GAUGE, to that member's gauge only
+				Assert.Equal(gauges, Gauges(run));
+				int score = TBDBManager.Instance._commonKeyValueTableAccessor.get_value(3);
+				Assert.Equal(score, Round.ScoreValue);
+
+				Assert.True(run.RunUntil(() => Field<ResultPanel>(Round, "_resultPanel") != null, 120f), "results");
+				// The server keeps the score it was sent as the know task's progress; the log is the
+				// game data the end call was given.
+				Assert.Equal(score, run.User.Knows[1].progress);
+				Assert.Contains("\"miniCharBombList\":[" + id + "]", InGameManager.Instance.GameDataJson);
+			}
+		}
+
+		[Fact]
 		public void AnEventMissionAddsToTheEventScoreAndPaysTheRewardsItReaches()
 		{
 			using (var run = OpenMissionSelect()) {

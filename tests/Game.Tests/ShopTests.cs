@@ -80,6 +80,45 @@ namespace Game.Tests
 			TapDialog(run, "com_btn_L");
 		}
 
+		/// <summary>The item tab, then the stone button of one of its rows.</summary>
+		static void TapItemStoneButton(GameRun run, int row)
+		{
+			Assert.True(run.RunUntil(() => Panel<UI.ShopPanel>(OutGameManager.PanelID.ShopMain).ready));
+			UICamera.StandInClick(Rows("_tabObjList")[(int)UI.ShopPanel.PANEL.ITEM]);
+			Assert.True(run.RunUntil(() => Rows("_itemObjList") != null));
+			UICamera.StandInClick(Rows("_itemObjList")[row].transform.Find("buy_btn_stone").gameObject);
+		}
+
+		[Fact]
+		public void AProductPaidInSoulsOnTheStoneButtonIsPricedAndPaidInSouls()
+		{
+			ShopFlow shop;
+			using (var run = Shop(out shop)) {
+				var u = run.User;
+				int stones = u.FreeCash + u.PaidCash;
+				int souls = u.ItemNum(1);
+				// No stone product pairs with it, so its row has the stone button only (rows are unpaired).
+				int row = shop.getItemProductData().FindIndex(p => p.paymentItemCategory == 2);
+				var product = shop.getItemProductData()[row];
+				TapItemStoneButton(run, row);
+				Assert.True(run.RunUntil(() => Dialog().IsShow() && DialogText().Contains(OutGameMessage.getMsgData(2318))));
+				Assert.DoesNotContain(OutGameMessage.getMsgData(2304), DialogText());
+
+				var log = new System.IO.StringWriter();
+				System.IO.TextWriter stdout = System.Console.Out;
+				System.Console.SetOut(log);
+				try {
+					TapDialog(run, "com_btn_L");
+					Assert.True(run.RunUntil(() => UserInfoManger.Instance.GetSoulNum() == souls - product.numOfPayments));
+				} finally {
+					System.Console.SetOut(stdout);
+				}
+				Assert.DoesNotContain("StoneUse", log.ToString());
+				Assert.Equal(souls - product.numOfPayments, u.ItemNum(1));
+				Assert.Equal(stones, u.FreeCash + u.PaidCash);
+			}
+		}
+
 		[Fact]
 		public void BuyingAnItemWithStonesPaysThePriceAndAddsTheItem()
 		{
@@ -90,10 +129,7 @@ namespace Game.Tests
 				var product = shop.getItemProductData()[0];
 				int item = product.productSetList[0].item;
 				int before = u.ItemNum(item);
-				Assert.True(run.RunUntil(() => Panel<UI.ShopPanel>(OutGameManager.PanelID.ShopMain).ready));
-				UICamera.StandInClick(Rows("_tabObjList")[(int)UI.ShopPanel.PANEL.ITEM]);
-				Assert.True(run.RunUntil(() => Rows("_itemObjList") != null));
-				UICamera.StandInClick(Rows("_itemObjList")[0].transform.Find("buy_btn_stone").gameObject);
+				TapItemStoneButton(run, 0);
 				TapDialog(run, "com_btn_L");
 
 				Assert.True(run.RunUntil(() => u.ItemNum(item) == before + product.productSetList[0].amount));

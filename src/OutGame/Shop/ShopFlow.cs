@@ -282,7 +282,8 @@ namespace OutGame.Shop
 
 		#region アイテム購入
 		/// <summary>
-		/// An item product's buy button; stone is false for the shokon button.
+		/// An item product's buy button (stone is false for the shokon button); the price and the
+		/// stone use follow the product's payment category (3 stones), as the server charges it.
 		/// </summary>
 		public void itemPurchaseChekck(ProductData productData, bool stone)
 		{
@@ -291,9 +292,9 @@ namespace OutGame.Shop
 				return;
 			}
 			_currentProductData = productData;
-			_currentStone = stone;
+			_currentStone = productData.paymentItemCategory == 3;
 			lockControl();
-			string price = OutGameMessage.getMsgData(stone ? 2304 : 2318) + " " + OutGameMessage.getMsgData(336, productData.numOfPayments);
+			string price = OutGameMessage.getMsgData(_currentStone ? 2304 : 2318) + " " + OutGameMessage.getMsgData(336, productData.numOfPayments);
 			_dialogReq = () => TBsingletonMonoBehaviour<UIDialogManager>.Instance.CreateDialogYesNo(
 				OutGameMessage.getMsgData(311),
 				productData.prodcutName + "\n" + price,

@@ -23,9 +23,12 @@ public class PurchasingManager : brivovio.TBsingleton<PurchasingManager>, IStore
 
 	/// <summary>
 	/// The list exists only after CreateInstance, and products must be added before InitPurchasing.
+	/// False when the product is already in the list.
 	/// </summary>
-	public void SetProuct(string productId) {
+	public bool SetProuct(string productId) {
+		if( _productInfos.Contains( productId ) ) return false;
 		_productInfos.Add(productId);
+		return true;
 	}
 
 	public static PurchasingManager CreateInstance()

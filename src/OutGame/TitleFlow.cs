@@ -420,10 +420,14 @@ namespace OutGame
 			}
 			PopupManager.Instance.RequestDownloadImage();
 
+			// The store starts again only when the list brings a product it was not started with.
+			bool added = false;
 			foreach (NwoProductData product in respace.product_list) {
-				PurchasingManager.Instance.SetProuct(product.identifier_in_pf);
+				added |= PurchasingManager.Instance.SetProuct(product.identifier_in_pf);
 			}
-			PurchasingManager.Instance.InitPurchasing();
+			if (added) {
+				PurchasingManager.Instance.InitPurchasing();
+			}
 
 			Kpi.KpiManager.sendKpiLogin(respace.user_info.user_id, respace.user_info.birthday.year);
 		}

@@ -355,8 +355,13 @@ namespace OutGame
 				ShowBirthday();
 				return;
 			}
+			// Control code 0 asks again; any other (the account moved to another device, ...) starts
+			// the title again: nothing of the out-game is up yet for ToTitle to tear down.
 			if (api.Result != ApiUserLogin.RESULT_CODE.SUCCESS) {
-				ShowNetworkError(api._response.message_id, api._response.result_code, Login);
+				ShowNetworkError(api._response.message_id, api._response.result_code, api._response.control_code == 0 ? (EventDelegate.Callback)Login : () => {
+					TBflowManager.Instance.nextFlowID = FlowIDs.FlowID.Title;
+					TBflowManager.Instance.JumpFlow();
+				});
 				return;
 			}
 			ApplyLogin(api._response.respace);

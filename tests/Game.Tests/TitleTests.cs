@@ -72,6 +72,36 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void ADeviceWhoseAccountMovedAwayIsRefusedOnceAndSentBackToTheTitle()
+		{
+			using (var run = new GameRun(withServer: true)) {
+				run.ToMainMenu("Tester");
+				var user = run.Server.GetUser(UserInfoManger.Instance.GetUUID());
+				user.RemovalCode = "ABCDEF123456";
+				user.RemovalPassword = "password1";
+				// Another device takes the account over.
+				using (var http = new System.Net.Http.HttpClient()) {
+					var body = new System.Net.Http.StringContent("code=ABCDEF123456&password=password1&new_uuid=other-device");
+					http.PostAsync(run.Server.BaseUrl + "/api/removal/removal", body).Result.EnsureSuccessStatusCode();
+				}
+				Assert.NotNull(run.Server.GetUser("other-device"));
+
+				run.Restart();
+				Assert.True(run.RunUntil(() => GlobalData.url != null));
+				Assert.True(run.RunUntil(() => {
+					UICamera.StandInClick(null);
+					return UI.UIDialogManager.Instance.IsShowDialog();
+				}, 60f), "login refused");
+				GameObject title = GameObject.Find(GameRun.UI_ROOT + "title_mainpnl");
+				run.Tap("UIDialogManger/sys_dialogpnl/com_btn_C");
+				// The title starts again and waits for a tap; no dialog comes back.
+				Assert.True(run.RunUntil(() => GameObject.Find(GameRun.UI_ROOT + "title_mainpnl") is GameObject again && again != title, 30f));
+				Assert.False(run.RunUntil(() => UI.UIDialogManager.Instance.IsShowDialog(), 5f));
+				Assert.Equal(Flow.FlowIDs.FlowID.Title, GameRun.TopFlow);
+			}
+		}
+
 		static void TryCode(GameRun run, string code, string pass)
 		{
 			run.Tap("title_mainpnl/com_btn_002");

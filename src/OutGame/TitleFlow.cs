@@ -120,7 +120,8 @@ namespace OutGame
 				break;
 			case State.WaitTap:
 				_modelChangeDialog.Update();
-				if (_titlePanel.isTouch && !UIDialogManager.Instance.IsShowDialog() && _modelChangeDialog.IsHide()) {
+				// No tap is taken while a cache clear is still deleting files.
+				if (_titlePanel.isTouch && !UIDialogManager.Instance.IsShowDialog() && _modelChangeDialog.IsHide() && (_downloader == null || _downloader.IsFinished)) {
 					_titlePanel.EnableButton(false);
 					SoundManager.Instance.PlayInstantSE(AssetBundleFileConfig._seTitle);
 					_titleCallVoice.Play();

@@ -60,6 +60,10 @@ namespace OutGame.Formation
 			if (_state == State.LOAD && _window.IsResorceLoad()) {
 				_window.SetCloseCallback(new CloseCallback(this));
 				_window.SetSaveCallback(Save);
+				// The status window opened from a member: its tree and equip buttons leave from here.
+				StatusWindow status = OutGameManager.Instance.GetPanelInstance<StatusWindow>(OutGameManager.PanelID.StatusWindow);
+				status.SetTreeButtonCallback(new ActionCallback(() => Leave(FlowIDs.FlowID.RewardTree)));
+				status.SetEquipButtonCallback(new ActionCallback(() => Leave(FlowIDs.FlowID.Equip)));
 				_window.Show();
 				_state = State.MAIN;
 			}
@@ -77,11 +81,16 @@ namespace OutGame.Formation
 
 		private void Close()
 		{
+			Leave(_returnFlowId);
+		}
+
+		private void Leave(FlowIDs.FlowID flowId)
+		{
 			if (_state != State.MAIN) {
 				return;
 			}
 			_state = State.END;
-			TBflowManager.Instance.nextFlowID = _returnFlowId;
+			TBflowManager.Instance.nextFlowID = flowId;
 			TBflowManager.Instance.JumpFlow();
 		}
 

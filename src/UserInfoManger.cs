@@ -770,6 +770,32 @@ public class UserInfoManger : brivovio.TBsingleton<UserInfoManger>
     }
 
     /// <summary>
+    /// Copies a unit of a server reply into the user's characters; an empty dirt_data keeps the
+    /// dirt data held.
+    /// </summary>
+    public void SetCharData(NwoUnitData unit)
+    {
+        CHAR_DATA data = GetCharData(unit.unit_id);
+        data.id = unit.id;
+        data.charaId = unit.unit_id;
+        data.nickName = unit.nickname;
+        data.bondsLevel = unit.tie_level;
+        data.bondsExp = unit.tie_exp;
+        data.useCount = unit.use_count;
+        data.dirtValue = unit.dirt_value;
+        if (unit.dirt_data != string.Empty)
+        {
+            data.dirtData = CharacterUtility.GetJson2DirtData(unit.dirt_data);
+        }
+        data.costumeCardDataId = unit.costume_id;
+        if (unit.deck != null)
+        {
+            data.cardSlots = unit.deck;
+        }
+        SetCharData(unit.unit_id, data);
+    }
+
+    /// <summary>
     /// An unknown id returns a new blank character that is not stored, so changes made to it are
     /// lost.
     /// </summary>

@@ -178,20 +178,7 @@ namespace OutGame
 			}
 			for (int i = 0; i < units.Count; i++)
 			{
-				NwoUnitData unit = units[i];
-				UserInfoManger.CHAR_DATA data = UserInfoManger.Instance.GetCharData(unit.unit_id);
-				data.id = unit.id;
-				data.charaId = unit.unit_id;
-				data.nickName = unit.nickname;
-				data.bondsLevel = unit.tie_level;
-				data.bondsExp = unit.tie_exp;
-				data.useCount = unit.use_count;
-				data.dirtValue = unit.dirt_value;
-				if (unit.dirt_data != string.Empty)
-				{
-					data.dirtData = CharacterUtility.GetJson2DirtData(unit.dirt_data);
-				}
-				UserInfoManger.Instance.SetCharData(unit.unit_id, data);
+				UserInfoManger.Instance.SetCharData(units[i]);
 			}
 		}
 	}

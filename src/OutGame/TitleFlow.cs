@@ -380,20 +380,7 @@ namespace OutGame
 		{
 			UserInfoManger user = UserInfoManger.Instance;
 			foreach (NwoUnitData unit in respace.unit_list) {
-				UserInfoManger.CHAR_DATA data = new UserInfoManger.CHAR_DATA();
-				data.id = unit.id;
-				data.charaId = unit.unit_id;
-				data.nickName = unit.nickname;
-				data.bondsLevel = unit.tie_level;
-				data.bondsExp = unit.tie_exp;
-				data.useCount = unit.use_count;
-				data.dirtValue = unit.dirt_value;
-				data.dirtData = CharacterUtility.GetJson2DirtData(unit.dirt_data);
-				data.costumeCardDataId = unit.costume_id;
-				if (unit.deck != null) {
-					data.cardSlots = unit.deck;
-				}
-				user.SetCharData(unit.unit_id, data);
+				user.SetCharData(unit);
 			}
 			user.SetUserData(respace.user_info);
 			SaveData.SetInt("InviteCode", respace.user_info.invite_code);

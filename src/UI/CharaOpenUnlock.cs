@@ -57,20 +57,7 @@ namespace UI
 				{
 					continue;
 				}
-				UserInfoManger.CHAR_DATA data = new UserInfoManger.CHAR_DATA();
-				data.id = unit.id;
-				data.charaId = unit.unit_id;
-				data.nickName = unit.nickname;
-				data.bondsLevel = unit.tie_level;
-				data.bondsExp = unit.tie_exp;
-				data.useCount = unit.use_count;
-				data.dirtValue = unit.dirt_value;
-				data.costumeCardDataId = unit.costume_id;
-				if (unit.deck != null)
-				{
-					data.cardSlots = unit.deck;
-				}
-				user.SetCharData(unit.unit_id, data);
+				user.SetCharData(unit);
 				Kpi.KpiManager.sendKPI(Kpi.KpiManager.EVENT.UnitGet, "Charactor", TBDBManager.Instance._characterParamAccessor.get_uid(unit.unit_id));
 			}
 

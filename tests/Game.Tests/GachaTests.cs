@@ -189,6 +189,37 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The status window of a locked character, and its unlock button.</summary>
+		static void Unlock(GameRun run, int chara)
+		{
+			var status = Panel<StatusWindow>(OutGameManager.PanelID.StatusWindow);
+			status.TargetCharId = chara;
+			status.IsNotRelease = true;
+			status.Show();
+			Assert.True(run.RunUntil(() => status.active && status.IsLoadEnd, 20f));
+			UICamera.StandInClick(Root(status).transform.Find("GameObject/unlock_button").gameObject);
+		}
+
+		[Fact]
+		public void TheUnitsAnUnlockBringsToTheDeviceComeWithTheirDirt()
+		{
+			MainMenuFlow home;
+			using (var run = Home(out home)) {
+				// The server holds unit 3 back from a relaunch's login and gives it, cared, after it: the
+				// unlock's reply is the first to bring it to this device, and brings its dirt.
+				var three = run.User.FindUnit(3);
+				run.User.Units.Remove(three);
+				run.Restart();
+				run.ToMainMenu();
+				Assert.True(run.RunUntil(HomeIdle, 30f));
+				three.dirt_data = "{0,3,1}";
+				run.User.Units.Add(three);
+				Unlock(run, 4);
+				Assert.True(run.RunUntil(() => UserInfoManger.Instance.GetCharIdList().Contains(4), 30f));
+				Assert.Equal(new byte[] { 0, 3, 1 }, UserInfoManger.Instance.GetCharData(3).dirtData);
+			}
+		}
+
 		[Fact]
 		public void UnlockFromTheStatusWindowAddsTheUnitAndPlaysTheReveal()
 		{
@@ -197,20 +228,14 @@ namespace Game.Tests
 				const int chara = 4;
 				int souls = run.User.ItemNum(1);
 				Assert.Null(run.User.FindUnit(chara));
-				var status = Panel<StatusWindow>(OutGameManager.PanelID.StatusWindow);
-				status.TargetCharId = chara;
-				status.IsNotRelease = true;
-				status.Show();
-				Assert.True(run.RunUntil(() => status.active && status.IsLoadEnd, 20f));
-				UICamera.StandInClick(Root(status).transform.Find("GameObject/unlock_button").gameObject);
-
+				Unlock(run, chara);
 				var open = Panel<CharaOpenPanel>(OutGameManager.PanelID.CharaOpenPanel);
 				Assert.True(run.RunUntil(() => open.IsPlayed, 30f));
 				Assert.NotNull(run.User.FindUnit(chara));
 				Assert.Equal(souls - 100, run.User.ItemNum(1));
 				Assert.Contains(chara, UserInfoManger.Instance.GetCharIdList());
 				Assert.Equal(souls - 100, UserInfoManger.Instance.GetSoulNum());
-				Assert.False(status.active);
+				Assert.False(Panel<StatusWindow>(OutGameManager.PanelID.StatusWindow).active);
 
 				Input.StandInSetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(360, 640) });
 				run.RunUntil(() => true);

@@ -97,7 +97,7 @@ namespace Game.Tests
 				var u = run.User;
 				int stones = u.FreeCash + u.PaidCash;
 				int souls = u.ItemNum(1);
-				// No stone product pairs with it, so its row has the stone button only (rows are unpaired).
+				// No stone product pairs with it: it has a row of its own, under the row's stone button.
 				int row = shop.getItemProductData().FindIndex(p => p.paymentItemCategory == 2);
 				var product = shop.getItemProductData()[row];
 				TapItemStoneButton(run, row);

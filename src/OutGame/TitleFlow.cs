@@ -120,7 +120,8 @@ namespace OutGame
 				break;
 			case State.WaitTap:
 				_modelChangeDialog.Update();
-				if (_titlePanel.isTouch && !UIDialogManager.Instance.IsShowDialog() && _modelChangeDialog.IsHide()) {
+				// No tap is taken while a cache clear is still deleting files.
+				if (_titlePanel.isTouch && !UIDialogManager.Instance.IsShowDialog() && _modelChangeDialog.IsHide() && (_downloader == null || _downloader.IsFinished)) {
 					_titlePanel.EnableButton(false);
 					SoundManager.Instance.PlayInstantSE(AssetBundleFileConfig._seTitle);
 					_titleCallVoice.Play();
@@ -355,8 +356,13 @@ namespace OutGame
 				ShowBirthday();
 				return;
 			}
+			// Control code 0 asks again; any other (the account moved to another device, ...) starts
+			// the title again: nothing of the out-game is up yet for ToTitle to tear down.
 			if (api.Result != ApiUserLogin.RESULT_CODE.SUCCESS) {
-				ShowNetworkError(api._response.message_id, api._response.result_code, Login);
+				ShowNetworkError(api._response.message_id, api._response.result_code, api._response.control_code == 0 ? (EventDelegate.Callback)Login : () => {
+					TBflowManager.Instance.nextFlowID = FlowIDs.FlowID.Title;
+					TBflowManager.Instance.JumpFlow();
+				});
 				return;
 			}
 			ApplyLogin(api._response.respace);
@@ -374,20 +380,7 @@ namespace OutGame
 		{
 			UserInfoManger user = UserInfoManger.Instance;
 			foreach (NwoUnitData unit in respace.unit_list) {
-				UserInfoManger.CHAR_DATA data = new UserInfoManger.CHAR_DATA();
-				data.id = unit.id;
-				data.charaId = unit.unit_id;
-				data.nickName = unit.nickname;
-				data.bondsLevel = unit.tie_level;
-				data.bondsExp = unit.tie_exp;
-				data.useCount = unit.use_count;
-				data.dirtValue = unit.dirt_value;
-				data.dirtData = CharacterUtility.GetJson2DirtData(unit.dirt_data);
-				data.costumeCardDataId = unit.costume_id;
-				if (unit.deck != null) {
-					data.cardSlots = unit.deck;
-				}
-				user.SetCharData(unit.unit_id, data);
+				user.SetCharData(unit);
 			}
 			user.SetUserData(respace.user_info);
 			SaveData.SetInt("InviteCode", respace.user_info.invite_code);
@@ -420,10 +413,14 @@ namespace OutGame
 			}
 			PopupManager.Instance.RequestDownloadImage();
 
+			// The store starts again only when the list brings a product it was not started with.
+			bool added = false;
 			foreach (NwoProductData product in respace.product_list) {
-				PurchasingManager.Instance.SetProuct(product.identifier_in_pf);
+				added |= PurchasingManager.Instance.SetProuct(product.identifier_in_pf);
 			}
-			PurchasingManager.Instance.InitPurchasing();
+			if (added) {
+				PurchasingManager.Instance.InitPurchasing();
+			}
 
 			Kpi.KpiManager.sendKpiLogin(respace.user_info.user_id, respace.user_info.birthday.year);
 		}

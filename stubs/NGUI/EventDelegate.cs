@@ -66,13 +66,6 @@ public class EventDelegate
 		return del;
 	}
 
-	public static void Set(List<EventDelegate> list, EventDelegate del)
-	{
-		if (list == null) return;
-		list.Clear();
-		list.Add(del);
-	}
-
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
 	{
 		return Add(list, callback, false);
@@ -90,11 +83,6 @@ public class EventDelegate
 		ed.oneShot = oneShot;
 		list.Add(ed);
 		return ed;
-	}
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev)
-	{
-		Add(list, ev, ev.oneShot);
 	}
 
 	public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)

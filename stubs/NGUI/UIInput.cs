@@ -7,7 +7,6 @@ public class UIInput : MonoBehaviour
 	public enum InputType
 	{
 		Standard,
-		AutoCorrect,
 		Password,
 	}
 
@@ -15,19 +14,13 @@ public class UIInput : MonoBehaviour
 	{
 		Default,
 		ASCIICapable,
-		NumbersAndPunctuation,
-		URL,
 		NumberPad,
-		PhonePad,
-		NamePhonePad,
-		EmailAddress,
 	}
 
 	public enum OnReturnKey
 	{
 		Default,
 		Submit,
-		NewLine,
 	}
 
 	public InputType inputType = InputType.Standard;

@@ -6,7 +6,6 @@ public class UIScrollView : MonoBehaviour
 	public enum DragEffect
 	{
 		None,
-		Momentum,
 		MomentumAndSpring,
 	}
 
@@ -42,7 +41,6 @@ public class SpringPanel : MonoBehaviour
 	public delegate void OnFinished();
 
 	public Vector3 target = Vector3.zero;
-	public float strength = 10f;
 	public OnFinished onFinished;
 
 	// Moves the panel to the target in one step, shifting the clip offset the other way so the
@@ -70,7 +68,6 @@ public class SpringPanel : MonoBehaviour
 		SpringPanel sp = NGUITools.FindExisting<SpringPanel>(go);
 		if (sp == null) sp = go.AddComponent<SpringPanel>();
 		sp.target = pos;
-		sp.strength = strength;
 		sp.onFinished = null;
 		sp.enabled = true;
 		return sp;

@@ -12,7 +12,6 @@ public class UIWidget : MonoBehaviour
 		Left,
 		Center,
 		Right,
-		BottomLeft,
 		Bottom,
 		BottomRight,
 	}
@@ -49,7 +48,6 @@ public class UIBasicSprite : UIWidget
 		Nothing,
 		Horizontally,
 		Vertically,
-		Both,
 	}
 
 	protected float mFillAmount = 1.0f;

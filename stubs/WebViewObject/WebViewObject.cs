@@ -1,4 +1,4 @@
-// Stand-in for unity-webview's WebViewObject: no native view exists, so it keeps the URL, margins and visibility and logs each load.
+// Stand-in for unity-webview's WebViewObject: no native view exists, so it keeps the URL and logs each load.
 using System;
 using UnityEngine;
 
@@ -9,13 +9,6 @@ public class WebViewObject : MonoBehaviour
 	// The last URL passed to LoadURL, so a test can see what would have been shown.
 	public string Url { get; private set; }
 
-	public int MarginLeft { get; private set; }
-	public int MarginTop { get; private set; }
-	public int MarginRight { get; private set; }
-	public int MarginBottom { get; private set; }
-
-	bool visibility;
-
 	public void Init(Action<string> cb = null, bool transparent = false, string ua = "", Action<string> err = null, Action<string> ld = null, bool enableWKWebView = false)
 	{
 		onLoaded = ld;
@@ -23,20 +16,10 @@ public class WebViewObject : MonoBehaviour
 
 	public void SetMargins(int left, int top, int right, int bottom)
 	{
-		MarginLeft = left;
-		MarginTop = top;
-		MarginRight = right;
-		MarginBottom = bottom;
 	}
 
 	public void SetVisibility(bool v)
 	{
-		visibility = v;
-	}
-
-	public bool GetVisibility()
-	{
-		return visibility;
 	}
 
 	public void LoadURL(string url)

@@ -5,9 +5,7 @@ namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
-        internal readonly string className;
-
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        public AndroidJavaObject(string className, params object[] args) { }
 
         static T As<T>(object value) { return value is T t ? t : default(T); }
 
@@ -28,14 +26,10 @@ namespace UnityEngine
             }
         }
 
-        public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) { return As<T>(Answer(methodName)); }
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return As<T>(Answer(methodName)); }
         public T Get<T>(string fieldName) { return As<T>(Answer(fieldName)); }
         public T GetStatic<T>(string fieldName) { return As<T>(Answer(fieldName)); }
-        public void Set<T>(string fieldName, T val) { }
-        public void SetStatic<T>(string fieldName, T val) { }
         public void Dispose() { }
     }
 

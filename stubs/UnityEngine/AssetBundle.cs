@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3) { u0 = u32_0; u1 = u32_1; u2 = u32_2; u3 = u32_3; }
 
-        public bool isValid { get { return u0 != 0 || u1 != 0 || u2 != 0 || u3 != 0; } }
-
         public static Hash128 Parse(string hashString)
         {
             var s = (hashString ?? "").Trim().ToLowerInvariant().PadRight(32, '0');
@@ -53,19 +51,6 @@ namespace UnityEngine
         public string[] GetAllAssetBundles() { return bundles.ToArray(); }
         public Hash128 GetAssetBundleHash(string assetBundleName) { return hashes.TryGetValue(assetBundleName, out var h) ? h : new Hash128(); }
         public string[] GetDirectDependencies(string assetBundleName) { return deps.TryGetValue(assetBundleName, out var d) ? (string[])d.Clone() : new string[0]; }
-        public string[] GetAllDependencies(string assetBundleName)
-        {
-            var result = new List<string>();
-            var todo = new Stack<string>(GetDirectDependencies(assetBundleName));
-            while (todo.Count > 0)
-            {
-                var d = todo.Pop();
-                if (result.Contains(d)) continue;
-                result.Add(d);
-                foreach (var x in GetDirectDependencies(d)) todo.Push(x);
-            }
-            return result.ToArray();
-        }
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -75,7 +60,6 @@ namespace UnityEngine
 
     public class AssetBundleRequest : AsyncOperation
     {
-        public Object asset { get { return allAssets.Length > 0 ? allAssets[0] : null; } }
         public Object[] allAssets { get; internal set; } = new Object[0];
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutine scheduler and yield instructions (Coroutine, WaitForSeconds, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation).
+// Stand-in for Unity's coroutine scheduler and yield instructions (Coroutine, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,22 +10,12 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
-        internal float resumeAt;
         internal bool finished;
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -35,42 +25,18 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; internal set; }
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     internal static class Coroutines
     {
         static readonly List<Coroutine> running = new List<Coroutine>();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             running.Add(c);
             Advance(c);
@@ -102,7 +68,6 @@ namespace UnityEngine
         {
             switch (c.waitFor)
             {
-                case WaitForSeconds _: return Time.time >= c.resumeAt;
                 case Coroutine other: return other.finished;
                 case AsyncOperation op: return op.isDone;
                 default: return true;
@@ -126,7 +91,6 @@ namespace UnityEngine
                 var y = top.Current;
                 if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
                 c.waitFor = y;
-                if (y is WaitForSeconds w) c.resumeAt = Time.time + w.seconds;
                 return;
             }
         }

@@ -16,8 +16,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static ILogger logger { get; } = new Logger();
-        public static ILogger unityLogger { get { return logger; } }
-        public static bool isDebugBuild { get { return true; } }
 
         static void Write(string prefix, object message)
         {
@@ -27,17 +25,12 @@ namespace UnityEngine
 
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
         public static void LogException(Exception exception, Object context) { Write("Exception: ", exception); }
-        public static void Assert(bool condition) { if (!condition) Write("Error: ", "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write("Error: ", "Assertion failed: " + message); }
         public static void Break() { }
         public static void DebugBreak() { }
         public static void ClearDeveloperConsole() { }
@@ -55,6 +48,5 @@ namespace UnityEngine
     {
         public UnityException() { }
         public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

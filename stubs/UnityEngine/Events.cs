@@ -8,14 +8,12 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     [Serializable]
     public abstract class UnityEventBase
     {
         public void RemoveAllListeners() { Clear(); }
         internal abstract void Clear();
-        public int GetPersistentEventCount() { return 0; }
     }
 
     [Serializable]
@@ -23,7 +21,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
         internal override void Clear() { calls.Clear(); }
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
     }
@@ -33,7 +30,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
         internal override void Clear() { calls.Clear(); }
         public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
     }
@@ -43,7 +39,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0, T1>> calls = new List<UnityAction<T0, T1>>();
         public void AddListener(UnityAction<T0, T1> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { calls.Remove(call); }
         internal override void Clear() { calls.Clear(); }
         public void Invoke(T0 arg0, T1 arg1) { foreach (var c in calls.ToArray()) c(arg0, arg1); }
     }
@@ -53,7 +48,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0, T1, T2>> calls = new List<UnityAction<T0, T1, T2>>();
         public void AddListener(UnityAction<T0, T1, T2> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { calls.Remove(call); }
         internal override void Clear() { calls.Clear(); }
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (var c in calls.ToArray()) c(arg0, arg1, arg2); }
     }

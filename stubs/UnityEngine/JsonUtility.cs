@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.JsonUtility on Newtonsoft.Json, with Unity's rules: public and [SerializeField] fields only, [Serializable] nested classes, lists and arrays, enums as numbers, defaults for missing fields.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;

@@ -97,20 +97,15 @@ namespace UnityEngine
         Texture2D tex;
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             var hs = new List<KeyValuePair<string, string>>();
             if (headers != null) hs.AddRange(headers);
             transfer = new Transfer(url, postData == null ? "GET" : "POST", postData, hs);
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return transfer.isDone; } }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public float uploadProgress { get { return isDone ? 1f : 0f; } }
-        public int bytesDownloaded { get { return isDone ? transfer.body.Length : 0; } }
         public override bool keepWaiting { get { return !isDone; } }
 
         public string error
@@ -124,7 +119,6 @@ namespace UnityEngine
             }
         }
         public byte[] bytes { get { return isDone ? transfer.body : new byte[0]; } }
-        public string text { get { return isDone ? System.Text.Encoding.UTF8.GetString(transfer.body) : ""; } }
         public AssetBundle assetBundle
         {
             get
@@ -164,8 +158,6 @@ namespace UnityEngine.Networking
     public class UploadHandler : IDisposable
     {
         internal byte[] payload;
-        public byte[] data { get { return payload; } }
-        public string contentType { get; set; }
         public void Dispose() { }
     }
 
@@ -188,46 +180,28 @@ namespace UnityEngine.Networking
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         internal UnityWebRequest request;
-        public UnityWebRequest webRequest { get { return request; } }
         public override bool isDone { get { return request.isDone; } }
-        public override float progress { get { return request.downloadProgress; } }
     }
 
     public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
-        public const string kHttpVerbDELETE = "DELETE";
 
         readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
         Transfer transfer;
 
         public UnityWebRequest() { method = kHttpVerbGET; }
-        public UnityWebRequest(string url) : this() { this.url = url; }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
-        {
-            this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler;
-        }
 
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() }; }
 
         public string url { get; set; }
         public string method { get; set; }
-        public int timeout { get; set; }
-        public bool chunkedTransfer { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
 
         public void SetRequestHeader(string name, string value) { headers.Add(new KeyValuePair<string, string>(name, value)); }
-        public string GetRequestHeader(string name)
-        {
-            foreach (var h in headers) if (string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)) return h.Value;
-            return null;
-        }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -250,15 +224,9 @@ namespace UnityEngine.Networking
             }
         }
         public bool isError { get { return isDone && transfer.error != null; } }
-        public bool isNetworkError { get { return isError; } }
-        public bool isHttpError { get { return isDone && responseCode >= 400; } }
-        public string error { get { return isDone ? transfer.error : null; } }
         public long responseCode { get { return isDone ? transfer.code : 0; } }
         public float downloadProgress { get { return isDone ? 1f : (transfer == null ? -1f : 0f); } }
-        public float uploadProgress { get { return isDone ? 1f : 0f; } }
-        public ulong downloadedBytes { get { return isDone ? (ulong)transfer.body.Length : 0; } }
 
-        public void Abort() { }
         public void Dispose() { }
     }
 }

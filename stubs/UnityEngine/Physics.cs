@@ -1,10 +1,9 @@
-// Stand-in for Unity's colliders and physics queries: a collider's ray test checks its box in world space; the scene-wide raycasts and overlaps find nothing.
+// Stand-in for Unity's colliders and physics queries: a collider's ray test checks its box in world space; the scene-wide overlaps find nothing.
 namespace UnityEngine
 {
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
         // The ray against the world-space box, slab by slab; a disabled collider is never hit.
@@ -32,23 +31,8 @@ namespace UnityEngine
         public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
     }
 
-    public class SphereCollider : Collider
-    {
-        public float radius { get; set; } = 0.5f;
-        public Vector3 center { get; set; }
-    }
-
-    public class Rigidbody : Component
-    {
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-    }
-
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
-        public bool OverlapPoint(Vector2 point) { return false; }
     }
 
     public class BoxCollider2D : Collider2D
@@ -61,30 +45,12 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
     }
 
-    public class Rigidbody2D : Component
-    {
-        public bool isKinematic { get; set; }
-        public float gravityScale { get; set; } = 1f;
-    }
-
     public class Collision2D
     {
-        public Collider2D collider { get; internal set; }
-        public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-    }
-
-    public static class Physics
-    {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
     }
 
     public static class Physics2D
     {
         public static Collider2D OverlapPoint(Vector2 point) { return null; }
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask) { return null; }
     }
 }

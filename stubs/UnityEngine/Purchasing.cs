@@ -5,16 +5,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable = 0, NonConsumable = 1, Subscription = 2 }
+    public enum ProductType { Consumable = 0 }
 
-    public enum PurchaseProcessingResult { Complete = 0, Pending = 1 }
+    public enum PurchaseProcessingResult { Pending = 1 }
 
     public enum InitializationFailureReason { PurchasingUnavailable = 0, NoProductsAvailable = 1, AppNotKnown = 2 }
 
     public enum PurchaseFailureReason
     {
         PurchasingUnavailable = 0, ExistingPurchasePending = 1, ProductUnavailable = 2, SignatureInvalid = 3,
-        UserCancelled = 4, PaymentDeclined = 5, DuplicateTransaction = 6, Unknown = 7
+        UserCancelled = 4, PaymentDeclined = 5, Unknown = 7
     }
 
     // Stand-in only: a test's own switch to make the next purchase pay.
@@ -27,7 +27,6 @@ namespace UnityEngine.Purchasing
     }
 
     public static class GooglePlay { public const string Name = "GooglePlay"; }
-    public static class AppleAppStore { public const string Name = "AppleAppStore"; }
 
     public class IDs : IEnumerable<KeyValuePair<string, string>>
     {
@@ -47,26 +46,14 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
         public string id { get; private set; }
-        public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
-    }
-
-    public class ProductMetadata
-    {
-        public string localizedPriceString { get; internal set; } = "";
-        public string localizedTitle { get; internal set; } = "";
-        public string localizedDescription { get; internal set; } = "";
-        public string isoCurrencyCode { get; internal set; } = "JPY";
-        public decimal localizedPrice { get; internal set; }
     }
 
     public class Product
     {
         internal Product(ProductDefinition definition) { this.definition = definition; }
         public ProductDefinition definition { get; private set; }
-        public ProductMetadata metadata { get; } = new ProductMetadata();
         public bool availableToPurchase { get { return true; } }
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
@@ -78,21 +65,16 @@ namespace UnityEngine.Purchasing
         readonly List<Product> list;
         internal ProductCollection(List<Product> list) { this.list = list; }
         public Product WithID(string id) { return list.Find(p => p.definition.id == id); }
-        public Product WithStoreSpecificID(string id) { return list.Find(p => p.definition.storeSpecificId == id); }
         public Product[] all { get { return list.ToArray(); } }
-        public HashSet<Product> set { get { return new HashSet<Product>(list); } }
     }
 
     public class ConfigurationBuilder
     {
         internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
-        public ConfigurationBuilder AddProduct(string id, ProductType type) { return AddProduct(id, type, null); }
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            string storeId = id;
-            if (storeIDs != null) foreach (var kv in storeIDs) if (kv.Key == GooglePlay.Name) storeId = kv.Value;
-            products.Add(new ProductDefinition(id, storeId, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -105,7 +87,6 @@ namespace UnityEngine.Purchasing
 
     public interface IStoreListener
     {
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product i, PurchaseFailureReason p);
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
@@ -115,9 +96,7 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product, string payload);
-        void InitiatePurchase(string productId, string payload);
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
 
@@ -158,8 +137,6 @@ namespace UnityEngine.Purchasing
         }
 
         public void InitiatePurchase(Product product) { InitiatePurchase(product, ""); }
-        public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId), ""); }
-        public void InitiatePurchase(string productId, string payload) { InitiatePurchase(products.WithID(productId), payload); }
         public void InitiatePurchase(Product product, string payload)
         {
             if (product == null) return;

@@ -1,6 +1,5 @@
 // Stand-in for Unity's player loop: StandInPlayer.Step runs one frame (Start, Update, coroutines, LateUpdate, FixedUpdate, OnGUI, destroys, time).
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -31,7 +30,7 @@ namespace UnityEngine
                 if (!Runs(mb) || mb.started) continue;
                 mb.started = true;
                 var r = Messages.Call(mb, "Start");
-                if (r is System.Collections.IEnumerator e && Runs(mb)) Coroutines.Start(mb, e, null);
+                if (r is System.Collections.IEnumerator e && Runs(mb)) Coroutines.Start(mb, e);
             }
             foreach (var mb in snapshot) if (mb.started && Runs(mb)) Messages.Call(mb, "Update");
             Coroutines.RunFrame(false);
@@ -73,12 +72,9 @@ namespace UnityEngine
 
         public static float timeScale { get { return scale; } set { scale = value; } }
         public static float deltaTime { get { return StandInPlayer.frameTime * scale; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float unscaledDeltaTime { get { return StandInPlayer.frameTime; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 
@@ -90,7 +86,7 @@ namespace UnityEngine
         }
         internal static void Reset()
         {
-            time = 0f; unscaledTime = 0f; frameCount = 0; scale = 1f; fixedDeltaTime = 0.02f;
+            time = 0f; unscaledTime = 0f; frameCount = 0; scale = 1f;
         }
     }
 }

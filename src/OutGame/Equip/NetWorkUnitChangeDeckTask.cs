@@ -40,20 +40,7 @@ namespace OutGame.Equip
 			List<NwoUnitData> unit_list = res._response.respace.unit_list;
 			for (int i = 0; i < unit_list.Count; i++)
 			{
-				NwoUnitData unit = unit_list[i];
-				UserInfoManger.CHAR_DATA char_data = UserInfoManger.Instance.GetCharData(unit.unit_id);
-				char_data.id = unit.id;
-				char_data.bondsLevel = unit.tie_level;
-				char_data.bondsExp = unit.tie_exp;
-				char_data.useCount = unit.use_count;
-				char_data.dirtValue = unit.dirt_value;
-				if (unit.dirt_data != String.Empty)
-				{
-					char_data.dirtData = CharacterUtility.GetJson2DirtData(unit.dirt_data);
-				}
-				char_data.costumeCardDataId = unit.costume_id;
-				char_data.cardSlots = unit.deck;
-				UserInfoManger.Instance.SetCharData(unit.unit_id, char_data);
+				UserInfoManger.Instance.SetCharData(unit_list[i]);
 			}
 			UserInfoManger.Instance.InitCardList(res._response.respace.card_list);
 			_is_network_sucessed = true;

@@ -64,6 +64,7 @@ namespace OutGame.MainMenu
 		private enum State
 		{
 			None,
+			Enter,
 			WaitManager,
 			WaitHomeInfo,
 			WaitCharacter,
@@ -117,7 +118,7 @@ namespace OutGame.MainMenu
 
 		public override bool Init()
 		{
-			_state = State.WaitManager;
+			_state = State.Enter;
 			_errorBack = State.Idle;
 			_panel = null;
 			_leaveTo = FlowIDs.FlowID.Invalid;
@@ -134,6 +135,11 @@ namespace OutGame.MainMenu
 		{
 			switch (_state)
 			{
+			case State.Enter:
+				// One frame lets the screen left behind finish hiding the character (a task), so
+				// it does not hide the one shown here.
+				_state = State.WaitManager;
+				break;
 			case State.WaitManager:
 				if (OutGameManager.Instance.initialized && UIDialogManager.Instance.IsInitialize())
 				{

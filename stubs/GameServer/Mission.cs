@@ -26,6 +26,7 @@ namespace GameServer
         Reply MissionInfo(Call c)
         {
             var ev = HeldEvent(c.Now);
+            TutorialStep(c.User, 1);   // Start: its guide leads to mission select
             return Ok(new
             {
                 normal_mission = new
@@ -104,6 +105,7 @@ namespace GameServer
             c.Str("log_data");
             if (u.ResultId == 0 || c.ULong("result_id") != u.ResultId || u.ResultIsEvent || score < 0) throw Fail(c.Code + 9001);
             int soul = EndMission(u, score);
+            TutorialStep(u, 2);   // InGame: the tutorial's mission ended
             return Ok(
                 new { user_info = UserInfo(u), unit_list = u.Units, item_list = ItemList(u) },
                 new { soul = soul, reward_item_list = new object[0], reward_episode_list = new int[0] });
@@ -233,6 +235,7 @@ namespace GameServer
             int tieExp = cleaned / 2 + (cancel ? 0 : great ? 20 : 10);
             AddTieExp(unit, tieExp);
             u.NursingCount++;
+            if (tutorial) TutorialStep(u, 3);   // Home: the tutorial's care, then its Home button
 
             object thankTime = null;
             if (!cancel && unit.dirt_value == 0)

@@ -33,6 +33,15 @@ namespace GameServer
             return t == null ? def : t.Int(key, "value", def);
         }
 
+        /// <summary>
+        /// The tutorial's progress as ClearTutorial saves it (1 to 4), learnt from the calls the
+        /// tutorial makes at its checkpoints: each moves it on from the checkpoint before only.
+        /// </summary>
+        static void TutorialStep(UserState u, int reached)
+        {
+            if (u.TutorialProgress == reached - 1) u.TutorialProgress = reached;
+        }
+
         int MaxAp(UserState u)
         {
             var t = Master.Get("UserExpTable");

@@ -260,6 +260,7 @@ namespace GameServer
             if (u.Cards.Count + b.Count > u.CardHolder) throw Fail(14020007);   // ERROR_CARD_NUM_LIMIT
             if (!PayStones(u, b.Cost)) throw Fail(14020006);   // ERROR_ITEM_SHORTAGE
             u.GachaDraws[b.ButtonId] = u.GachaDraws.GetValueOrDefault(b.ButtonId) + 1;
+            TutorialStep(u, 4);   // GachaHome: the tutorial's draw, then its Home button
 
             var lids = CardLids();
             int[] weights = { 0, 60, 30, 8, 2 };

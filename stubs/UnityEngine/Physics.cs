@@ -1,4 +1,4 @@
-// Stand-in for Unity's colliders and physics queries: a collider's ray test checks its box in world space; the scene-wide raycasts and overlaps find nothing.
+// Stand-in for Unity's colliders and physics queries: a collider's ray test checks its box in world space, a point overlap finds the first 2D box holding it; the scene-wide raycasts find nothing.
 namespace UnityEngine
 {
     public class Collider : Component
@@ -48,12 +48,19 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public bool OverlapPoint(Vector2 point) { return false; }
+        public virtual bool OverlapPoint(Vector2 point) { return false; }
     }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
+
+        // The point inside the world-space box.
+        public override bool OverlapPoint(Vector2 point)
+        {
+            Vector3 c = transform.TransformPoint(offset), s = Vector3.Scale(size, transform.lossyScale);
+            return Mathf.Abs(point.x - c.x) <= Mathf.Abs(s.x) / 2f && Mathf.Abs(point.y - c.y) <= Mathf.Abs(s.y) / 2f;
+        }
     }
 
     public class CircleCollider2D : Collider2D
@@ -84,7 +91,11 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static Collider2D OverlapPoint(Vector2 point) { return null; }
+        public static Collider2D OverlapPoint(Vector2 point)
+        {
+            foreach (var c in Object.FindObjectsOfType<Collider2D>()) if (c.enabled && c.OverlapPoint(point)) return c;
+            return null;
+        }
         public static Collider2D OverlapPoint(Vector2 point, int layerMask) { return null; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's colliders and physics queries: a collider's ray test checks its box in world space; the scene-wide overlaps find nothing.
+// Stand-in for Unity's colliders and physics queries: a collider's ray test checks its box in world space, a point overlap finds the first 2D box holding it.
 namespace UnityEngine
 {
     public class Collider : Component
@@ -33,11 +33,20 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
+        public Vector2 offset { get; set; }
+        public virtual bool OverlapPoint(Vector2 point) { return false; }
     }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
+
+        // The point inside the world-space box.
+        public override bool OverlapPoint(Vector2 point)
+        {
+            Vector3 c = transform.TransformPoint(offset), s = Vector3.Scale(size, transform.lossyScale);
+            return Mathf.Abs(point.x - c.x) <= Mathf.Abs(s.x) / 2f && Mathf.Abs(point.y - c.y) <= Mathf.Abs(s.y) / 2f;
+        }
     }
 
     public class CircleCollider2D : Collider2D
@@ -51,6 +60,10 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static Collider2D OverlapPoint(Vector2 point) { return null; }
+        public static Collider2D OverlapPoint(Vector2 point)
+        {
+            foreach (var c in Object.FindObjectsOfType<Collider2D>()) if (c.enabled && c.OverlapPoint(point)) return c;
+            return null;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -153,6 +154,19 @@ namespace Game.Tests
 		public static void Play(params string[] lines)
 		{
 			Program.Play(new StringReader(string.Join("\n", lines)));
+		}
+
+		/// <summary>
+		/// One finger through the host, left to right and back along each of the first rows of
+		/// the touch grid (20 down the screen): the screen's width reaches the middle touch
+		/// columns, where the dirt table puts the dirt.
+		/// </summary>
+		public static void Wipe(int rows)
+		{
+			Play("touch " + string.Join(" > ", Enumerable.Range(0, rows).SelectMany(r => {
+				string y = (Screen.height - Screen.height / 20 * (r + 0.5f)).ToString(System.Globalization.CultureInfo.InvariantCulture);
+				return r % 2 == 0 ? new[] { "0," + y, Screen.width + "," + y } : new[] { Screen.width + "," + y, "0," + y };
+			})));
 		}
 
 		/// <summary>The home screen is on top and idle: its loads and replies are done.</summary>

@@ -59,19 +59,6 @@ namespace Game.Tests
 			Assert.True(run.RunUntil(() => Nursing._state == NursingPanel.State.DIRT));
 		}
 
-		/// <summary>
-		/// One finger through the host, left to right and back along each of the first rows of
-		/// the touch grid (20 down the screen): the screen's width reaches the middle touch
-		/// columns, where the dirt table puts the dirt.
-		/// </summary>
-		static void Wipe(GameRun run, int rows)
-		{
-			Play("touch " + string.Join(" > ", Enumerable.Range(0, rows).SelectMany(r => {
-				string y = (Screen.height - Screen.height / 20 * (r + 0.5f)).ToString(System.Globalization.CultureInfo.InvariantCulture);
-				return r % 2 == 0 ? new[] { "0," + y, Screen.width + "," + y } : new[] { Screen.width + "," + y, "0," + y };
-			})));
-		}
-
 		[Fact]
 		public void AFullCareCleansTheCharacterOnTheServerAndTheClientAndPaysAp()
 		{
@@ -80,7 +67,7 @@ namespace Game.Tests
 				var unit = run.User.FindUnit(chara.id);
 				int ap = run.User.Ap, exp = unit.tie_exp;
 				StartCare(run);
-				Wipe(run, 20);
+				Wipe(20);
 				var care = Panel<CarePanel>(OutGameManager.PanelID.NursingCare);
 				Assert.True(run.RunUntil(() => care.active));
 				Assert.Equal(0, unit.dirt_value);
@@ -109,7 +96,7 @@ namespace Game.Tests
 				int left = chara.dirtData.Skip(30).Count(b => b != 0);
 				Assert.True(0 < left && left < chara.dirtData.Count(b => b != 0));
 				StartCare(run);
-				Wipe(run, 10);
+				Wipe(10);
 				Tap(Panel<PanelBase>(OutGameManager.PanelID.NursingStop), "btn");
 				TapDialog(run, "com_btn_L");
 				var care = Panel<CarePanel>(OutGameManager.PanelID.NursingCare);
@@ -173,7 +160,7 @@ namespace Game.Tests
 				var chara = Nursing.getCurrentCharData();
 				int souls = run.User.ItemNum(1);
 				StartCare(run);
-				Wipe(run, 20);
+				Wipe(20);
 				// Fully clean from 50: great, half of it plus 20.
 				var great = Panel<CareGreatPanel>(OutGameManager.PanelID.NursingCareGreat);
 				Assert.True(run.RunUntil(() => great.active));
@@ -198,7 +185,7 @@ namespace Game.Tests
 				// The server has no AP left, the client still thinks it has.
 				run.User.Ap = 0;
 				StartCare(run);
-				Wipe(run, 20);
+				Wipe(20);
 				TapDialog(run, "com_btn_C");
 				Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.MainMenu)));
 				Assert.Equal(30, run.User.FindUnit(Nursing.getCurrentCharData().id).dirt_value);

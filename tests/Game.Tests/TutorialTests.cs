@@ -48,7 +48,7 @@ namespace Game.Tests
 				TapAll("ogcombtn/btn_home", DIALOG + "C", "tutorial_guide_004/null_nursing/Nursing", "tutorial_guide_005/null_sumi/null_sumi_btn/sumi_btn", "UIDialogManger/sys_dialogpnl/com_btn_L");
 				Assert.True(run.RunUntil(() => Panel<NursingPanel>(OutGameManager.PanelID.Nursing)._state == NursingPanel.State.DIRT), "care");
 				// Wiped edge to edge, row by row; the results close on taps, then the care's Home leaves an idle home.
-				Play("touch " + string.Join(" > ", Enumerable.Range(0, 20).SelectMany(r => new[] { 0, 720 }.Select(x => (r % 2 == 0 ? x : 720 - x) + "," + (1248 - 64 * r)))));
+				Wipe(20);
 				Assert.True(run.RunUntil(() => { Play("touch 360,640"); return Shown("tutorial_guide_006/null_home/btn_home"); }, 60f), "care home");
 				TapAll("tutorial_guide_006/null_home/btn_home");
 				Assert.True(run.RunUntil(HomeIdle), "home after care");

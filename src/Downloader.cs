@@ -467,6 +467,7 @@ public class Downloader
 			_progress = (float)i / (float)this._downloadFiles.Count;
 		}
 		
+		yield return TBUnityUtility.WaitForEndOfFrame;
 		while(0 < downloadTasks.Count)
 		{
 			//終了したタスクを削除

@@ -716,11 +716,7 @@ namespace InGame
 					up.newLevel = units[i].tie_level;
 					_charLevelUps.Add(up);
 				}
-				data.id = units[i].id;
-				data.bondsLevel = units[i].tie_level;
-				data.bondsExp = units[i].tie_exp;
-				data.useCount = units[i].use_count;
-				data.dirtValue = units[i].dirt_value;
+				user.SetCharData(units[i]);
 			}
 			for (int i = 0; i < _deck.Count; i++) {
 				if (_deck[i] != 0) {

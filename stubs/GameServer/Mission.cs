@@ -128,6 +128,7 @@ namespace GameServer
                 unit.use_count++;
                 AddTieExp(unit, Math.Max(1, score / 1000));
                 unit.dirt_value = Math.Min(100, unit.dirt_value + 10);
+                unit.dirt_data = "{}";   // as the restore: the client lays out the raised dirt anew
             }
             foreach (var k in u.Knows.Values)
             {

@@ -87,6 +87,45 @@ namespace Game.Tests
 			Play("touch 10,10");
 		}
 
+		static bool MissionSelectShown()
+		{
+			return At(FlowIDs.FlowID.MissionSelect) && !OutGameManager.Instance.IsHide(OutGameManager.PanelID.MissionSelect);
+		}
+
+		[Fact]
+		public void AMissionDirtiesACleanedUnitAgainAndTheNextFullCareCleansIt()
+		{
+			using (var run = Open()) {
+				var unit = run.User.FindUnit(Nursing.getCurrentCharData().id);
+				StartCare(run);
+				Wipe(20);
+				Assert.True(run.RunUntil(() => { TapScreen(run); return FlowIdle() && Nursing._state == NursingPanel.State.MENU; }, 60f), "care");
+				// Home, an easy mission played out (the favourite is in the party), home and the care again.
+				Play("tap " + UI_ROOT + "ogcombtn/btn_home");
+				Assert.True(run.RunUntil(HomeIdle), "home");
+				Play("tap " + UI_ROOT + "mainmenupanel/Footer/null_start/StartButton", "tap " + UI_ROOT + "missionselectpanel/GameObject/MainSelect/nanido/yoyu");
+				var start = Root(Panel<MissionSelectPanel>(OutGameManager.PanelID.MissionSelect)).transform.Find("button/start").GetComponent<UIButton>();
+				Assert.True(run.RunUntil(() => MissionSelectShown() && start.isEnabled), "mission select");
+				Play("tap " + UI_ROOT + "missionselectpanel/button/start");
+				UIButton ok = null;
+				Assert.True(run.RunUntil(() => (ok = GameObject.Find(UI_ROOT + "ingame_result/widget/com_btn_001")?.GetComponent<UIButton>()) != null, 150f), "results");
+				Assert.Equal(10, unit.dirt_value);
+				Assert.True(run.RunUntil(() => { TapScreen(run); return ok.isEnabled; }, 60f), "ok");
+				Play("tap " + UI_ROOT + "ingame_result/widget/com_btn_001");
+				Assert.True(run.RunUntil(MissionSelectShown), "mission select again");
+				Play("tap " + UI_ROOT + "ogcombtn/btn_home");
+				Assert.True(run.RunUntil(HomeIdle), "home again");
+				Play("tap " + UI_ROOT + "mainmenupanel/Footer/ButtonGrid/Nursing");
+				Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.Nursing) && FlowIdle() && Nursing._state == NursingPanel.State.MENU), "care again");
+				Assert.Contains(Nursing.getCurrentCharData().dirtData, b => b != 0);
+				StartCare(run);
+				Wipe(20);
+				Assert.True(run.RunUntil(() => Panel<CarePanel>(OutGameManager.PanelID.NursingCare).active));
+				Assert.Equal(0, unit.dirt_value);
+				Assert.Equal(2, run.User.CareCounts[unit.id]);
+			}
+		}
+
 		[Fact]
 		public void ACancelledCareSendsTheRemainingPercentage()
 		{

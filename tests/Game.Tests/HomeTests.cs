@@ -351,7 +351,9 @@ namespace Game.Tests
 				UITexture banner = null;
 				Assert.True(run.RunUntil(() => (banner = Root(main).GetComponentsInChildren<UITexture>().FirstOrDefault(t => t.name == "DownloadTex" && t.mainTexture != null)) != null));
 				UICamera.StandInClick(banner.transform.parent.gameObject);
-				Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.MissionSelect)));
+				// Mission select opens on the event page, and START is enabled there.
+				var select = Panel<UI.MissionSelectPanel>(OutGameManager.PanelID.MissionSelect);
+				Assert.True(run.RunUntil(() => At(FlowIDs.FlowID.MissionSelect) && select.MissionCategory == 2 && Root(select).transform.Find("button/start").GetComponent<UIButton>().isEnabled));
 			}
 		}
 

@@ -525,6 +525,11 @@ namespace OutGame.MainMenu
 			if (Enum.TryParse(urn, out flowID) && flowID != FlowIDs.FlowID.Invalid && flowID != FlowIDs.FlowID.Num)
 			{
 				Leave(flowID);
+				// Mission select entered from a banner opens on its event page (SetEventFocus).
+				if (_state == State.WaitOut && _leaveTo == FlowIDs.FlowID.MissionSelect)
+				{
+					OutGameManager.Instance.GetPanelInstance<MissionSelectPanel>(OutGameManager.PanelID.MissionSelect).ClickBanner();
+				}
 			}
 			else if (_state == State.Idle && !string.IsNullOrEmpty(urn))
 			{

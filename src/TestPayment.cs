@@ -314,11 +314,14 @@ public class TestPayment : MonoBehaviour
 		{
 			case ApiPaymentList.RESULT_CODE.SUCCESS:
 				_paymentProduct_list = res._response.respace.product_list;
+				// The store starts with the listed products, as the game's login starts it.
+				bool added = false;
 				for ( int n = 0; n < _paymentProduct_list.Count; ++n)
 				{
 					int id = _paymentProduct_list[n].id;	// 商品ID
 					string name = _paymentProduct_list[n].name;	// 商品名
 					string identifier = _paymentProduct_list[n].identifier_in_pf;// プラットフォーム
+					added |= PurchasingManager.Instance.SetProuct(identifier);
 					int retail = _paymentProduct_list[n].retail_price;	// 金額
 					int from = _paymentProduct_list[n].active_from;	// 販売開始日時
 					int to = _paymentProduct_list[n].active_to;		// 販売終了日時
@@ -333,6 +336,10 @@ public class TestPayment : MonoBehaviour
 							debLog(  "content_list "+ i + ", id=" + content[i].id + ", content_type=" + content[i].content_type + ", content_id=" + content[i].content_id + ", amount=" + content[i].amount + ", sales_price=" + content[i].sales_price);
 						}
 					}
+				}
+				if (added)
+				{
+					PurchasingManager.Instance.InitPurchasing();
 				}
 				// The flag is cleared on both success and error so state 2 moves on either way.
 				_comm1 = false;	// 通信完了

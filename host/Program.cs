@@ -154,6 +154,8 @@ public static class Program
 	/// </summary>
 	public static void LoadScene(Type startScript)
 	{
+		// As the project's script execution order: SystemManager updates the input before the scene reads it.
+		StandInPlayer.runsFirst = typeof(SystemManager);
 		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		new GameObject("MaskCamera").AddComponent<Camera>();
 		AssetBundle scene = AssetBundle.LoadFromFile(System.IO.Path.Combine(Application.streamingAssetsPath, "scene", startScript.Name));

@@ -1,11 +1,14 @@
 // Stand-in for Unity's player loop: StandInPlayer.Step runs one frame (Start, Update, coroutines, LateUpdate, FixedUpdate, OnGUI, destroys, time).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
     public static class StandInPlayer
     {
         public static float frameTime = 1f / 30f;
+        // The project's script execution order: behaviours of this type run before the others.
+        public static System.Type runsFirst;
 
         internal static readonly List<GameObject> sceneObjects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -24,7 +27,7 @@ namespace UnityEngine
         public static void Step()
         {
             for (int n = nextFrame.Count; n > 0; n--) nextFrame.Dequeue()();
-            var snapshot = behaviours.ToArray();
+            var snapshot = behaviours.OrderBy(mb => mb.GetType() == runsFirst ? 0 : 1).ToArray();
             foreach (var mb in snapshot)
             {
                 if (!Runs(mb) || mb.started) continue;

@@ -41,9 +41,7 @@ namespace Game.Tests
 				Assert.True(run.RunUntil(() => (tip = GameObject.Find("UI Root/InkBrush/ef_ink_brush")) != null), "brush");
 				Vector3 parking = tip.transform.position;
 				var trail = GameObject.Find("UI Root/InkBrush/ef_ink_line").GetComponent<TrailRenderer>();
-				// The scene reads the touch state that SystemManager made the frame before, so the
-				// stroke's end shows with the next touch.
-				Play("touch 360,640 > 390,650", "touch 360,640");
+				Play("touch 360,640 > 390,650");
 				Assert.Equal(float.PositiveInfinity, trail.time);
 				Assert.Equal(GameObject.Find("UI Root/Camera").GetComponent<Camera>().ScreenToWorldPoint(new Vector3(390, 650)).x, tip.transform.position.x, 3);
 

@@ -129,7 +129,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TestPaymentCreatesTheUserWithItsBirthDate()
+		public void TestPaymentCreatesTheUserWithItsBirthDateAndItsPurchaseGetsTheStoresAnswer()
 		{
 			using (var run = new GameRun(withServer: true, startScript: "TestPayment")) {
 				string uuid = null;
@@ -137,6 +137,16 @@ namespace Game.Tests
 					&& run.Server.GetUser(uuid) != null && run.Server.GetUser(uuid).Birthday != null));
 				var birthday = run.Server.GetUser(uuid).Birthday;
 				Assert.Equal(new[] { 1970, 1, 1 }, new[] { birthday.year, birthday.month, birthday.day });
+
+				// The product list starts the store with its products; a purchase of the first one
+				// gets the server's payload, then the store's answer: unpaid.
+				var test = GameObject.Find("TestPayment").GetComponent<TestPayment>();
+				FieldInfo log = typeof(TestPayment).GetField("debugMessage", BindingFlags.Instance | BindingFlags.NonPublic);
+				GUI.StandInPress("商品リスト取得");
+				Assert.True(run.RunUntil(() => ((string)log.GetValue(test)).Contains("commPaymentListRes")));
+				run.RunUntil(() => false, 0.2f);
+				GUI.StandInPress("購入処理");
+				Assert.True(run.RunUntil(() => ((string)log.GetValue(test)).Contains("stoneBuyProductNG")), (string)log.GetValue(test));
 			}
 		}
 	}

@@ -134,7 +134,8 @@ namespace UnityEngine
             if (!awakened && active)
             {
                 awakened = true;
-                StandInPlayer.behaviours.Add(this);
+                if (GetType() == StandInPlayer.runsFirst) StandInPlayer.behaviours.Insert(0, this);
+                else StandInPlayer.behaviours.Add(this);
                 Messages.Call(this, "Awake");
                 if (destroyed) return;
             }

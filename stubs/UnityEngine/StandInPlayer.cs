@@ -1,6 +1,5 @@
 // Stand-in for Unity's player loop: StandInPlayer.Step runs one frame (Start, Update, coroutines, LateUpdate, FixedUpdate, OnGUI, destroys, time).
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -27,7 +26,7 @@ namespace UnityEngine
         public static void Step()
         {
             for (int n = nextFrame.Count; n > 0; n--) nextFrame.Dequeue()();
-            var snapshot = behaviours.OrderBy(mb => mb.GetType() == runsFirst ? 0 : 1).ToArray();
+            var snapshot = behaviours.ToArray();
             foreach (var mb in snapshot)
             {
                 if (!Runs(mb) || mb.started) continue;

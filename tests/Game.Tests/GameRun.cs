@@ -169,6 +169,12 @@ namespace Game.Tests
 			})));
 		}
 
+		/// <summary>Mission select is on top and its panel shown: its mission info has come.</summary>
+		public static bool MissionSelectShown()
+		{
+			return At(Flow.FlowIDs.FlowID.MissionSelect) && !OutGameManager.Instance.IsHide(OutGameManager.PanelID.MissionSelect);
+		}
+
 		/// <summary>The home screen is on top and idle: its loads and replies are done.</summary>
 		public static bool HomeIdle()
 		{

@@ -87,11 +87,6 @@ namespace Game.Tests
 			Play("touch 10,10");
 		}
 
-		static bool MissionSelectShown()
-		{
-			return At(FlowIDs.FlowID.MissionSelect) && !OutGameManager.Instance.IsHide(OutGameManager.PanelID.MissionSelect);
-		}
-
 		[Fact]
 		public void AMissionDirtiesACleanedUnitAgainAndTheNextFullCareCleansIt()
 		{

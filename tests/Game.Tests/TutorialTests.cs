@@ -27,11 +27,6 @@ namespace Game.Tests
 			return GameObject.Find(UI_ROOT + path) != null;
 		}
 
-		static bool MissionSelectShown()
-		{
-			return At(FlowIDs.FlowID.MissionSelect) && !OutGameManager.Instance.IsHide(OutGameManager.PanelID.MissionSelect);
-		}
-
 		[Fact]
 		public void ANewPlayerPlaysTheTutorialToAnIdleHomeAndARelaunchGoesStraightHome()
 		{

@@ -79,7 +79,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SingleDrawPaysOnTheServerAddsTheCardAndReachesTheResult()
+		public void SingleDrawPaysOnTheServerAddsTheCardAndItsMenuStillGoesHome()
 		{
 			GachaFlow gacha;
 			using (var run = Gacha(out gacha)) {
@@ -100,6 +100,15 @@ namespace Game.Tests
 				var result = Panel<GachaResultPanel>(OutGameManager.PanelID.GachaResult);
 				Assert.True(run.RunUntil(() => result._state == GachaResultPanel.State.ACTING_WAIT_TAP, 20f));
 				Assert.True(result.active);
+
+				// The card touched, then back on the menu: the common home button goes home again.
+				Play("touch 360,640");
+				Assert.True(RunTapping(run, gacha, () => result._state == GachaResultPanel.State.ACTING_OPENCARD_DONE));
+				UICamera.StandInClick(Root(result).transform.Find("com_btn_001_next").gameObject);
+				var menu = Panel<GachaPanel>(OutGameManager.PanelID.GachaMain);
+				Assert.True(run.RunUntil(() => menu.active && menu._state == GachaPanel.State.MENU, 20f));
+				Play("tap " + UI_ROOT + "ogcombtn/btn_home");
+				Assert.True(run.RunUntil(HomeIdle, 30f));
 			}
 		}
 

@@ -504,6 +504,8 @@ namespace OutGame.Gacha
 				return;
 			}
 			TBsingleton<OutGameManager>.Instance.Show(OutGameManager.PanelID.CommonButton);
+			_gachaPanel.SetCallback(new ButtonCallback(ReturnHome), GachaPanel.Button.HOME);
+			_gachaPanel.SetCallback(new ButtonCallback(ReturnHome), GachaPanel.Button.BACK);
 			OpenMenu();
 			FadeManager.Instance.Request(FadeManager.Type.Out);
 		}

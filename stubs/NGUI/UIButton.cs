@@ -1,4 +1,4 @@
-// Stand-in for NGUI's click receivers (UIButton, UIEventListener, UIEventTrigger, UIToggle): each answers the OnPress/OnClick (and the trigger's drag) messages that UICamera sends.
+// Stand-in for NGUI's click receivers (UIButton, UIEventListener, UIButtonScale, UIEventTrigger, UIToggle): each answers the OnPress/OnClick (and the listener's and trigger's drag) messages that UICamera sends.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -37,9 +37,11 @@ public class UIEventListener : MonoBehaviour
 {
 	public delegate void VoidDelegate(GameObject go);
 	public delegate void BoolDelegate(GameObject go, bool state);
+	public delegate void VectorDelegate(GameObject go, Vector2 delta);
 
 	public VoidDelegate onClick;
 	public BoolDelegate onPress;
+	public VectorDelegate onDrag;
 
 	void OnClick()
 	{
@@ -51,11 +53,36 @@ public class UIEventListener : MonoBehaviour
 		if (onPress != null) onPress(gameObject, isPressed);
 	}
 
+	void OnDrag(Vector2 delta)
+	{
+		if (onDrag != null) onDrag(gameObject, delta);
+	}
+
 	public static UIEventListener Get(GameObject go)
 	{
 		UIEventListener listener = NGUITools.FindExisting<UIEventListener>(go);
 		if (listener == null) listener = go.AddComponent<UIEventListener>();
 		return listener;
+	}
+}
+
+// A press scales the object by pressed and its release puts the scale back, at once instead of
+// through a tween.
+public class UIButtonScale : MonoBehaviour
+{
+	public Vector3 pressed = new Vector3(1.05f, 1.05f, 1.05f);
+
+	Vector3 mScale;
+	bool mStarted = false;
+
+	void OnPress(bool isPressed)
+	{
+		if (!mStarted)
+		{
+			mStarted = true;
+			mScale = transform.localScale;
+		}
+		transform.localScale = isPressed ? Vector3.Scale(mScale, pressed) : mScale;
 	}
 }
 

@@ -18,7 +18,7 @@ public class UIWidget : MonoBehaviour
 
 	protected Color mColor = Color.white;
 	protected Pivot mPivot = Pivot.Center;
-	protected int mWidth = 100;
+	[SerializeField] protected int mWidth = 100;
 	protected int mHeight = 100;
 	protected int mDepth = 0;
 

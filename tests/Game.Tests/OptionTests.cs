@@ -109,16 +109,15 @@ namespace Game.Tests
 		{
 			using (var run = Options()) {
 				var main = Panel<Option_mainPnl>(OutGameManager.PanelID.OptionMain);
-				Find(main, "null_volume/slider_01/slider_base_01").GetComponent<UISlider>().value = 0.25f;
+				const string VOLUME = UI_ROOT + "option_mainpnl/null_volume/";
+				// Music follows a drag on its bar at once.
+				Play("drag " + VOLUME + "slider_01/slider_base_01 > 260,640");
 				Assert.True(run.RunUntil(() => Math.Abs(SoundManager.Instance.GetBGMVolume() - 0.25f) < 0.01f));
-				// The effect volume applies when the handle is let go (its press scale drops back).
-				Find(main, "null_volume/slider_02/slider_base_02").GetComponent<UISlider>().value = 0.5f;
-				Transform handle = Find(main, "null_volume/slider_02/slider_base_02/slider_handle_02");
-				handle.localScale = new Vector3(1.2f, 1.2f, 1f);
-				run.RunUntil(() => false, 0.1f);
-				handle.localScale = Vector3.one;
+				// The effect and voice volumes apply when their handle is let go (its press scale drops back).
+				Play("drag " + VOLUME + "slider_02/slider_base_02/slider_handle_02 > 360,640");
 				Assert.True(run.RunUntil(() => Math.Abs(SoundManager.Instance.GetSEVolume() - 0.5f) < 0.01f));
-				Find(main, "null_volume/slider_03/slider_base_03").GetComponent<UISlider>().value = 0.1f;
+				Play("drag " + VOLUME + "slider_03/slider_base_03/slider_handle_03 > 200,640");
+				Assert.True(run.RunUntil(() => Math.Abs(SoundManager.Instance.GetVoiceVolume() - 0.1f) < 0.01f));
 				Tap(main, "null_function/push/com_fn_btn_01");
 				Tap(main, "null_function/message/com_fn_btn_02");
 				Back(run);

@@ -91,9 +91,9 @@ public class UIProgressBar : MonoBehaviour
 
 	void UpdateThumb()
 	{
+		if (thumb == null) return;
 		Camera cam = RootCamera;
-		if (thumb == null || cam == null) return;
-		thumb.position = cam.ScreenToWorldPoint(cam.WorldToScreenPoint(transform.position) + new Vector3((mValue - 0.5f) * Width, 0f, 0f));
+		if (cam != null) thumb.position = cam.ScreenToWorldPoint(cam.WorldToScreenPoint(transform.position) + new Vector3((mValue - 0.5f) * Width, 0f, 0f));
 	}
 }
 

@@ -5,13 +5,24 @@ public class Brush : TBmonoBehaviour {
 
 	private GameObject _obj;
 
+	private static bool _creating;
+
 	public Brush() {
 
 	}
 
 	void Awake () {
-		_obj = new GameObject( name );
-		_obj.AddComponent<Brush>();
+		if( _creating ) return;
+		_creating = true;
+		try
+		{
+			_obj = new GameObject( name );
+			_obj.AddComponent<Brush>();
+		}
+		finally
+		{
+			_creating = false;
+		}
 	}
 
 	public void Destroy() {

@@ -57,6 +57,7 @@ public class CharacterEmotion
 		// Mirroring is applied in place to the instance, so re-applying the same flags would
 		// mirror twice and undo it.
 		if ( _flipType == flipType ) return;
+		if ( _flipType > 0 && flipType != (int)FlipType.None ) ChangeFlip( (int)FlipType.None );
 		if( _uiTwAnime != null ) _uiTwAnime.Clear();
 		_uiTwAnime = null;
 
@@ -220,11 +221,13 @@ public class CharacterEmotion
 		if( !(hide) )
 		{
 			_go.SetActive( true );
+			_animeCount = 0;
 			if( null != _uiTwAnime )
 			{
 				for( int i=0; i<_uiTwAnime.Count; ++i )
 				{
 					UITweener uiTw = _uiTwAnime[i];
+					if( (int)uiTw.style == (int)(AnimeType.Once) ) ++_animeCount;
 					uiTw.enabled = true;
 					uiTw.ResetToBeginning();
 					uiTw.PlayForward();

@@ -417,6 +417,7 @@ public class CharacterSkinship
 			tomorrow = tomorrow.AddDays(1);
 			tomorrow = tomorrow.AddSeconds(-1);		// 今日の23:59:59秒まで
 			NwoBirthdayData birth = UserInfoManger.Instance.GetBirthday();
+			if( birth.day > System.DateTime.DaysInMonth( today.Year, birth.month ) ) return(-1);
 			System.DateTime birthday = new System.DateTime( today.Year, birth.month, birth.day, 0, 0, 0, DATE_TIME_KIND );
 			// True only when the birthday in this year falls within today, 00:00:00 to 23:59:59.
 			if( today <= birthday && birthday <= tomorrow )

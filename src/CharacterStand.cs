@@ -59,7 +59,7 @@ public class CharacterStand
     #region Constructors
     /// <summary>
     /// numOfEmotion of zero or less leaves _emotions null, and every emotion method then returns
-    /// early or does nothing, except StopAllEmotion, which does not check for null.
+    /// early or does nothing.
     /// </summary>
     public CharacterStand(int characterId, int numOfEmotion)
     {
@@ -619,6 +619,10 @@ public class CharacterStand
     /// </summary>
     public void StopAllEmotion()
     {
+        if (_emotions == null)
+        {
+            return;
+        }
         for (int i = 0; i < _emotions.Length; i++)
         {
             if (_emotions[i].IsShow())
@@ -805,7 +809,7 @@ public class CharacterStand
         // Random.Range(0,3) returns 0, 1 or 2. So the second eye set plays about one time in three
         // and the first set two times in three.
         int no = Random.Range(0, 3);
-        if (no == 1)
+        if (no == 1 && (null != _eye02Anm[0] || null != _eye02Anm[1]))
         {
             Eye01Catch(true);
             Eye02Catch(false);

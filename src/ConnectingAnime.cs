@@ -103,6 +103,10 @@ public class ConnectingAnime : TBsingleton< ConnectingAnime >
 				InnerPlay( currentRequestInfo._enableBg );
 				_execQueue.Dequeue();
 			}
+			else if( IsPlay )
+			{
+				_execQueue.Dequeue();
+			}
 			break;
 
 		case Request.Stop:

@@ -197,6 +197,8 @@ public class Downloader
                     yield return TBUnityUtility.WaitForEndOfFrame;
                 }
 
+                if (abReq.assetBundle != null)
+                {
                 var assetBundleRequeset = abReq.assetBundle.LoadAllAssetsAsync();
                 while (!assetBundleRequeset.isDone)
                 {
@@ -210,6 +212,7 @@ public class Downloader
                 assetBundleRequeset = null;
                 // Unload(false) frees the bundle but keeps the manifest object already loaded.
                 abReq.assetBundle.Unload(false);
+                }
             }
         }
 
@@ -483,6 +486,10 @@ public class Downloader
 		}
 
 
+        if (state == State.Error)
+        {
+            yield break;
+        }
         // 最後にマニフェストファイルを書き込む
         yield return sky.TaskObject.JumpToBackGround;
         if (File.Exists(TitleCallVoice._voiceListFile))
@@ -605,6 +612,8 @@ public class Downloader
                 // 保存したディレクトリ
                 int indexLastDl = assetFile.IndexOf("/");
                 string dirPath = assetFile.Substring(0, indexLastDl);
+                lock (_dlDirList)
+                {
                 int indexDL = _dlDirList.IndexOf(dirPath);
                 if (0 > indexDL)
                 {
@@ -612,6 +621,7 @@ public class Downloader
                     // Saved right away so a folder created during a download that later fails can
                     // still be cleared.
                     saveDLInfo(_dlDirList);
+                }
                 }
 
             }

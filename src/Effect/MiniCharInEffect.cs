@@ -55,8 +55,10 @@ namespace Effect
 			{
 				Renderer render = _effects[n].GetComponent<Renderer>();
 				render.sortingOrder = 0;
-				// Indexing _materials by _effects position is right only when every particle
-				// renderer has a material.
+			}
+			// _materials holds only the renderers that had a material, so it is walked on its own.
+			for (int n = 0; n < _materials.Count; ++n)
+			{
 				_materials[n].renderQueue = queue;
 			}
 		}

@@ -52,8 +52,10 @@ namespace Effect
 			{
 				Renderer render = _effects[n].GetComponent<Renderer>();
 				render.sortingOrder = 0;
-				// _materials is aligned with _effects only if every renderer had a material; a
-				// skipped one shifts the index.
+			}
+			// _materials holds only the renderers that had a material, so it is walked on its own.
+			for (int n = 0; n < _materials.Count; ++n)
+			{
 				_materials[n].renderQueue = queue;
 			}
 		}

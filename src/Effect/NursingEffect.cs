@@ -46,10 +46,10 @@ namespace Effect
 
         public void Destroy()
         {
-            _materials.Clear();
             // resetDefColor must run while _run is still true, or it returns without restoring
             // anything.
             resetDefColor();
+            _materials.Clear();
             _run = false;
             _faderun = false;
         }
@@ -61,8 +61,10 @@ namespace Effect
             {
                 rend = _effects[i].GetComponent<Renderer>();
                 rend.sortingOrder = 0;
-                // This indexes _materials by the _effects index, which assumes every effect added
-                // a material.
+            }
+            // _materials is walked on its own, since some effects may not have added a material.
+            for (int i = 0; i < _materials.Count; i++)
+            {
                 _materials[i].renderQueue = queue;
             }
         }

@@ -131,13 +131,14 @@ namespace Effect
 		}                    
 
 		/// <summary>
-		/// All materials share the single _fadeTime counter, so with several materials the clock
-		/// advances once per material each call and the fade ends proportionally sooner.
+		/// All materials share the single _fadeTime counter, which advances once per call
+		/// regardless of how many materials there are.
 		/// </summary>
 		public bool UpdateAlpha(float deltaTime, float fadeTime, float toAlpha)
 		{
 			bool isEnd = false;
 
+			float startTime = _fadeTime;
 			Color color = new Color(1, 1, 1, 1);
 			for (int i = 0; i < _materials.Count; i++)
 			{
@@ -150,6 +151,7 @@ namespace Effect
 					color = _materials[i].color;
 				}
 
+				_fadeTime = startTime;
 				float alpha = UpdateAlpha(ref _fadeTime, deltaTime, fadeTime, color.a);
 				if (toAlpha >= alpha)
 				{

@@ -121,6 +121,7 @@ namespace Effect
 		{
 			bool isEnd = false;
 
+			float startTime = _fadeTime;
 			Color color = new Color(1, 1, 1, 1);
 			for (int i = 0; i < _materials.Count; i++)
 			{
@@ -133,7 +134,7 @@ namespace Effect
 					color = _materials[i].color;
 				}
 
-				// The shared elapsed counter advances once per material each call.
+				_fadeTime = startTime;
 				float alpha = UpdateAlpha(ref _fadeTime, deltaTime, fadeTime, color.a);
 				if (toAlpha >= alpha)
 				{

@@ -365,10 +365,10 @@ public class FavoriteCharacter : TBsingleton<FavoriteCharacter> {
 		
 		//特定の汚れまで到達しているか
 		if(TBDBManager.Instance._dirtParamAccessor.get_threshold(5) > charData.dirtValue){
-			yield return CreateCharacter(characterId, parent, pos, scale, true);
+			_taskKey = TaskWorker.Instance.AddTask(CreateCharacter(characterId, parent, pos, scale, true));
 		}else{
 			Vector3 newPos = new Vector3(pos.x, 0.0f, pos.z);
-			yield return CreateHiragana(characterId, parent, newPos, scale);
+			_taskKey = TaskWorker.Instance.AddTask(CreateHiragana(characterId, parent, newPos, scale));
 		}
 	}
 

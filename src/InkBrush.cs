@@ -563,8 +563,10 @@ public class InkBrush {
 			_inkBrushRepels [i] = parts;
 		}
 		_state = State.None;
-		if (null != _finishCallback) {
-			_finishCallback();
+		FinishCallback finishCallback = _finishCallback;
+		_finishCallback = null;
+		if (null != finishCallback) {
+			finishCallback();
 		}
 	}
 	

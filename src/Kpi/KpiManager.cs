@@ -687,9 +687,12 @@ public class AssetBundleFileManager : brivovio.TBsingleton<AssetBundleFileManage
 	private void WaitDependencies (string filePath, AssetBundleFileHandle handle)
 	{
 		bool bLoaded = true;
-		// Every dependency must reach LOADED; if one fails, this handle waits forever rather than
-		// failing.
+		// Every dependency must reach LOADED; if one fails, this handle fails too.
 		for (int i = 0; i < handle._abfHandles.Length; i++) {
+			if (handle._abfHandles[i].state == AssetBundleFileHandle.State.LOADFAILED) {
+				handle.state = AssetBundleFileHandle.State.LOADFAILED;
+				return;
+			}
 			if (handle._abfHandles[i].state != AssetBundleFileHandle.State.LOADED) {
 				bLoaded = false;
 			}
@@ -860,8 +863,8 @@ public class AssetBundleFileManager : brivovio.TBsingleton<AssetBundleFileManage
 					handle.dependencAsset = true;
 				}
 			}
-			// Assumes GetAllAssetNames and allAssets list assets in the same order.
-			handle.asset = handle._assetRequest.allAssets[genSubNameIndex];
+			// The main asset is fetched from the bundle by its name.
+			handle.asset = handle._assetBundle.LoadAsset(assets[genSubNameIndex]);
 			if (null == handle.asset) {
 				handle.state = AssetBundleFileHandle.State.LOADFAILED;
 				return;
@@ -928,9 +931,9 @@ public class AssetBundleFileManager : brivovio.TBsingleton<AssetBundleFileManage
 		
 		AssetBundleFileHandle abfHandle = null;
 		if (_ABFHs.TryGetValue(assetBundleFileName, out abfHandle)) {
-			// A handle still in _ABFHs with zero references is about to be unloaded, so a fresh
-			// handle is queued instead of reviving it.
-			if (0 < abfHandle.refCount) {
+			// A settled handle still in _ABFHs with zero references is about to be unloaded, so a
+			// fresh handle is queued instead of reviving it; one still loading is revived.
+			if (0 < abfHandle.refCount || (AssetBundleFileHandle.State.LOAD_CHECK_DEPENDENC <= abfHandle.state && AssetBundleFileHandle.State.LOADING_ASSET >= abfHandle.state)) {
 				abfHandle.AddRef();
 				return abfHandle;
 			}
@@ -967,8 +970,14 @@ public class AssetBundleFileManager : brivovio.TBsingleton<AssetBundleFileManage
 		string assetBundleFileName = sb.ToString().ToLower();
 		
 		AssetBundleFileHandle abfHandle = null;
-		if (_ABFHs.TryGetValue(assetBundleFileName, out abfHandle)) {
+		if (_ABFHs.TryGetValue(assetBundleFileName, out abfHandle) && 0 < abfHandle.refCount) {
 			abfHandle.Release();
+		} else {
+			lock (_runningAndQueueLock) {
+				if (_loadABFHs.TryGetValue(assetBundleFileName, out abfHandle)) {
+					abfHandle.Release();
+				}
+			}
 		}
 	}
 	

@@ -124,6 +124,12 @@ namespace UnityEngine
 
         public string[] GetAllAssetNames() { return sections.Select(s => s.name).ToArray(); }
 
+        public Object LoadAsset(string name)
+        {
+            int i = sections.FindIndex(s => s.name == name);
+            return i < 0 ? null : LoadAllAssets()[i];
+        }
+
         public Object[] LoadAllAssets()
         {
             if (loaded == null) loaded = sections.Select(Create).ToArray();

@@ -301,8 +301,19 @@ public class MessageManager : brivovio.TBsingleton<MessageManager>
         }
 
         MessageGroup msgGroup = new MessageGroup(data);
-        // Add throws if the same group id finished loading twice.
-        _group.Add(group_id, msgGroup);
+        // A group id that finished loading twice only gains a reference.
+        lock (_group)
+        {
+            MessageGroup loaded;
+            if (_group.TryGetValue(group_id, out loaded))
+            {
+                loaded.AddReference();
+            }
+            else
+            {
+                _group.Add(group_id, msgGroup);
+            }
+        }
     }
 
     IEnumerator Load(int group_id, string filePath)
@@ -323,7 +334,10 @@ public class MessageManager : brivovio.TBsingleton<MessageManager>
         }
 
         MessageGroup msgGroup = new MessageGroup(data);
-        _group.Add(group_id, msgGroup);
+        lock (_group)
+        {
+            _group.Add(group_id, msgGroup);
+        }
     }
 
     /// <summary>
@@ -333,10 +347,13 @@ public class MessageManager : brivovio.TBsingleton<MessageManager>
     public uint LoadGroup(int group_id)
     {
         MessageGroup msgGroup;
-        if (_group.TryGetValue(group_id, out msgGroup))
+        lock (_group)
         {
-            msgGroup.AddReference();
-            return 0;
+            if (_group.TryGetValue(group_id, out msgGroup))
+            {
+                msgGroup.AddReference();
+                return 0;
+            }
         }
 
         return TaskWorker.Instance.AddTask(Load(group_id), false);
@@ -348,10 +365,13 @@ public class MessageManager : brivovio.TBsingleton<MessageManager>
     public uint LoadBuildInGroup()
     {
         MessageGroup msgGroup;
-        if (_group.TryGetValue(0, out msgGroup))
+        lock (_group)
         {
-            msgGroup.AddReference();
-            return 0;
+            if (_group.TryGetValue(0, out msgGroup))
+            {
+                msgGroup.AddReference();
+                return 0;
+            }
         }
 
         return TaskWorker.Instance.AddTask(Load(0, AssetBundleFileConfig._msgGroupBuildIn), false);
@@ -364,13 +384,16 @@ public class MessageManager : brivovio.TBsingleton<MessageManager>
     public void UnloadGroup(int group_id)
     {
         MessageGroup msgGroup;
-        if (_group.TryGetValue(group_id, out msgGroup))
+        lock (_group)
         {
-            if (msgGroup.RemoveReference())
+            if (_group.TryGetValue(group_id, out msgGroup))
             {
-                _group.Remove(group_id);
-                int assetBandleLabel =TBDBManager.Instance._messageGroupAccessor.get_assetBundleFileLable(group_id, _language);
-                AssetBundleFileManager.Instance.Unload2(assetBandleLabel);
+                if (msgGroup.RemoveReference())
+                {
+                    _group.Remove(group_id);
+                    int assetBandleLabel =TBDBManager.Instance._messageGroupAccessor.get_assetBundleFileLable(group_id, _language);
+                    AssetBundleFileManager.Instance.Unload2(assetBandleLabel);
+                }
             }
         }
     }
@@ -378,9 +401,12 @@ public class MessageManager : brivovio.TBsingleton<MessageManager>
     public bool IsReadyGroup(int group_id)
     {
         MessageGroup msgGroup;
-        if (_group.TryGetValue(group_id, out msgGroup))
+        lock (_group)
         {
-            return true;
+            if (_group.TryGetValue(group_id, out msgGroup))
+            {
+                return true;
+            }
         }
 
         return false;
@@ -426,12 +452,15 @@ public class MessageManager : brivovio.TBsingleton<MessageManager>
         int bufferId = _depth;
         _depth++;
         MessageGroup group = null;
-        foreach (var group1 in _group.Values)
+        lock (_group)
         {
-            if (group1.CheckMsgId(messageId))
+            foreach (var group1 in _group.Values)
             {
-                group = group1;
-                break;
+                if (group1.CheckMsgId(messageId))
+                {
+                    group = group1;
+                    break;
+                }
             }
         }
 
@@ -461,6 +490,10 @@ public class MessageManager : brivovio.TBsingleton<MessageManager>
             for (int i = 0; i < BufferLength; i++)
             {
                 byte code = GetNextCode(ref i, bin);
+                if (i >= BufferLength)
+                {
+                    break;
+                }
                 _messageBuffer[bufferId][i] = code;
 
                 if (_messageBuffer[bufferId][i] == 0)

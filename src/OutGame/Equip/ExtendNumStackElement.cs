@@ -275,8 +275,8 @@ namespace OutGame.Equip
 			/// </summary>
 			private void ErrorDlgClose()
 			{
-				// If there is no response, the result is Invalid, so the player returns to Update
-				// and may retry.
+				// If there is no response, the result is Invalid, so the window is shown again from
+				// Init and the player may retry.
 				_error_flow = FlowIDs.FlowID.Invalid;
 				if (_task != null && _task.GetApp() != null)
 				{
@@ -312,7 +312,7 @@ namespace OutGame.Equip
 				// already hidden before the dialog opened.
 				if (_error_flow == FlowIDs.FlowID.Invalid)
 				{
-					_state = State.Update;
+					_state = State.Init;
 				}
 				else
 				{

@@ -107,11 +107,10 @@ namespace OutGame.Equip
 						EquipElement.CardGrowWinIns.SetGrowDecideBtnCallback(null);
 						_state = State.WaitHide;
 						break;
-					// This waits on the detail window, not on CardGrowWinIns, which was the one
-					// hidden.
+					// This waits on CardGrowWinIns, which was the one hidden.
 					case State.WaitHide:	
 						//Windowが消えてれば
-						if (!EquipElement.CardDateilWinIns.active)
+						if (!EquipElement.CardGrowWinIns.active)
 						{
 							_state = State.End;
 						}

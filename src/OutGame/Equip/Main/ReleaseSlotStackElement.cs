@@ -291,11 +291,11 @@ namespace OutGame.Equip.Main
 					break;
 				}
 			}
-			// ERROR_SAME or no response returns to the open window for a retry; title and menu
+			// ERROR_SAME or no response reopens the window for a retry; title and menu
 			// errors end via the End state.
 			if(_error_flow == Flow.FlowIDs.FlowID.Invalid)
 			{
-				_state = State.Update;
+				_state = State.Init;
 			}
 			else
 			{

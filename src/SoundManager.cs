@@ -615,14 +615,14 @@ public class SoundManager : TBsingletonMonoBehaviour<SoundManager>
 			// 再生中でなければ読み込み開始
 			bool isProcessing = false;
 			lock (_runningObj){
-				// A channel is busy while its AudioSource is set. StopCoroutine clears it under
-				// the same lock, so a new load waits for the previous stop to release the slot.
-				isProcessing = (null == audioFileHandle._audioSource) ? false : true;
+				// A channel is busy while its AudioSource or bundle handle is set. StopCoroutine
+				// clears both, so a new load waits for the previous stop to release the slot.
+				isProcessing = (null == audioFileHandle._audioSource && null == audioFileHandle._abfHandle) ? false : true;
 			}
 			while (isProcessing) {
 				yield return TBUnityUtility.WaitForEndOfFrame;
 				lock (_runningObj){
-					isProcessing = (null == audioFileHandle._audioSource) ? false : true;
+					isProcessing = (null == audioFileHandle._audioSource && null == audioFileHandle._abfHandle) ? false : true;
 				}
 			}
 			audioFileHandle._abfHandle = TBsingleton<AssetBundleFileManager>.Instance.Load(abLabel);

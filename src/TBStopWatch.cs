@@ -31,8 +31,8 @@ public class TBStopWatch {
 	// システム時間を戻す
 	public long GetTBFixedTime() {
 		// Units of 1/60000 s. Example: at 10,000,000 ticks per second, 5,000,000 ticks gives
-		// 30000. Multiplying first keeps precision. _offset is not added.
-		return ((_sw.ElapsedTicks * 60000) / Frequency);
+		// 30000. Multiplying first keeps precision. _offset is added to the elapsed ticks.
+		return (((_sw.ElapsedTicks + _offset) * 60000) / Frequency);
 	}
 
 	// 周波数

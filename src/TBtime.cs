@@ -67,9 +67,9 @@ public class TBtime {
 	}
 	
 	// work関数
-	public void StartTime ()		{ _time = 0; _signalTime=-1; _signal=false; _start=true; }
+	public void StartTime ()		{ _time = 0; _signalTime=-1; _signal=false; _signalOnce=false; _start=true; }
 	public void StartTime (float i_SignalTime)
-	{ _time = 0; _signalTime = i_SignalTime; _signal=false; _start=true; }
+	{ _time = 0; _signalTime = i_SignalTime; _signal=false; _signalOnce=false; _start=true; }
 	public void StopTime ()			{ _start=false; }
 	public void Restart () 			{ _start=true; }
 	
@@ -78,7 +78,7 @@ public class TBtime {
 	public float GetTime()			{ return _time; }
 	public bool Signal()			{ return _signal; }
 	/// <summary>
-	/// Returns true at most once per instance, because nothing here clears _signalOnce. It also
+	/// Returns true at most once per StartTime call, which clears _signalOnce. It also
 	/// stops the timer.
 	/// </summary>
 	public bool SignalOnce() {

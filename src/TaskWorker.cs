@@ -123,6 +123,7 @@ public class TaskWorker : brivovio.TBsingleton<TaskWorker>
         // Tasks added during the loop are placed only after it ends, so they first advance on the
         // next Excute call.
         lock(_runningAndQueueLock)
+        lock(_arrayLock)
         {
             while (0 < _waitQueue.Count)
             {
@@ -165,12 +166,14 @@ public class TaskWorker : brivovio.TBsingleton<TaskWorker>
     {
         // Key 0 is reserved for "no task", so the counter skips it when it wraps past
         // uint.MaxValue.
+        uint key;
         lock(_runningAndQueueLock)
         {
             ++_taskKey;
 
             //オーバーフロー対策
             _taskKey = _taskKey == 0 ? (uint)1 : _taskKey;
+            key = _taskKey;
 
             //ExcuteでのForループ中なので予約
             if (_running)
@@ -190,10 +193,10 @@ public class TaskWorker : brivovio.TBsingleton<TaskWorker>
         }
 
             var index = _taskIndexMgr.Dequeue();
-            _tasks[index].SetRoutine(_taskKey, routine, startBack);
+            _tasks[index].SetRoutine(key, routine, startBack);
         }
 
-        return _taskKey;
+        return key;
     }
 
     /// <summary>

@@ -31,8 +31,7 @@ namespace UI
 
 			var scenarioParam = TBsingleton<TBDBManager>.Instance._scenarioParamAccessor;
 
-			// Two slots are allocated, but characterPos 2 passes the bound check and would index
-			// past them.
+			// Two slots are allocated, for characterPos 0 and 1.
 			_goCharacter = new GameObject[2];
 
 			_title = TBmonoBehaviour.SearchAssignPass( _go.transform, "Title" );
@@ -157,7 +156,7 @@ namespace UI
 		{
 			var scenarioParam = TBsingleton<TBDBManager>.Instance._scenarioParamAccessor;
 
-			if( 2 < characterPos )
+			if( 1 < characterPos )
 			{
 				// 三人以上はいないと予想
 				return;

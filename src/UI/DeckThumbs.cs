@@ -107,7 +107,7 @@ public class DeckThumbs
 				//ここでロードが終わっているので、prefabのインスタンスとスロットの動的生成
 				//ロードした後、もうすでにゲームオブジェクトがあったらおかしくなっちゃいますよ
 
-				if(_equip_deck_grid != null){
+				if(!error && _equip_deck_grid != null){
 						// If the grid was cleared before the load ended, nothing is built and
 						// Thumbs stays null.
 						_thumbs = new ThumbObj[SLOTS_NUM];

@@ -191,6 +191,7 @@ namespace UI
 			{
 				//解放
 				resetDirtObj();
+				setDirtStainEffe( charData );
 			}
 		}
 

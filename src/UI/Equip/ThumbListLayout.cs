@@ -112,6 +112,10 @@ public class ThumbListLayout{
 		}
 		_task_id = 0;
 
+		if( _scroll != null && _scroll.panel != null ){
+			_scroll.panel.onClipMove -= OnClippingMoved;
+		}
+
 		//objを破棄
 		if( _gos != null ){
 			for( int i=0;i<_gos.Length;++i ){
@@ -217,7 +221,7 @@ public class ThumbListLayout{
 		UpdateByPos( Vector2.zero ); //初期座標設定
 		_scroll.ResetPosition();
 
-		// From now on every clip move re-places the elements; this handler is not removed in
+		// From now on every clip move re-places the elements; this handler is removed in
 		// Reset.
 		panel.onClipMove += OnClippingMoved;
 		_is_inited = true;

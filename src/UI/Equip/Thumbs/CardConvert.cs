@@ -123,8 +123,8 @@ namespace UI.Equip.Thumbs
         /// <param name="obj"></param>
         public override void Convert( int id , DisplayElement obj )
         {
-            // A destroyed or loader-less convert leaves the thumbnail as it is.
-            if ( _loader == null )
+            // A destroyed, loader-less or card-less convert leaves the thumbnail as it is.
+            if ( _loader == null || _data.CardData == null )
             {
                 return;
             }

@@ -839,8 +839,8 @@ namespace UI
 		{
 			for(int count=0; count< _viewCharIdList.Count; count++)
 			{
-				// Unloading looks up get_statusAtlas, while loading used get_miniAtlas.
-				int assetBundleId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_statusAtlas(_viewCharIdList[count]);
+				// Unloading looks up get_miniAtlas, the same as loading.
+				int assetBundleId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_miniAtlas(_viewCharIdList[count]);
 				TBsingleton<AssetBundleFileManager>.Instance.Unload2(assetBundleId);
 			}
 		}
@@ -1292,11 +1292,14 @@ namespace UI
 								{
 
 									int releaseCharId = _miniCharaList[_listKey].CharId;
-									// This assumes the released character has a box icon. Deck
+									// The box icon is updated only when one exists. Deck
 									// characters come from the owned list, so they have entries
 									// whenever they fitted in the generated pages.
-									int releaseIconKey = _boxIconKeyDic[releaseCharId];
-									_boxIconList[releaseIconKey].SetCharData(releaseCharId,false,false);
+									if(_boxIconKeyDic.ContainsKey(releaseCharId))
+									{
+										int releaseIconKey = _boxIconKeyDic[releaseCharId];
+										_boxIconList[releaseIconKey].SetCharData(releaseCharId,false,false);
+									}
 									_miniCharaList[_listKey].SetCharData(0);
 									_nowDeck[_listKey] = 0;
 									dragWindowChange = true;

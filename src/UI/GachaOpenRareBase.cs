@@ -262,8 +262,11 @@ namespace UI
 					_panel.SetActive( false );
 					_state = State.ACT_END;
 					// Runs only when Start found a "card" object; without it cardImageAssigner is
-					// still null here.
-					cardImageAssigner.Destroy();
+					// null and is skipped.
+					if( cardImageAssigner != null )
+					{
+						cardImageAssigner.Destroy();
+					}
 				}
 				break;
 

@@ -181,9 +181,9 @@ namespace UI
            var itemList = brivovio.TBsingleton<UserInfoManger>.Instance.GetUserData().itemList;
 
 			//「アイテムはありません」表示
-			if (itemList.Count == 0 && _callbackList.Count == 0) {
+			{
 				GameObject notIventiryObj = brivovio.TBmonoBehaviour.SearchAssignPass (_panel.transform, "GameObject/Not_Inventiry_text");
-				notIventiryObj.SetActive (true);
+				notIventiryObj.SetActive (itemList.Count == 0 && _callbackList.Count == 0);
 			}
 
 

@@ -108,7 +108,7 @@ namespace UI.LoginBonus
 
 				// num stays 0 unless the repeat branch runs, so this is usually just the row's
 				// day.
-				dist_total_days = brivovio.TBDBManager.Instance._loginBonusDistributionAccessor.get_date_n( get_lid ) * ( 1+num );
+				dist_total_days = brivovio.TBDBManager.Instance._loginBonusDistributionAccessor.get_date_n( get_lid ) + num * num_days;
 			}
 
 			//次回の報酬
@@ -119,7 +119,7 @@ namespace UI.LoginBonus
 				var item_num = brivovio.TBDBManager.Instance._loginBonusDistributionAccessor.get_item_num( lid );
 				next_dist = new ItemData( item_category, item_id, item_num );
 				next_dist_last_days = brivovio.TBDBManager.Instance._loginBonusDistributionAccessor.get_date_n( lid ) - login_day;
-				next_dist_total_days = brivovio.TBDBManager.Instance._loginBonusDistributionAccessor.get_date_n( lid ) * ( 1+num );
+				next_dist_total_days = brivovio.TBDBManager.Instance._loginBonusDistributionAccessor.get_date_n( lid ) + num * num_days;
 			}
 		}
 	}

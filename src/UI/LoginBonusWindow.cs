@@ -709,7 +709,8 @@ namespace UI
                 _normal_now_icon.PlayAnime(LoginBonus.LoginBonusIconObj.AnimeType.NormalIn);
             }
 
-            if((_stamp_icon_obj_array != null) && (_now_stamp_index >= 0) && (_now_stamp_index < _stamp_icon_obj_array.Length))
+            if((_stamp_icon_obj_array != null) && (_now_stamp_index >= 0) && (_now_stamp_index < _stamp_icon_obj_array.Length) &&
+               (_stamp_icon_obj_array[_now_stamp_index] != null))
             {
                 _stamp_icon_obj_array[_now_stamp_index].PlayAnime(LoginBonus.LoginBonusIconObj.AnimeType.Stamp);
 

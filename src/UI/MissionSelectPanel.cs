@@ -660,6 +660,7 @@ namespace UI
 					// Clear the old handler so a slot that is no longer claimable does not keep a
 					// claim action from an earlier list.
 					button.onClick.Clear();
+					button.isEnabled = true;
 
 					//受取済み
 					if(_knowDataList[i].state == (int)knowState.RECEIVED)
@@ -795,7 +796,7 @@ namespace UI
 			
 			childCenter.CenterOn(mainSelect.transform);
 
-			_moveFocusFlg = true;
+			_moveFocusFlg = (mainSelect == _event);
 			_clickBannerFlg = false;
 		}
 

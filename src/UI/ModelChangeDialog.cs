@@ -278,12 +278,17 @@ namespace UI
 		public void Update()
 		{
 			// Called by the owner each frame. A 12-character code with an 8-character password
-			// enables confirm; with 11 or 7 characters it stays disabled. Nothing here disables it
+			// enables confirm; with 11 or 7 characters it stays disabled. Shorter input disables it
 			// again.
 			if( CODE_MIN <= _codeText.value.Length && PASS_MIN <= _passText.value.Length )
 			{
 				UIButton _btn = _com_btn_L.GetComponent<UIButton>();
 				_btn.isEnabled = true;
+			}
+			else
+			{
+				UIButton _btn = _com_btn_L.GetComponent<UIButton>();
+				_btn.isEnabled = false;
 			}
 		}
 

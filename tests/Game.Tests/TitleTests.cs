@@ -56,6 +56,14 @@ namespace Game.Tests
 
 				run.Restart(keepData: false);
 				Assert.True(run.RunUntil(() => GlobalData.url != null));
+				// A password cut short again disables the confirm button that the full one enabled.
+				run.Tap("title_mainpnl/com_btn_002");
+				run.Type(MODEL_CHANGE + "input_code/Txt_input_code", "ABCDEF654321");
+				run.Type(MODEL_CHANGE + "input_pass/Txt_input_pass", "password");
+				run.RunUntil(() => false, 0.2f);
+				run.Type(MODEL_CHANGE + "input_pass/Txt_input_pass", "passwor");
+				run.RunUntil(() => false, 0.2f);
+				Assert.False(GameObject.Find(GameRun.UI_ROOT + MODEL_CHANGE + "com_btn_L").GetComponent<UIButton>().isEnabled);
 				TryCode(run, "ABCDEF654321", "password1");
 				Assert.True(run.RunUntil(() => UI.UIDialogManager.Instance.IsShowDialog()));
 				Assert.Equal("", SaveData.GetString("uuid", ""));

@@ -230,7 +230,7 @@ namespace UI
                 OutGameMessage.setMsgData(playInfo, "play_base_02/Txt_num_02", UserInfoManger.Instance.GetPlayDays().ToString() );
                 OutGameMessage.setMsgData(playInfo, "play_base_03/Txt_num_03", UserInfoManger.Instance.GetPlayCount().ToString() );
                 OutGameMessage.setMsgData(playInfo, "play_base_04/Txt_num_04", UserInfoManger.Instance.GetNursingCount().ToString() );
-                OutGameMessage.setMsgData(playInfo, "play_base_05/Txt_num_05", maxUseCount.ToString() );
+                OutGameMessage.setMsgData(playInfo, "play_base_05/Txt_num_05", Math.Max(0, maxUseCount).ToString() );
                 // A count below 1 means no character was played, or none had data, so the
                 // character name and icon are hidden.
                 if(1 > maxUseCount)

@@ -674,8 +674,8 @@ namespace UI.RewardTree
 				case 2:
 				case 3:
 				case 4:
-				// Category 18 reaches this branch, but ProcessSuccessReleaseTree sets no room for
-				// it, so _remainderNumber keeps its earlier value.
+				// Category 18 reaches this branch, and ProcessSuccessReleaseTree sets its room
+				// the same way as for the other item categories.
 				case 13:
 				case 16:
 				case 18:
@@ -902,6 +902,7 @@ namespace UI.RewardTree
 				case 4:
 				case 13:
 				case 16:
+				case 18:
 					// Room = stock limit - held count for the reward item. Example: limit 99, held
 					// 97 gives 2.
 					_remainderNumber = (int)(brivovio.TBsingleton<TBDBManager>.Instance._itemParamAccessor.get_stockLimit(rewardType) - brivovio.TBsingleton<UserInfoManger>.Instance.GetItemNum(rewardType));

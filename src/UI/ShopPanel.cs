@@ -303,7 +303,9 @@ namespace UI
 					{
 						shokonData = dataList[i + 1];
 
-						if (data.productSetList[0].category == shokonData.productSetList[0].category &&
+						if (data.productSetList != null && 0 < data.productSetList.Count &&
+							shokonData.productSetList != null && 0 < shokonData.productSetList.Count &&
+							data.productSetList[0].category == shokonData.productSetList[0].category &&
 							data.productSetList[0].item == shokonData.productSetList[0].item &&
 							data.productSetList[0].amount == shokonData.productSetList[0].amount)
 						{

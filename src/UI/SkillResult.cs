@@ -113,8 +113,8 @@ namespace UI
 				_commaObject.SetActive(false);
 			}
 
-			// Hidden slots are never turned back on here, so a longer score after a shorter one
-			// keeps those slots inactive.
+			// Leading slots beyond the score's length are hidden; the loop below turns the used
+			// slots back on.
 			for(int i = 0; i < offSetNum; ++i)
 			{
 				_scoreSpriteList[i].gameObject.SetActive(false);
@@ -124,6 +124,7 @@ namespace UI
 			{
 				// Digits fill the rightmost slots, e.g. 345 writes "SResult_3" to index 2 and
 				// "SResult_5" to index 4.
+				_scoreSpriteList[i + offSetNum].gameObject.SetActive(true);
 				_scoreSpriteList[i + offSetNum].spriteName = "SResult_" + scoreStr.Substring(i, 1);
 			}
 		}

@@ -590,14 +590,17 @@ namespace UI
 				}
 			}
 
-			// Page 0 is shown directly, so an entry with empty arrays, such as InGame, fails here.
-			GameObject obj = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( res._atlases[0] );
-			_tutoImage.atlas		= obj.GetComponent<UIAtlas>();
-			_tutoImage.spriteName	= res._sprites[0];
+			// Page 0 is shown directly; an entry with empty arrays, such as InGame, has no page to fill in.
+			if (0 < res._atlases.Length)
+			{
+				GameObject obj = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( res._atlases[0] );
+				_tutoImage.atlas		= obj.GetComponent<UIAtlas>();
+				_tutoImage.spriteName	= res._sprites[0];
 
-			SetTitle( res._titles[0] );
-			SetDescription( res._descriptions[0] );
-			SetCaoution(2303);
+				SetTitle( res._titles[0] );
+				SetDescription( res._descriptions[0] );
+				SetCaoution(2303);
+			}
 
 			// 初回時は戻るの代わりに決定を表示
 			_buttonObjs[(int)Button.R].SetActive(false);

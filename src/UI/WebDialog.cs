@@ -62,8 +62,9 @@ namespace UI
             // placeholder's rect is turned into margins from the screen edges here.
             UIWidget call_web_view = brivovio.TBmonoBehaviour.SearchAssignPass<UIWidget>(this._go.transform, "call_web_view");
             UIRoot uiRoot = TBsingletonMonoBehaviour<UIRootPanelManager>.Instance.GetUIRoot();
-            float pupet_call_index_x = call_web_view.transform.position.x * _go.transform.localScale.x;
-            float pupet_call_index_y = call_web_view.transform.position.y * _go.transform.localScale.y;
+            Vector3 pupet_local = _go.transform.InverseTransformPoint(call_web_view.transform.position);
+            float pupet_call_index_x = pupet_local.x * _go.transform.localScale.x;
+            float pupet_call_index_y = pupet_local.y * _go.transform.localScale.y;
             float call_web_view_width = call_web_view.width * _go.transform.localScale.x;
             float call_web_view_height = call_web_view.height * _go.transform.localScale.y;
             // NGUI units are scaled to pixels by screen height over the root's manual height; with
@@ -72,12 +73,12 @@ namespace UI
             var width = call_web_view_width * scale;
             var height = call_web_view_height * scale;
             // Left and right margins split the spare width evenly and then shift by the
-            // placeholder's x offset; a 1080 screen, 800 wide view and x of 10 give marginL 130
-            // and marginR 150.
-            marginL = (int)((Screen.width - width) / 2.0f - pupet_call_index_x);
-            marginR = (int)((Screen.width - width) / 2.0f + pupet_call_index_x);
-            marginU = (int)((Screen.height - height) / 2.0f - pupet_call_index_y); 
-            marginD = (int)((Screen.height - height) / 2.0f + pupet_call_index_y);
+            // placeholder's x offset in pixels; a 1080 screen, 800 wide view and x of 10 give
+            // marginL 150 and marginR 130.
+            marginL = (int)((Screen.width - width) / 2.0f + pupet_call_index_x * scale);
+            marginR = (int)((Screen.width - width) / 2.0f - pupet_call_index_x * scale);
+            marginU = (int)((Screen.height - height) / 2.0f - pupet_call_index_y * scale); 
+            marginD = (int)((Screen.height - height) / 2.0f + pupet_call_index_y * scale);
             // Deactivated only after the layout is measured, so the placeholder's position is read
             // while the object is still active.
             this._go.SetActive(false);

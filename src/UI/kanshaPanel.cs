@@ -128,7 +128,7 @@ namespace UI
 			
 			int rewardId = _thank_time.reward_id;
 			// The list is empty unless the reward row belongs to this character, and then WAIT
-			// never moves on.
+			// moves on to the dialog.
 			_nursingRewardList = getNursingRewardList(_charaId, rewardId);
 			skinshipCount = 0;
 		}
@@ -152,12 +152,16 @@ namespace UI
 			 	break;
 			case State.WAIT:
 				_stateWait -= Time.deltaTime;
-				// With an empty reward list the panel stays in WAIT and never reaches the dialog.
+				// With an empty reward list the panel goes straight to the dialog.
 				if(0 >= _stateWait)
 				{
 					if(_nursingRewardList != null && 0 < _nursingRewardList.Count)
 					{
 						_state = State.SERIF;
+					}
+					else
+					{
+						_state = State.DIALOG;
 					}
 				}
 			 	break;

@@ -46,7 +46,7 @@ namespace UI
 			_userOutCallback = null;
 
 			// Registered before any tween runs, so OutCallback always clears the click handlers
-			// and hides buttons once an out animation ends.
+			// of hidden buttons and hides them once an out animation ends.
 			SetUserCallback(this.InCallback, this.OutCallback);
 
 			GameObject item = brivovio.TBmonoBehaviour.SearchAssignPass(_panel.transform, "btn_back");
@@ -276,9 +276,12 @@ namespace UI
 				}
 				else
 				{
-					// With no out tweens, the panel is hidden here and the out callback runs at
-					// once, not from a tween finish.
-					_panel.SetActive(false);
+					// With no out tweens, the panel is hidden here once both buttons are out, and the
+					// out callback runs at once, not from a tween finish.
+					if (_backAnime == AnimeType.Out && _homeAnime == AnimeType.Out)
+					{
+						_panel.SetActive(false);
+					}
 					if (_userOutCallback != null)
 					{
 						_userOutCallback();
@@ -355,11 +358,9 @@ namespace UI
 
 		private void OutCallback()
 		{
-			ClearButtonBack();
-			ClearButtonHome();
-
 			if (_backAnime == AnimeType.Out)
 			{
+				ClearButtonBack();
 				if (_btnBack.gameObject.activeSelf == true)
 				{
 					_btnBack.gameObject.SetActive(false);
@@ -367,6 +368,7 @@ namespace UI
 			}
 			if (_homeAnime == AnimeType.Out)
 			{
+				ClearButtonHome();
 				if (_btnHome.gameObject.activeSelf == true)
 				{
 					_btnHome.gameObject.SetActive(false);

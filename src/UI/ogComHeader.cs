@@ -131,12 +131,12 @@ namespace UI
 				_beforeNumOfDiamond = -1;
 				_beforeLevel = -1;
 				_beforeExp = -1;
-				// AP and timer caches are reset to 0, not -1, so a real value of 0 is not written
-				// again; labels still show the last value set.
-				_beforeAP = 0;
-				_beforeMaxAP = 0;
-				_beforeMinute = 0;
-				_beforeSecond = 0;
+				// AP and timer caches are reset to -1, so the next Update writes every label
+				// again, including a real value of 0.
+				_beforeAP = -1;
+				_beforeMaxAP = -1;
+				_beforeMinute = -1;
+				_beforeSecond = -1;
 			}
 			return;
 		}

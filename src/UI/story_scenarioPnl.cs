@@ -624,6 +624,7 @@ namespace UI {
 			// so the in-animation replays on every call.
 			if(show){
 				_title.SetActive(true);
+				_countInFinishedStage = 0;
 				PlayInOutAnimation(PanelBase.AnimeType.In, _twStageIns, _twStageOuts, null);
 			}
 			else if(IsShowStage()){
@@ -633,8 +634,8 @@ namespace UI {
 
 		void OnInFinishedStage()
 		{
-			// Counters are only ever incremented and never reset in this class, so this test
-			// compares a running total against the list size.
+			// Counters are reset before each animation starts, so this test compares the finishes
+			// of the current animation against the list size.
 			if(_twStageIns.Count <= ++_countInFinishedStage){
 				_stageReady = true;
 			}
@@ -655,6 +656,7 @@ namespace UI {
 
 		IEnumerator HideStage()
 		{
+			_countOutFinishedStage = 0;
 			PlayInOutAnimation(PanelBase.AnimeType.Out, _twStageIns, _twStageOuts, null);
 			yield return TBUnityUtility.WaitForEndOfFrame;
 		}
@@ -667,6 +669,7 @@ namespace UI {
 			if(show){
 				if(!IsShowBalloonShout()){
 					_balloonShout.SetActive(true);
+					_countInFinishedBalloonShout = 0;
 					PlayInOutAnimation(PanelBase.AnimeType.In, _twBalloonShoutIns, _twBalloonShoutOuts, null);
 				}
 			}
@@ -697,6 +700,7 @@ namespace UI {
 
 		IEnumerator HideBalloonShout()
 		{
+			_countOutFinishedBalloonShout = 0;
 			PlayInOutAnimation(PanelBase.AnimeType.Out, _twBalloonShoutIns, _twBalloonShoutOuts, null);
 			yield return TBUnityUtility.WaitForEndOfFrame;
 		}
@@ -707,6 +711,7 @@ namespace UI {
 			if(show){
 				if(!IsShowBalloonNormal()){
 					_balloonNormal.SetActive(true);
+					_countInFinishedBalloonNormal = 0;
 					PlayInOutAnimation(PanelBase.AnimeType.In, _twBalloonNormalIns, _twBalloonNormalOuts, null);
 				}
 			}
@@ -737,6 +742,7 @@ namespace UI {
 
 		IEnumerator HideBalloonNormal()
 		{
+			_countOutFinishedBalloonNormal = 0;
 			PlayInOutAnimation(PanelBase.AnimeType.Out, _twBalloonNormalIns, _twBalloonNormalOuts, null);
 			yield return TBUnityUtility.WaitForEndOfFrame;
 		}
@@ -747,6 +753,7 @@ namespace UI {
 			if(show){
 				if(!IsShowMessage()){
 					_message.SetActive(true);
+					_countInFinishedMessage = 0;
 					PlayInOutAnimation(PanelBase.AnimeType.In, _twMessageIns, _twMessageOuts, null);
 				}
 				// Auto mode shows only the auto icon. Manual mode shows the dot and the next-arrow
@@ -798,6 +805,7 @@ namespace UI {
 			ShowPageAuto(false);
 			ShowPageDot(false);
 			ShowPageNext(false);
+			_countOutFinishedMessage = 0;
 			PlayInOutAnimation(PanelBase.AnimeType.Out, _twMessageIns, _twMessageOuts, null);
 			yield return TBUnityUtility.WaitForEndOfFrame;
 		}
@@ -844,6 +852,7 @@ namespace UI {
 		{
 			if(show){
 				_menu.SetActive(true);
+				_countInFinishedMenu = 0;
 				PlayInOutAnimation(PanelBase.AnimeType.In, _twMenuIns, _twMenuOuts, null);
 			}
 			else if(IsShowMenu()){
@@ -879,6 +888,7 @@ namespace UI {
 			while(IsShowButton()){
 				yield return TBUnityUtility.WaitForEndOfFrame;
 			}
+			_countOutFinishedMenu = 0;
 			PlayInOutAnimation(PanelBase.AnimeType.Out, _twMenuIns, _twMenuOuts, null);
 		}
 

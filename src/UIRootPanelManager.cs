@@ -107,8 +107,11 @@ public class UIRootPanelManager : TBsingletonMonoBehaviour<UIRootPanelManager>
         // MaskCameraはおまけなのでFindで検索してこちらに追加します。
         _maskCamera = GameObject.Find("MaskCamera");
         // The mask camera starts disabled; SetMaskCameraActive turns it on.
-        _maskCamera.SetActive(false);
-        scaleQuad._targetCamera = _maskCamera.GetComponent<Camera> ();
+        if(null != _maskCamera)
+        {
+            _maskCamera.SetActive(false);
+            scaleQuad._targetCamera = _maskCamera.GetComponent<Camera> ();
+        }
 
         // Set last, so initialized being true guarantees the root, mask panel and quad all exist.
         _initilized = true;

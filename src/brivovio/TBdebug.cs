@@ -127,9 +127,9 @@ namespace brivovio
 		[Conditional("TB_RELEASE")]
 		public static void	Initialize()
 		{
-			// This turns off the whole default Unity logger, so every Log, LogWarning and LogError
-			// helper below prints nothing after Initialize runs.
-			Debug.logger.logEnabled = false;
+			// This turns on the whole default Unity logger, so every Log, LogWarning and LogError
+			// helper below prints its output after Initialize runs.
+			Debug.logger.logEnabled = true;
 		}
 		/**
 		 * @brief 更新.

@@ -112,10 +112,13 @@ namespace brivovio
 			}
 			// Free runs before the callback, so listeners see a flow already released with isFree
 			// set.
-			topInfo.GetScene().Free();
-			topInfo.isFree = true;
+			if (!topInfo.isFree)
+			{
+				topInfo.GetScene()?.Free();
+				topInfo.isFree = true;
 
-			if(_free_callback_event != null) _free_callback_event(topInfo);
+				if(_free_callback_event != null) _free_callback_event(topInfo);
+			}
 
 			if(isRemoveStack)
 				_flowInfoStack.Remove(topInfo);
@@ -123,8 +126,8 @@ namespace brivovio
 
 		private bool IsTopFlowActive()
 		{
-			// A top entry with no flow counts as inactive and gets no updates.
-			if (IsEnd() || (GetTopFlowInfo().flow == null))
+			// A top entry with no flow, or a freed one, counts as inactive and gets no updates.
+			if (IsEnd() || (GetTopFlowInfo().flow == null) || GetTopFlowInfo().isFree)
 			{
 				return false;
 			}
@@ -199,7 +202,7 @@ namespace brivovio
 							}
 
                             // シーンを継続
-                            GetTopFlowInfo().flow?.OnComeBack(lastFlowID);
+                            GetTopFlowInfo()?.flow?.OnComeBack(lastFlowID);
                         }
 						else
 						{

@@ -38,7 +38,9 @@ namespace brivovio {
 			// next call.
 			if( _versionStr == null ) {
 				string versionStr = "1.0.0";
-				versionStr = GetAppVersionName_Android();
+				if( Application.platform == RuntimePlatform.Android ) {
+					versionStr = GetAppVersionName_Android();
+				}
 				_versionStr = versionStr;
 			}
 			return _versionStr;

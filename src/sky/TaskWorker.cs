@@ -64,6 +64,7 @@ namespace sky
             public override bool DoTask (Task task)
             {
                 task.ChangeState (State.RunningAsync);
+                task._asyncDone = false;
                 TBsingleton<ThreadWorker>.Instance.Request (new BGWorker (task));
                 // Ends this MoveNext pass; later passes stay in RunningAsync until the worker
                 // changes the state.
@@ -132,7 +133,7 @@ namespace sky
             {
                 // After Done or Error, or after a step from Done or Error, the state is frozen so
                 // a late worker-thread change cannot revive a finished task.
-                if(_prevState < State.Done)
+                if(_prevState < State.Done && _state < State.Done)
                 {
                     _prevState = _state;
                     _state = state;

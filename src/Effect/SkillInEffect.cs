@@ -136,6 +136,7 @@ namespace Effect
 		{
 			bool isEnd = false;
 
+			float startTime = _fadeTime;
 			Color color = new Color(1, 1, 1, 1);
 			for (int i = 0; i < _materials.Count; i++)
 			{
@@ -148,8 +149,7 @@ namespace Effect
 					color = _materials[i].color;
 				}
 
-				// The shared _fadeTime advances once per material per call, so more materials
-				// shorten the fade.
+				_fadeTime = startTime;
 				float alpha = UpdateAlpha(ref _fadeTime, deltaTime, fadeTime, color.a);
 				if (toAlpha >= alpha)
 				{

@@ -180,6 +180,9 @@ namespace Game.Tests
 				Assert.True(run.RunUntil(() => Nursing._state == NursingPanel.State.MENU));
 				Assert.NotEqual(chara.charaId, Nursing.getCurrentCharData().charaId);
 				Assert.Equal(Nursing.getCurrentCharData().charaId, OutGameManager.Instance.getCurrentChara());
+				// The home button that the picker hid and showed again still goes home.
+				Play("tap " + UI_ROOT + "ogcombtn/btn_home");
+				Assert.True(run.RunUntil(HomeIdle), "home");
 			}
 		}
 

@@ -425,6 +425,7 @@ namespace OutGame.Nursing
 		public void endBoySelect()
 		{
 			OutGameManager.Instance.Show(OutGameManager.PanelID.CommonButton, false, (int)ogComBtn.Option.Home);
+			_panel.SetCallback(new HomeButtonCallback(this), NursingPanel.Buttion.HOME);
 		}
 
 		//--------------------

@@ -78,7 +78,7 @@ public class CommonPanel : TBsingleton<CommonPanel>
         yield return TBUnityUtility.WaitForEndOfFrame;
       }
 
-      GameObject _go = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(
+      GameObject _go = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(
         _resources[ i ]._abLabel,
         false
       );

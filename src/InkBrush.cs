@@ -270,7 +270,7 @@ public class InkBrush {
 
 		// TIP
 		_inkBrushs = new List<InkBrushParts>();
-		var objBrush = TBsingleton<AssetBundleFileManager>.Instance.Get2<Object>(151, false);//!< インクBrush assetbundlefileTypeID
+		var objBrush = TBsingleton<AssetBundleFileManager>.Instance.Get<Object>(151, false);//!< インクBrush assetbundlefileTypeID
 		_objBrush = (GameObject)GameObject.Instantiate(objBrush);
 		_objBrush.name = objBrush.name;
 		_objBrush.transform.position = _position;
@@ -278,7 +278,7 @@ public class InkBrush {
 		_brushCollider = _objBrush.GetComponent<CircleCollider2D> ();
 
 		// 色付TrailRenderer
-		var objPrefab = TBsingleton<AssetBundleFileManager>.Instance.Get2<Object>(153, false);//!< インクLine assetbundlefileTypeID
+		var objPrefab = TBsingleton<AssetBundleFileManager>.Instance.Get<Object>(153, false);//!< インクLine assetbundlefileTypeID
 		// 外側の Trail
 		AddInkBrushParts(objPrefab, _go.transform, 0f, OUT_RADIUS, OUT_START_WIDTH);
 		// Fan spokes every 30° from -150 to 180, plus -75 and -105, give 14 outer trails. The 14
@@ -317,7 +317,7 @@ public class InkBrush {
 		AddInkBrushParts(objPrefab, _go.transform, -105f, IN_RADIUS, IN_START_WIDTH);
 
 		// リプレ
-		var objRepPrefab = TBsingleton<AssetBundleFileManager>.Instance.Get2<Object>(155, false);//!< インクReplaser assetbundlefileTypeID
+		var objRepPrefab = TBsingleton<AssetBundleFileManager>.Instance.Get<Object>(155, false);//!< インクReplaser assetbundlefileTypeID
 		_inkBrushRepels = new List<InkBrushRepleParts>();
 		// Exactly seven end strokes: TouchEnd fills repVec[0..6] by fixed index, so this count
 		// must stay 7.

@@ -277,7 +277,7 @@ public class OutGameManager : TBsingleton<OutGameManager> {
 
 		//ペイン展開
 		for( int i = 0; i < _resources.Length; ++ i ) {
-            GameObject go = AssetBundleFileManager.Instance.Get2<GameObject>( _resources[i]._abLabel, false );
+            GameObject go = AssetBundleFileManager.Instance.Get<GameObject>( _resources[i]._abLabel, false );
             // A missing bundle or a null panel is skipped, but its id is still registered below,
             // so Show and IsShow still resolve it and act on a panel that was never created.
             if ( null != go && _resources[i]._panel != null ) {
@@ -323,12 +323,12 @@ public class OutGameManager : TBsingleton<OutGameManager> {
 		FavoriteCharacter.Instance.Destroy();
 		
 		for( int i = 0; i < _effetResources.Length; ++ i ) {
-			AssetBundleFileManager.Instance.Unload2( _effetResources[i] );
+			AssetBundleFileManager.Instance.Unload( _effetResources[i] );
 		}
 
 		for ( int i = 0; i < _resources.Length; ++i ) {
 			var res = _resources[i];
-			AssetBundleFileManager.Instance.Unload2( res._abLabel );
+			AssetBundleFileManager.Instance.Unload( res._abLabel );
             // Panel objects live in a static array and are reused, so after Destroy a later
             // CreateInstance calls Create on the same instances again.
             res._panel.Destroy();

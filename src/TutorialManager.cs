@@ -136,7 +136,7 @@ public class TutorialManager : TBsingleton<TutorialManager> {
 			yield return TBUnityUtility.WaitForEndOfFrame;
 		}
 		
-		GameObject go = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( resDlg );
+		GameObject go = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( resDlg );
 		_tutorialDlg = new TutorialDialog();
 		_tutorialDlg.Create (go);
 
@@ -155,7 +155,7 @@ public class TutorialManager : TBsingleton<TutorialManager> {
 		int resDlg = 9;
 		int errorno = 0;
 		if( TBsingleton<AssetBundleFileManager>.Instance.IsLoaded2( resDlg, out errorno ) ) {
-			TBsingleton<AssetBundleFileManager>.Instance.Unload2( resDlg );
+			TBsingleton<AssetBundleFileManager>.Instance.Unload( resDlg );
 		}
 	}
 
@@ -282,7 +282,7 @@ public class TutorialManager : TBsingleton<TutorialManager> {
 		}
 		
 		{
-			GameObject go = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( asbfLabel );
+			GameObject go = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( asbfLabel );
 			_tutorialGuide = res._guideClass;
 			_tutorialGuide.flow = flow;
 			_tutorialGuide.SetCallback( new EventDelegate.Callback( OnCloseGuide ) );

@@ -492,7 +492,7 @@ namespace AppCheck {
 					entity._abfHandles[i] = TBsingleton<AssetBundleFileManager>.Instance.Load(CheckScenarioFlow._resourceNames[i], true);
 				}
 				// The start background is loaded by id, not through a handle, so it is released
-				// with Unload2 rather than Unload.
+				// by its id as well.
 				TBsingleton<AssetBundleFileManager>.Instance.Load(entity._startBg);
 
 				TBsingleton<BGPanel>.Instance.LoadAssetBundle();
@@ -590,7 +590,7 @@ namespace AppCheck {
 				_endPnl.Create(entity._abfHandles[3].GetAsset<GameObject>());
 
 				// The start background object must carry a UIAtlas component for ChangeBG.
-				var goStartBG = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(entity._startBg, false);
+				var goStartBG = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(entity._startBg, false);
 				entity._panel.ChangeBG(goStartBG.GetComponent<UIAtlas>());
 
 
@@ -651,7 +651,7 @@ namespace AppCheck {
 			/// the prefab and data bundles by handle.
 			/// </summary>
 			public override void Enter(CheckScenarioFlow entity) {
-				TBsingleton<AssetBundleFileManager>.Instance.Unload2(entity._startBg);
+				TBsingleton<AssetBundleFileManager>.Instance.Unload(entity._startBg);
 
 				for (int i = 0; i < entity._abfHandles.Length; i++) {
 					TBsingleton<AssetBundleFileManager>.Instance.Unload(entity._abfHandles[i]);

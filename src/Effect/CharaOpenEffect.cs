@@ -38,7 +38,7 @@ namespace Effect
 				default:
 					break;
 			}
-			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(assetBundleId, false));
+			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(assetBundleId, false));
 			_go.transform.parent = targetTransForm;
 
 			_go.SetActive(false);

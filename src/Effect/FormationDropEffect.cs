@@ -29,7 +29,7 @@ namespace Effect
             {
                 effectid = 132;
             }
-            _go = GameObject.Instantiate(brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(effectid, false));
+            _go = GameObject.Instantiate(brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(effectid, false));
             _go.transform.parent = targetTransForm;
             _go.SetActive(false);
             _effects = _go.GetComponentsInChildren<ParticleSystem>();

@@ -17,7 +17,7 @@ namespace Effect
         private int _lightIndex;
         public MainBG00Effect(Transform targetTransForm, int resource)
         {
-            GameObject effectObject = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(resource, false);
+            GameObject effectObject = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(resource, false);
             _go = GameObject.Instantiate(effectObject);
             // The clone takes the source name so that it lacks Unity's "(Clone)" suffix.
             _go.name = effectObject.name;

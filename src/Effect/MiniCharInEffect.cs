@@ -16,7 +16,7 @@ namespace Effect
 		public MiniCharInEffect(Transform targetTransForm)
 		{
 			// ゲームオブジェクトに張り付ける
-			GameObject rootEffect = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>((int)AssetBundleFileConfig.Kind.Effect_Mini_Char_In, false);
+			GameObject rootEffect = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>((int)AssetBundleFileConfig.Kind.Effect_Mini_Char_In, false);
 			_go = GameObject.Instantiate(rootEffect) as GameObject;
 			_go.transform.parent = targetTransForm;
 			// Kept inactive so the particles do not start as soon as the copy is made.

@@ -15,7 +15,7 @@ namespace Effect
 		public MiniCharTapEffect(Transform targetTransForm)
 		{
 			// ゲームオブジェクトに張り付ける
-			GameObject rootEffect = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>((int)AssetBundleFileConfig.Kind.Effect_Mini_Char_Tap, false);
+			GameObject rootEffect = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>((int)AssetBundleFileConfig.Kind.Effect_Mini_Char_Tap, false);
 			_go = GameObject.Instantiate(rootEffect) as GameObject;
 			_go.transform.parent = targetTransForm;
 			_go.SetActive(false);

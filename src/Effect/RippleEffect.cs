@@ -15,7 +15,7 @@ namespace Effect
 		public RippleEffect(Transform targetTransForm)
 		{
 			// ゲームオブジェクトに張り付ける
-			GameObject rootEffect = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>((int)AssetBundleFileConfig.Kind.Effect_Ripple, false);
+			GameObject rootEffect = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>((int)AssetBundleFileConfig.Kind.Effect_Ripple, false);
 			_go = GameObject.Instantiate(rootEffect) as GameObject;
 			_go.transform.parent = targetTransForm;
 			_go.SetActive(false);

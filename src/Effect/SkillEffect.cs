@@ -20,7 +20,7 @@ namespace Effect
 		public SkillEffect(Transform targetTransForm)
 		{
 			// The instance starts inactive so nothing plays until PlayEffect.
-			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(172, false));
+			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(172, false));
 			_go.transform.parent = targetTransForm;
 
 			_go.SetActive(false);

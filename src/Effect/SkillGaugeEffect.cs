@@ -20,15 +20,15 @@ namespace Effect
 			switch(colorId)
 			{
 				case 0:
-					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(174, false));
+					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(174, false));
 					break;
 					
 				case 1:
-					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(175, false));
+					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(175, false));
 					break;
 					
 				case 2:
-					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(176, false));
+					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(176, false));
 					break;
 
 				default:

@@ -20,15 +20,15 @@ namespace Effect
 			switch(colorId)
 			{
 				case 0:
-					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(178, false));
+					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(178, false));
 					break;
 					
 				case 1:
-					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(179, false));
+					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(179, false));
 					break;
 					
 				case 2:
-					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(180, false));
+					_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(180, false));
 					break;
 					
 				default:

@@ -27,7 +27,7 @@ namespace Effect
 
 		public SkillInEffect(Transform targetTransForm, int assetBundleId)
 		{
-			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(assetBundleId, false));
+			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(assetBundleId, false));
 			_go.transform.parent = targetTransForm;
 
 			_go.SetActive(false);

@@ -19,7 +19,7 @@ namespace Effect
 
 		public ThreeComboSkillEffect(Transform targetTransForm)
 		{
-			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(173, false));
+			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(173, false));
 			_go.transform.parent = targetTransForm;
 
 			_go.SetActive(false);

@@ -23,7 +23,7 @@ namespace Effect
 
 		public WordOutEffect(Transform targetTransForm)
 		{
-			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(165, false));
+			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(165, false));
 			_go.transform.parent = targetTransForm;
 
 			_go.SetActive(false);
@@ -50,7 +50,7 @@ namespace Effect
 			}
 			
 			// Second instance, set up exactly like the first.
-			_go_01 = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(166, false));
+			_go_01 = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(166, false));
 			_go_01.transform.parent = targetTransForm;
 
 			_go_01.SetActive(false);
@@ -75,7 +75,7 @@ namespace Effect
 			}
 			
 			// Third instance, set up exactly like the first.
-			_go_02 = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(167, false));
+			_go_02 = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(167, false));
 			_go_02.transform.parent = targetTransForm;
 
 			_go_02.SetActive(false);

@@ -17,7 +17,7 @@ namespace Effect
 
 		public WordRightEffect(Transform targetTransForm)
 		{
-			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(183, false));
+			_go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(183, false));
 			_go.transform.parent = targetTransForm;
 
 			_go.SetActive(false);

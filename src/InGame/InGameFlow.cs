@@ -341,7 +341,7 @@ namespace InGame
 			FramePanel = null;
 			GameDataManager.playSpeed = 1f;
 			for (int i = 0; i < _bundles.Count; i++) {
-				TBsingleton<AssetBundleFileManager>.Instance.Unload2(_bundles[i]);
+				TBsingleton<AssetBundleFileManager>.Instance.Unload(_bundles[i]);
 			}
 			_bundles.Clear();
 		}

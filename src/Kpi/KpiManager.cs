@@ -985,7 +985,7 @@ public class AssetBundleFileManager : brivovio.TBsingleton<AssetBundleFileManage
 	/// 解放
 	/// </summary>
 	/// <returns></returns>
-	public void Unload2(int assetBundleFileLabel)
+	public void Unload(int assetBundleFileLabel)
 	{
 		Unload(GetFilePath(assetBundleFileLabel));
 	}
@@ -1055,7 +1055,7 @@ public class AssetBundleFileManager : brivovio.TBsingleton<AssetBundleFileManage
 		return null;
 	}
 	
-	public T Get2<T>(int assetBundleFileLabel, bool releaseCompressedData = false) where T : UnityEngine.Object
+	public T Get<T>(int assetBundleFileLabel, bool releaseCompressedData = false) where T : UnityEngine.Object
 	{
 		return this.Get<T>(GetFilePath(assetBundleFileLabel), releaseCompressedData);
 	}

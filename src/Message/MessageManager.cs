@@ -392,7 +392,7 @@ public class MessageManager : brivovio.TBsingleton<MessageManager>
                 {
                     _group.Remove(group_id);
                     int assetBandleLabel =TBDBManager.Instance._messageGroupAccessor.get_assetBundleFileLable(group_id, _language);
-                    AssetBundleFileManager.Instance.Unload2(assetBandleLabel);
+                    AssetBundleFileManager.Instance.Unload(assetBandleLabel);
                 }
             }
         }

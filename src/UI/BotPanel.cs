@@ -87,7 +87,7 @@ namespace UI
         public BotPanel()
         {
             //初期化
-            _go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>((int)AssetBundleNo.UIPanel.DOWN));
+            _go = UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>((int)AssetBundleNo.UIPanel.DOWN));
             _go.transform.SetParent(TBsingletonMonoBehaviour<UIRootPanelManager>.Instance.GetUIRoot().transform, false);
             _isPlayEffect = false;
             _isPlayFlg = false;

@@ -264,9 +264,9 @@ namespace UI
 
 			//キャラリソース削除
 			int id = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_StandBase01Set (_characterId);
-			TBsingleton<AssetBundleFileManager>.Instance.Unload2 (id);
+			TBsingleton<AssetBundleFileManager>.Instance.Unload (id);
 			id = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_statusAtlas (_characterId);
-			TBsingleton<AssetBundleFileManager>.Instance.Unload2 (id);
+			TBsingleton<AssetBundleFileManager>.Instance.Unload (id);
 
 			_characterId = 0;
 		}
@@ -401,7 +401,7 @@ namespace UI
 
 			int assetBundleId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_StandBase01Set (charId);
 
-			_charStand01 = GameObject.Instantiate( TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(assetBundleId, false) );
+			_charStand01 = GameObject.Instantiate( TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(assetBundleId, false) );
 			_charStand01.transform.SetParent (go.transform, false);
 
 			var children01 = ComponentExtensions.GetChildren (_charStand01.transform, false);
@@ -412,7 +412,7 @@ namespace UI
 
 			//panel pos_chara
 			go = TBmonoBehaviour.SearchAssignPass (_charOpen03.transform, "pos_Chara");
-			_charStand02 = GameObject.Instantiate( TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(assetBundleId, false) );
+			_charStand02 = GameObject.Instantiate( TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(assetBundleId, false) );
 			_charStand02.transform.SetParent (go.transform, false);
 
 			var children02 = ComponentExtensions.GetChildren (_charStand02.transform, false);
@@ -436,7 +436,7 @@ namespace UI
 			//panel charname
 			assetBundleId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_statusAtlas (charId);
 
-			UIAtlas uiAtlas = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(assetBundleId, false).GetComponent<UIAtlas> ();
+			UIAtlas uiAtlas = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(assetBundleId, false).GetComponent<UIAtlas> ();
 
 			UISprite spriteName = TBmonoBehaviour.SearchAssignPass<UISprite>(_charOpen03.transform, "name/name/pos_name");
 			spriteName.atlas = uiAtlas;

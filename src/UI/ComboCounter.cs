@@ -43,7 +43,7 @@ namespace UI
             _valueAnim = new List<UIPlayTween>();
             _flow = flow;
             _go = UnityEngine.Object.Instantiate(
-                TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>((int)AssetBundleNo.PrefabUI.HUD_COMBO_COUNTER)
+                TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>((int)AssetBundleNo.PrefabUI.HUD_COMBO_COUNTER)
             );
             _go.transform.SetParent(_flow.FramePanel.gameObject.transform, false);
             _parentValue = _go.transform.SearchAssignPass("ParentValue");

@@ -107,7 +107,7 @@ namespace UI
 				int charStandSpriteDepth = 13;
 				CharacterStand character = new CharacterStand( characterId, charStandSpriteDepth );
 				int standBase = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_StandBase01Set( characterId );
-				GameObject prefab = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( standBase, false );
+				GameObject prefab = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( standBase, false );
 				character.Create( prefab, _go.transform, false );
 
 				var scenarioParam = TBsingleton<TBDBManager>.Instance._scenarioParamAccessor;
@@ -119,7 +119,7 @@ namespace UI
 				for( int charEmotionId = 55; charEmotionId <= 67; charEmotionId++ )
 				{
 					emotionBundle = scenarioParam.get_assetBundleFile( charEmotionId );
-					prefab = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( emotionBundle, false );
+					prefab = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( emotionBundle, false );
 					character.SetEmotion( emotionId, prefab );
 					emotionId++;
 				}

@@ -16,7 +16,7 @@ namespace UI
 
 		public CutInPanel ()
 		{
-			_go = (GameObject)Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(156, false));
+			_go = (GameObject)Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(156, false));
 			_go.transform.SetParent(TBsingletonMonoBehaviour<UIRootPanelManager>.Instance.GetUIRoot().transform, false);
 			TBmonoBehaviour.SearchTrnasform(_go.transform, ref _twList);
 
@@ -88,7 +88,7 @@ namespace UI
 			string id = uid.ToString("000");
 			
 			int atlasId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_cutIn01Atlas(charId);
-			UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(atlasId, false).GetComponent<UIAtlas>();
+			UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(atlasId, false).GetComponent<UIAtlas>();
 			
 			
 			// シリフ差し替え 01レッドはスプライト差し替え以外にも座標変更がある為、それ以外の部分の差し替え.
@@ -107,7 +107,7 @@ namespace UI
 
 			// トリプル用キャラ差し替え.
 			atlasId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_cutIn03Atlas(charId);
-			atlas = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(atlasId, false).GetComponent<UIAtlas>();
+			atlas = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(atlasId, false).GetComponent<UIAtlas>();
 			
 			// キャラ差し替え 01R.
 			UISprite Cutin1Red4 = TBmonoBehaviour.SearchAssignPass<UISprite>(_go.transform, "cutin3Red/pos_char/cutin3Chr1");
@@ -126,7 +126,7 @@ namespace UI
 			string id = uid.ToString("000");
 			
 			int atlasId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_cutIn01Atlas(charId);
-			UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(atlasId, false).GetComponent<UIAtlas>();
+			UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(atlasId, false).GetComponent<UIAtlas>();
 			
 			//  01G
 			UISprite Cutin1Serif2 = TBmonoBehaviour.SearchAssignPass<UISprite>(_go.transform, "cutin1Green/pos_char/cutin1Serif1");
@@ -144,7 +144,7 @@ namespace UI
 			
 			// トリプル用キャラ差し替え.
 			atlasId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_cutIn03Atlas(charId);
-			atlas = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(atlasId, false).GetComponent<UIAtlas>();
+			atlas = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(atlasId, false).GetComponent<UIAtlas>();
 			
 			// キャラ差し替え 01G.
 			UISprite Cutin1Green4 = TBmonoBehaviour.SearchAssignPass<UISprite>(_go.transform, "cutin3Green/pos_char/cutin3Chr1");
@@ -163,7 +163,7 @@ namespace UI
 			string id = uid.ToString("000");
 			
 			int atlasId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_cutIn01Atlas(charId);
-			UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(atlasId, false).GetComponent<UIAtlas>();
+			UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(atlasId, false).GetComponent<UIAtlas>();
 			
 			// 01B
 			UISprite Cutin1Serif3 = TBmonoBehaviour.SearchAssignPass<UISprite>(_go.transform, "cutin1Blue/pos_char/cutin1Serif1");
@@ -181,7 +181,7 @@ namespace UI
 
 			// トリプル用キャラ差し替え.
 			atlasId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_cutIn03Atlas(charId);
-			atlas = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(atlasId, false).GetComponent<UIAtlas>();
+			atlas = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(atlasId, false).GetComponent<UIAtlas>();
 			
 			// キャラ差し替え 01B.
 			UISprite Cutin1Blue4 = TBmonoBehaviour.SearchAssignPass<UISprite>(_go.transform, "cutin3Blue/pos_char/cutin3Chr1");

@@ -113,7 +113,7 @@ public class DeckThumbs
 						_thumbs = new ThumbObj[SLOTS_NUM];
 						_thumbs_go = new GameObject[SLOTS_NUM];
 						for(int i=0;i<SLOTS_NUM;i++){
-								GameObject prefab = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(ab_id, false);
+								GameObject prefab = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(ab_id, false);
 								GameObject go = GameObject.Instantiate(prefab) as GameObject;
 								
 								// A failed instantiate leaves that slot null in both arrays and

@@ -19,7 +19,7 @@ namespace UI
 		/// </summary>
 		public DifficultyOpenDialog()
 		{
-			_go = (GameObject)GameObject.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(164, false));
+			_go = (GameObject)GameObject.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(164, false));
 			_go.transform.SetParent(TBsingletonMonoBehaviour<UIRootPanelManager>.Instance.GetUIRoot().transform, false);
 
 			_go.SetActive(false);

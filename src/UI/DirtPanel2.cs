@@ -226,7 +226,7 @@ namespace UI
 
 				if (null == _ef_stain00)
 				{
-					_ef_stain00	= GameObject.Instantiate( AssetBundleFileManager.Instance.Get2<GameObject>( 62, false ) ) as GameObject;		// 汚れシミエフェクト
+					_ef_stain00	= GameObject.Instantiate( AssetBundleFileManager.Instance.Get<GameObject>( 62, false ) ) as GameObject;		// 汚れシミエフェクト
 					_ef_stain00.transform.SetParent(effect.transform, false);
 				}
 				_nursingStain00Effect = new Effect.NursingEffect( _ef_stain00 );
@@ -235,7 +235,7 @@ namespace UI
 
 				if (null == _ef_stain01)
 				{
-					_ef_stain01	= GameObject.Instantiate( AssetBundleFileManager.Instance.Get2<GameObject>( 63, false ) ) as GameObject;		// 汚れシミエフェクト
+					_ef_stain01	= GameObject.Instantiate( AssetBundleFileManager.Instance.Get<GameObject>( 63, false ) ) as GameObject;		// 汚れシミエフェクト
 					_ef_stain01.transform.SetParent(effect.transform, false);
 				}
 				_nursingStain01Effect = new Effect.NursingEffect( _ef_stain01 );
@@ -244,7 +244,7 @@ namespace UI
 
 				if (null == _ef_stain02)
 				{
-					_ef_stain02	= GameObject.Instantiate( AssetBundleFileManager.Instance.Get2<GameObject>( 64, false ) ) as GameObject;		// 汚れシミエフェクト
+					_ef_stain02	= GameObject.Instantiate( AssetBundleFileManager.Instance.Get<GameObject>( 64, false ) ) as GameObject;		// 汚れシミエフェクト
 					_ef_stain02.transform.SetParent(effect.transform, false);
 				}
 				_nursingStain02Effect = new Effect.NursingEffect( _ef_stain02 );

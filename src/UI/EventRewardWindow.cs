@@ -259,7 +259,7 @@ namespace UI
                             TBsingleton<TBDBManager>.Instance._cardParamAccessor.get_thumbAtlas(reward_data.item_lid);
                             // This relies on the atlas bundle being loaded already through
                             // CardAssetBundleList.
-                            GameObject atlas_object = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(asset_id, false);
+                            GameObject atlas_object = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(asset_id, false);
 
                             //UIAtlasを取得
                             UIAtlas atlas = atlas_object.GetComponent<UIAtlas>();

@@ -64,7 +64,7 @@ namespace UI
 
 				UISprite sprite = _go.GetComponent<UISprite>();
 				int atlasKey = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_miniAtlas(charId);
-				UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(atlasKey).GetComponent<UIAtlas>();
+				UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(atlasKey).GetComponent<UIAtlas>();
 				sprite.atlas = atlas;
 
 
@@ -323,7 +323,7 @@ namespace UI
 
 					UISprite miniImage = TBmonoBehaviour.SearchAssignPass<UISprite>(_posMini.transform,"mini");
 					int atlasKey = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_miniAtlas(charId);
-					UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(atlasKey).GetComponent<UIAtlas>();
+					UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(atlasKey).GetComponent<UIAtlas>();
 					miniImage.atlas = atlas;
 
 
@@ -841,7 +841,7 @@ namespace UI
 			{
 				// Unloading looks up get_miniAtlas, the same as loading.
 				int assetBundleId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_miniAtlas(_viewCharIdList[count]);
-				TBsingleton<AssetBundleFileManager>.Instance.Unload2(assetBundleId);
+				TBsingleton<AssetBundleFileManager>.Instance.Unload(assetBundleId);
 			}
 		}
 

@@ -284,7 +284,7 @@ namespace UI {
 			for (var i = 0; i < this._viewCharIdList.Count; ++i) {
         var atlas = TBsingleton<TBDBManager>.
               Instance._characterParamAccessor.get_miniAtlas(this._viewCharIdList[i]);
-        TBsingleton<AssetBundleFileManager>.Instance.Unload2((Int32)atlas);
+        TBsingleton<AssetBundleFileManager>.Instance.Unload((Int32)atlas);
 			}
 			// Clearing the deck here makes the next Show reload it from user data.
 			this._nowDeck.Clear();
@@ -704,7 +704,7 @@ namespace UI {
 			  var atlas = TBsingleton<TBDBManager>.
               Instance._characterParamAccessor.get_miniAtlas(charId);
 				var a = TBsingleton<AssetBundleFileManager>.
-              Instance.Get2<UnityEngine.GameObject>((Int32)atlas, false).GetComponent<UIAtlas>();
+              Instance.Get<UnityEngine.GameObject>((Int32)atlas, false).GetComponent<UIAtlas>();
 				sp.atlas = a;
 				if (this._state == MiniState.Face) {
 					sp.spriteName  = SpriteNameUtility.GetMiniCharaFace01SpName(charId);
@@ -989,7 +989,7 @@ namespace UI {
 					var atlas = TBsingleton<TBDBManager>.
                   Instance._characterParamAccessor.get_miniAtlas(charId);
 					var a = TBsingleton<AssetBundleFileManager>.
-                  Instance.Get2<UnityEngine.GameObject>((Int32)atlas, false).GetComponent<UIAtlas>();
+                  Instance.Get<UnityEngine.GameObject>((Int32)atlas, false).GetComponent<UIAtlas>();
 					mini.atlas = a;
 					mini.spriteName		= SpriteNameUtility.GetMiniCharaSpName(charId);
 

@@ -247,7 +247,7 @@ namespace UI
 
 		public FramePanel(InGameFlow flow)
 		{
-			_go = (GameObject)GameObject.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(160, false));
+			_go = (GameObject)GameObject.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(160, false));
 
 			_go.transform.SetParent(flow.BotPanel.gameObject.transform, false);
 

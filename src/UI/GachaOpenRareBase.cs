@@ -49,7 +49,7 @@ namespace UI
 			InitAnime();
 
 			// アトラス取得
-			_atlas = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<UnityEngine.GameObject>( (int)AssetBundle.Kind.SPRITES_GACHA, false ).GetComponent<UIAtlas>();
+			_atlas = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<UnityEngine.GameObject>( (int)AssetBundle.Kind.SPRITES_GACHA, false ).GetComponent<UIAtlas>();
 
 			// 非表示
 			_panel.SetActive( false );
@@ -97,7 +97,7 @@ namespace UI
         {
             if (hj == null )
             {
-                hj = UnityEngine.Object.Instantiate(brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<UnityEngine.GameObject>(abNo, false));
+                hj = UnityEngine.Object.Instantiate(brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<UnityEngine.GameObject>(abNo, false));
                 hj.gameObject.transform.SetParent(_panel.gameObject.transform, false);
             }
         }
@@ -109,7 +109,7 @@ namespace UI
         {
             if (hi == null)
             {
-                hi = UnityEngine.Object.Instantiate(brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<UnityEngine.GameObject>(abNo, false));
+                hi = UnityEngine.Object.Instantiate(brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<UnityEngine.GameObject>(abNo, false));
                 hi.gameObject.transform.SetParent(_panel.gameObject.transform, false);
             }
         }

@@ -34,7 +34,7 @@ namespace UI
 		/// </summary>
 		public MiniChara(Transform parentPanel, Vector2 position, int characterId)
 		{
-			_go = (GameObject)UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(162, false));
+			_go = (GameObject)UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(162, false));
 
 			// 獲得ミニキャラ分の得点加算メッセージをセットする.
 			UILabel scoreLabel = TBmonoBehaviour.SearchAssignPass<UILabel>(_go.transform, "score");
@@ -48,7 +48,7 @@ namespace UI
 			_charId = characterId;
 			// 　ミニキャラ.
 			int atlasId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_miniAtlas(_charId);
-			UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(atlasId, false).GetComponent<UIAtlas>();
+			UIAtlas atlas = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(atlasId, false).GetComponent<UIAtlas>();
 			_sprite.atlas = atlas;
 			_sprite.spriteName = SpriteNameUtility.GetMiniCharaFace01SpName(_charId);
 			_face_02 = SpriteNameUtility.GetMiniCharaFace02SpName(_charId);

@@ -175,7 +175,7 @@ namespace UI
 
             // The balloon is parented to the UI root instead of this panel, so Destroy must remove
             // it on its own.
-            _ballonPanel = Object.Instantiate<GameObject>(AssetBundleFileManager.Instance.Get2<GameObject>((int)DataDefine.replacedata.NULL_BALLON));
+            _ballonPanel = Object.Instantiate<GameObject>(AssetBundleFileManager.Instance.Get<GameObject>((int)DataDefine.replacedata.NULL_BALLON));
             _ballonPanel.transform.SetParent(mUiRoot.transform, false);
             _labelMessage = TBmonoBehaviour.SearchAssignPass<UILabel>(_ballonPanel.transform, "null_Ballon/BallonMessage");
             _labelMessage.color = Color.white;

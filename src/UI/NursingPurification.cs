@@ -146,43 +146,43 @@ namespace UI
 			GameObject effect = TBmonoBehaviour.SearchAssignPass( _go.transform, "Effect" );
 			_effectHClear = TBmonoBehaviour.SearchAssignPass( _go.transform, "EffectH/Clear" );
 
-			_ef_nursing_bg = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_BG, false );
+			_ef_nursing_bg = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_BG, false );
 			_ef_nursing_bg = GameObject.Instantiate( _ef_nursing_bg ) as GameObject;
 			_ef_nursing_bg.transform.SetParent( effect.transform, false );
 			_nursingBgEffect = new NursingEffect( _ef_nursing_bg );
 			_nursingBgEffect.reset();
 
-			_ef_nursing_clear01 = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_CLEAR01, false );
+			_ef_nursing_clear01 = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_CLEAR01, false );
 			_ef_nursing_clear01 = GameObject.Instantiate( _ef_nursing_clear01 ) as GameObject;
 			_ef_nursing_clear01.transform.SetParent( _effectHClear.transform, false );
 			_nursingClear01Effect = new NursingSimpleEffect( _ef_nursing_clear01 );
 			
-			_ef_nursing_dust00 = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_DUST00, false );
+			_ef_nursing_dust00 = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_DUST00, false );
 			_ef_nursing_dust00 = GameObject.Instantiate( _ef_nursing_dust00 ) as GameObject;
 			_ef_nursing_dust00.transform.SetParent( effect.transform, false );
 			_nursingDust00Effect = new NursingSimpleEffect( _ef_nursing_dust00 );
 			
-			_ef_nursing_fin_00 = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_FIN_00, false );
+			_ef_nursing_fin_00 = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_FIN_00, false );
 			_ef_nursing_fin_00 = GameObject.Instantiate( _ef_nursing_fin_00 ) as GameObject;
 			_ef_nursing_fin_00.transform.SetParent( effect.transform, false );
 			_nursingFin00Effect = new NursingSimpleEffect( _ef_nursing_fin_00 );
 			
-			_ef_nursing_fin_01 = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_FIN_01, false );
+			_ef_nursing_fin_01 = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_FIN_01, false );
 			_ef_nursing_fin_01 = GameObject.Instantiate( _ef_nursing_fin_01 ) as GameObject;
 			_ef_nursing_fin_01.transform.SetParent( effect.transform, false );
 			_nursingFin01Effect = new NursingSimpleEffect( _ef_nursing_fin_01 );
 
-			_ef_nursing_change = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_CHANGE, false );
+			_ef_nursing_change = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_CHANGE, false );
 			_ef_nursing_change = GameObject.Instantiate( _ef_nursing_change ) as GameObject;
 			_ef_nursing_change.transform.SetParent( effect.transform, false );
 			_nursingChangeEffect = new NursingSimpleEffect( _ef_nursing_change );
 
-			_ef_nursing_kizunaup = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_KIZUNA_UP, false );
+			_ef_nursing_kizunaup = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_KIZUNA_UP, false );
 			_ef_nursing_kizunaup = GameObject.Instantiate( _ef_nursing_kizunaup ) as GameObject;
 			_ef_nursing_kizunaup.transform.SetParent( effect.transform, false );
 			_nursingKizunaupEffect = new NursingSimpleEffect( _ef_nursing_kizunaup );
 			
-			_ef_nursing_ink = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_INK, false );
+			_ef_nursing_ink = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( EfAssetList.EFFECT_LIST_IDX.EF_NURSING_INK, false );
 			_ef_nursing_ink = GameObject.Instantiate( _ef_nursing_ink ) as GameObject;
 			_ef_nursing_ink.transform.SetParent( effect.transform, false );
 			_nursingInkEffect = new NursingInkEffect( _ef_nursing_ink );

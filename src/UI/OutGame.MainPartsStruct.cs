@@ -474,11 +474,11 @@ namespace UI
 			// 背景とエフェクト
 			GameObject atlasGo = null ;
 			if ( _bgTime == BGTime.NightTime ) {
-				atlasGo = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( 191, false ) ;
+				atlasGo = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( 191, false ) ;
 				_mainBG00Effect.SetActiveFalse();
 				_mainBG01Effect.PlayEffect();
 			} else {
-				atlasGo = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( 189, false ) ;
+				atlasGo = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( 189, false ) ;
 				_mainBG01Effect.SetActiveFalse();
 				_mainBG00Effect.PlayEffect();
 			}

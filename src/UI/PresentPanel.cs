@@ -285,9 +285,9 @@ namespace UI
 						UISprite iconCard = iconCardObj.GetComponent<UISprite>();
 
 						int thumbAtlas = brivovio.TBsingleton<TBDBManager>.Instance._cardParamAccessor.get_thumbAtlas(itemId);
-						// Get2 returns null until the atlas has loaded, so CardResoceLoad must
+						// Get returns null until the atlas has loaded, so CardResoceLoad must
 						// have finished first or the icon keeps its old atlas.
-						GameObject tex = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(thumbAtlas, false);
+						GameObject tex = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(thumbAtlas, false);
 
 						if (null != tex) {
 							UIAtlas uiAtlas = tex.GetComponent<UIAtlas>();
@@ -373,7 +373,7 @@ namespace UI
         {
 			if (_cardAssetBundleList != null) {
 				for(int i = 0; i < _cardAssetBundleList.Count; i++) {
-					brivovio.TBsingleton<AssetBundleFileManager>.Instance.Unload2(_cardAssetBundleList[i]);
+					brivovio.TBsingleton<AssetBundleFileManager>.Instance.Unload(_cardAssetBundleList[i]);
 				}
 
 				// Null marks that nothing is held, so a second unload does nothing.

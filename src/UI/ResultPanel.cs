@@ -481,7 +481,7 @@ public class ResultPanel {
     public ResultPanel() {
         _state = CountState.NONE;
 
-        var resource = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(161, false);
+        var resource = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(161, false);
         _go = GameObject.Instantiate(resource);
         _go.name = resource.name;
         _go.transform.SetParent(TBsingletonMonoBehaviour<UIRootPanelManager>.Instance.GetUIRoot().transform, false);
@@ -959,7 +959,7 @@ public class ResultPanel {
         item.transform.SetParent(_grid.transform, false);
 
         int iconAtlas = TBsingleton<TBDBManager>.Instance._cardParamAccessor.get_thumbAtlas(cardId);
-        GameObject go = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(iconAtlas, false);
+        GameObject go = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(iconAtlas, false);
         UIAtlas atlas = go.GetComponent<UIAtlas>();
         UISprite sprite = TBmonoBehaviour.SearchAssignPass<UISprite>(item.transform, "card");
         sprite.atlas = atlas;

@@ -26,7 +26,7 @@ namespace UI
 		{
 			// リソース生成
 			_go = Object.Instantiate(
-				ABResourceLoader.Instance.Get2<GameObject>((int)ABResourceLoader.PATTERN.ABTag.SKILL_RESULT_PREFAB)) as GameObject;
+				ABResourceLoader.Instance.Get<GameObject>((int)ABResourceLoader.PATTERN.ABTag.SKILL_RESULT_PREFAB)) as GameObject;
 			// 登録
 			_go.transform.SetParent(
 				TBsingletonMonoBehaviour<UIRootPanelManager>.Instance.GetUIRoot().transform, false);
@@ -136,7 +136,7 @@ namespace UI
 
 			int charaAssetBundleLabel = CharaCostumeData.GetCostumedAbLabel(charId);
 			_charStand = Object.Instantiate(
-				ABResourceLoader.Instance.Get2<GameObject>(charaAssetBundleLabel)) as GameObject;
+				ABResourceLoader.Instance.Get<GameObject>(charaAssetBundleLabel)) as GameObject;
 			_charStand.transform.SetParent(
 				initObject.transform, false);
 			// かしこまり顔相当を隠す

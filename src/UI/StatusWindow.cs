@@ -384,7 +384,7 @@ namespace UI
 				// Releases the atlas loaded in LoadAssetBundle for this same character, so this
 				// must run before _targetCharId is cleared below.
 				int statusAtlas =  TBDBManager.Instance._characterParamAccessor.get_statusAtlas(_targetCharId);
-				AssetBundleFileManager.Instance.Unload2(statusAtlas);
+				AssetBundleFileManager.Instance.Unload(statusAtlas);
 				FavoriteCharacter.Instance.enableSkinShip = true;
 				
 				UIDialogManager.Instance.HalfBlackPlayOutAnime();
@@ -442,7 +442,7 @@ namespace UI
 			if(_targetCharId != 0)
 			{
 				int assetBundleId  = TBDBManager.Instance._characterParamAccessor.get_statusAtlas(_targetCharId);
-				UIAtlas atlas      = AssetBundleFileManager.Instance.Get2<GameObject>(assetBundleId, false).GetComponent<UIAtlas>();
+				UIAtlas atlas      = AssetBundleFileManager.Instance.Get<GameObject>(assetBundleId, false).GetComponent<UIAtlas>();
 				_charaSprite.atlas = atlas;
 				_charaSprite.spriteName       = SpriteNameUtility.GetStatusCharaSpName(_targetCharId);
 				

@@ -30,7 +30,7 @@ namespace UI
 			_flow = flow;
 
 			_go = Object.Instantiate(
-				ABResourceLoader.Instance.Get2<GameObject>((int)ABResourceLoader.PATTERN.ABTag.IN_GAME_TIMER_PREFAB)) as GameObject;
+				ABResourceLoader.Instance.Get<GameObject>((int)ABResourceLoader.PATTERN.ABTag.IN_GAME_TIMER_PREFAB)) as GameObject;
 
 			_go.transform.SetParent(_flow.FramePanel.gameObject.transform, false);
 

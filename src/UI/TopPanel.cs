@@ -336,7 +336,7 @@ namespace UI
 		public TopPanel()
 		{
 			_go = Object.Instantiate(
-				ABResourceLoader.Instance.Get2<GameObject>((int)ABResourceLoader.PATTERN.ABTag.IN_GAME_TOP_PANEL_PREFAB)) as GameObject;
+				ABResourceLoader.Instance.Get<GameObject>((int)ABResourceLoader.PATTERN.ABTag.IN_GAME_TOP_PANEL_PREFAB)) as GameObject;
 			_go.transform.SetParent(TBsingletonMonoBehaviour<UIRootPanelManager>.Instance.GetUIRoot().transform, false);
 
 			_skillGaugeIconList = new List<SkillGaugeIcon>();
@@ -380,7 +380,7 @@ namespace UI
 				int charaAssetBundleLabel = CharaCostumeData.GetCostumedAbLabel(characterId);
 
 				GameObject conversationFaceObj = Object.Instantiate(
-					ABResourceLoader.Instance.Get2<GameObject>(charaAssetBundleLabel)) as GameObject;
+					ABResourceLoader.Instance.Get<GameObject>(charaAssetBundleLabel)) as GameObject;
 				conversationFaceObj.transform.SetParent(initObj.transform, false);
 
 				GameObject[] childList = conversationFaceObj.transform.GetChildren();
@@ -415,7 +415,7 @@ namespace UI
 
 					int charaSubBgAssetBundleLabel = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_StandBase02Set(characterId);
 					GameObject subBgObj = Object.Instantiate(
-						ABResourceLoader.Instance.Get2<GameObject>(charaSubBgAssetBundleLabel)) as GameObject;
+						ABResourceLoader.Instance.Get<GameObject>(charaSubBgAssetBundleLabel)) as GameObject;
 
 					// 親要素を設定
 					subBgObj.transform.SetParent(bust_teras_go.transform, false);

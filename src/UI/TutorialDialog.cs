@@ -174,7 +174,7 @@ namespace UI
 			}
 
 			// Assumes the atlas bundle for this page was already loaded by ShowProc.
-			GameObject obj = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( res._atlases[_nowPage] );
+			GameObject obj = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( res._atlases[_nowPage] );
 			_tutoImage.atlas		= obj.GetComponent<UIAtlas>();
 			_tutoImage.spriteName = res._sprites[_nowPage];
 
@@ -593,7 +593,7 @@ namespace UI
 			// Page 0 is shown directly; an entry with empty arrays, such as InGame, has no page to fill in.
 			if (0 < res._atlases.Length)
 			{
-				GameObject obj = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>( res._atlases[0] );
+				GameObject obj = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>( res._atlases[0] );
 				_tutoImage.atlas		= obj.GetComponent<UIAtlas>();
 				_tutoImage.spriteName	= res._sprites[0];
 
@@ -679,7 +679,7 @@ namespace UI
 				assetLabel  = res._atlases[i];
 				if (0 < assetLabel)
 				{
-					TBsingleton<AssetBundleFileManager>.Instance.Unload2( assetLabel );
+					TBsingleton<AssetBundleFileManager>.Instance.Unload( assetLabel );
 				}
 			}
 			// 1フレ待ち

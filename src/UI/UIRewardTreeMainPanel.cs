@@ -71,7 +71,7 @@ namespace UI
         int charAtlasId = brivovio.TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_miniAtlas(charId);
         // Returns quietly and keeps the previous atlas and sprite if the atlas asset or its
         // UIAtlas component is absent.
-        GameObject cAtlasGo = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(charAtlasId,false);
+        GameObject cAtlasGo = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(charAtlasId,false);
         if(cAtlasGo != null)
         {
           UIAtlas cAtlas = cAtlasGo.GetComponent<UIAtlas>();
@@ -345,7 +345,7 @@ namespace UI
           }
 
           // 生成
-          GameObject tmp = GameObject.Instantiate(brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(prefabKind,false)) as GameObject;
+          GameObject tmp = GameObject.Instantiate(brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(prefabKind,false)) as GameObject;
           tmp.transform.parent = _scrollRootTrans;
           tmp.transform.localScale = Vector3.one;
           tmp.transform.localPosition = new Vector3(

@@ -97,7 +97,7 @@ namespace UI
             int squareType = TBsingleton<TBDBManager>.Instance._RewardSquareIdTableAccessor.get_type(_squareLabel);
             int ab = UITreeSquareParts.ABId(squareType);
             // The prefab asset id comes from the square type through UITreeSquareParts.ABId.
-            GameObject sqPrefab = GameObject.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(ab, false));
+            GameObject sqPrefab = GameObject.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(ab, false));
             sqPrefab.transform.parent = _releaseItemPos;
             sqPrefab.transform.localScale = Vector3.one;
             sqPrefab.transform.localPosition = Vector3.zero;

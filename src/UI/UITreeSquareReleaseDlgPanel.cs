@@ -212,7 +212,7 @@ namespace UI
             int type = TBDBManager.Instance._RewardSquareIdTableAccessor.get_type(_squareLabel);
 
             int abId = UI.RewardTree.UITreeSquareParts.ABId(type);
-            var resourceObj = AssetBundleFileManager.Instance.Get2<GameObject>(abId, false);
+            var resourceObj = AssetBundleFileManager.Instance.Get<GameObject>(abId, false);
             var squareImage = GameObject.Instantiate(resourceObj);
             // Parent assignment keeps world position, so scale and local position are reset
             // straight after it to fit the square into the slot.

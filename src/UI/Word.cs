@@ -118,7 +118,7 @@ namespace UI
         public Word(Transform parentPanel, Vector2 position, int wordId, bool update = false)
         {
             // Get prefab
-            _go = (GameObject)UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(AssetBundleDataType.PrefabWord200, false));
+            _go = (GameObject)UnityEngine.Object.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(AssetBundleDataType.PrefabWord200, false));
 
             // Add collider
             _collision = _go.AddComponent<WordCollision>();

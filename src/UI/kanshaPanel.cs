@@ -75,7 +75,7 @@ namespace UI
 			// エフェクト生成
 			GameObject parentObj = new GameObject("effect");
 			parentObj.transform.SetParent(_panel.transform, false);
-			_ef_nursing_kansha_bg_00 = (GameObject)GameObject.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(71, false));
+			_ef_nursing_kansha_bg_00 = (GameObject)GameObject.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(71, false));
 			_ef_nursing_kansha_bg_00.transform.SetParent(parentObj.transform, false);
 			_nursingKanshaBgEffect = new Effect.NursingEffect(_ef_nursing_kansha_bg_00);
 			

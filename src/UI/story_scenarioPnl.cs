@@ -323,7 +323,7 @@ namespace UI {
 			// SetCharacterPos moves it. A character id that is already present is ignored.
 			CharacterStand stand = new CharacterStand(characterId, 13);
 			int standFile = brivovio.TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_StandBase01Set(characterId);
-			GameObject standPrefab = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(standFile, false);
+			GameObject standPrefab = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(standFile, false);
 			stand.Create(standPrefab, _posObjs[0].transform.parent, false);
 			SetEmotions(stand);
 			_characters.Add(characterId, stand);
@@ -334,7 +334,7 @@ namespace UI {
 			CharacterStand stand = new CharacterStand(characterId, 13);
 			DBaccessor.CharacterCostume_accessor costumeAccessor = brivovio.TBsingleton<TBDBManager>.Instance._characterCostumeAccessor;
 			int standFile = costumeAccessor.get_StandBase01Set(costumeId);
-			GameObject standPrefab = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(standFile, false);
+			GameObject standPrefab = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(standFile, false);
 			stand.Create(standPrefab, _posObjs[0].transform.parent, false);
 			SetEmotions(stand);
 			return stand;
@@ -349,7 +349,7 @@ namespace UI {
 			// 12 map to them. That is thirteen emotions, and the stand is created with 13.
 			for(int paramId = 55; paramId <= 67; ++paramId){
 				int emotionFile = scenarioAccessor.get_assetBundleFile(paramId);
-				stand.SetEmotion(emotionId++, brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(emotionFile, false));
+				stand.SetEmotion(emotionId++, brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(emotionFile, false));
 			}
 		}
 

@@ -349,7 +349,7 @@ namespace OutGame.MissionSelect
 		{
 			OutGameManager.Instance.Show(OutGameManager.PanelID.EventRewardWindow, true);
 			for (int i = 0; i < bundles.Count; i++) {
-				TBsingleton<AssetBundleFileManager>.Instance.Unload2(bundles[i]);
+				TBsingleton<AssetBundleFileManager>.Instance.Unload(bundles[i]);
 			}
 		}
 

@@ -533,7 +533,7 @@ namespace OutGame.Story
 
 			OutGameManager manager = OutGameManager.Instance;
 			story_scenarioPnl panel = ScenarioPnl;
-			panel.ChangeBG(AssetBundleFileManager.Instance.Get2<GameObject>(_startBg, false).GetComponent<UIAtlas>());
+			panel.ChangeBG(AssetBundleFileManager.Instance.Get<GameObject>(_startBg, false).GetComponent<UIAtlas>());
 
 			_scenario = new Scenario();
 			Scenario.Config config = new Scenario.Config.Builder(_readRow)
@@ -557,7 +557,7 @@ namespace OutGame.Story
 
 			_scenario.Final();
 			_scenario = null;
-			AssetBundleFileManager.Instance.Unload2(_startBg);
+			AssetBundleFileManager.Instance.Unload(_startBg);
 			OutGameManager manager = OutGameManager.Instance;
 			// ScenarioTask leaves the end card up.
 			if (!manager.IsHide(OutGameManager.PanelID.ScenarioEnd))

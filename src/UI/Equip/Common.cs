@@ -90,7 +90,7 @@ namespace UI.Equip
             // キャラスタンド
             if(_chara_stand_pos != null)
             {
-                var standbase = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(ab_id, false);
+                var standbase = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(ab_id, false);
                 // The instance belongs to this object and is destroyed on the next Reset.
                 _stand_gobj = GameObject.Instantiate( standbase ) as GameObject;
                 if(_stand_gobj == null)

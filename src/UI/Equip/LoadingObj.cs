@@ -70,7 +70,7 @@ namespace UI.Equip
 				return;
 			}
 
-			_obj = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<UnityEngine.Object>(_ab_id, false);
+			_obj = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<UnityEngine.Object>(_ab_id, false);
 			_is_load_ended = true;
 			return;
 		}

@@ -106,7 +106,7 @@ namespace UI.OutGame
                 // alone.
                 if(_assetLoadFlg)
                 {
-                    brivovio.TBsingleton<AssetBundleFileManager>.Instance.Unload2(_assetBundleId);
+                    brivovio.TBsingleton<AssetBundleFileManager>.Instance.Unload(_assetBundleId);
                     _assetLoadFlg = false;
                     _assetBundleId = 0;
                 }
@@ -116,7 +116,7 @@ namespace UI.OutGame
                 // キャラ顔アイコン
                 int miniAtlId = TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_miniAtlas(data.charId);
                 // Needs the mini atlas already loaded; in InGame mode nothing here loads it.
-                this._charaIcon.atlas = TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(miniAtlId, false).GetComponent<UIAtlas>();
+                this._charaIcon.atlas = TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(miniAtlId, false).GetComponent<UIAtlas>();
                 this._charaIcon.spriteName = SpriteNameUtility.GetMiniCharaFace01SpName(data.charId);
 
                 // ラベル指定

@@ -149,11 +149,11 @@ namespace UI.RewardTree
 				int i = 0;
 				while (i < resources.Length)
 				{
-					brivovio.TBsingleton<AssetBundleFileManager>.Instance.Unload2(resources[i]);
+					brivovio.TBsingleton<AssetBundleFileManager>.Instance.Unload(resources[i]);
 					i++;
 				}
 				int charaTreeMiniAtlas = brivovio.TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_miniAtlas(entity.TargetCharaCter);
-				brivovio.TBsingleton<AssetBundleFileManager>.Instance.Unload2(charaTreeMiniAtlas);
+				brivovio.TBsingleton<AssetBundleFileManager>.Instance.Unload(charaTreeMiniAtlas);
 			}
 
 			public override void Execute(global::UI.RewardTree.RewardTree entity, float delta_frame)

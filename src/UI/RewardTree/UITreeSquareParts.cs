@@ -108,7 +108,7 @@ namespace UI.RewardTree
 
             if (wayAB != 0)
             {
-                GameObject wayPrefab = GameObject.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(wayAB, false));
+                GameObject wayPrefab = GameObject.Instantiate(TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(wayAB, false));
 
                 wayPrefab.transform.parent = _go.transform;
                 wayPrefab.transform.localScale = Vector3.one;

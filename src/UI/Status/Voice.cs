@@ -231,7 +231,7 @@ namespace UI.Status
             if (_characterId != 0)
             {
                 int uid = brivovio.TBsingleton<TBDBManager>.Instance._characterParamAccessor.get_statusAtlas(_characterId);
-                UIAtlas atlas = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get2<GameObject>(uid, false).GetComponent<UIAtlas>();
+                UIAtlas atlas = brivovio.TBsingleton<AssetBundleFileManager>.Instance.Get<GameObject>(uid, false).GetComponent<UIAtlas>();
                 _faceSprite.atlas = atlas;
                 _faceSprite.spriteName = SpriteNameUtility.GetStatusCharaFaceSpName(_characterId);
             }

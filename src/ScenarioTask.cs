@@ -1281,11 +1281,9 @@ public class ScenarioTask {
 					// same handler would stack up and a single tap would raise it more than once.
 					entity._fadePnl.onClick -= OnClick;
 					TBsingletonMonoBehaviour< UIRootPanelManager >.Instance.onClick	-= OnClick;
-					entity._taskIndex++;
 					// A finished line goes to the shared wait state rather than straight back to
 					// READ_TASK, so the player has to tap, or auto-feed has to fire, before the
-					// next task runs. _taskIndex is advanced here because the wait state advances
-					// it again when it moves on.
+					// next task runs. The wait state advances _taskIndex when it moves on.
 					entity.ChangeWaitNextState();
 				}
 				else

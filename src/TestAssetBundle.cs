@@ -133,9 +133,9 @@ public class TestAssetBundle : MonoBehaviour
 		{
 			GUI.Label( new Rect( 20, 200, 400, 70 ), handle2.state.ToString() + " " + handle2.refCount.ToString() ) ;
 			GUI.Label( new Rect( 20, 280, 400, 70 ), _audioSource2.isPlaying ? "再生中" : "停止" )  ;
-			// OnGUI runs several times a frame, so this assignment repeats while the handle stays
-			// loaded.
-			if( handle2.state == AssetBundleFileHandle.State.LOADED )
+			// OnGUI runs several times a frame, so the voice is set and played only once per
+			// loaded handle.
+			if( ( _audioSource2.clip == null ) && ( handle2.state == AssetBundleFileHandle.State.LOADED ) )
 			{
 				_audioSource2.clip = handle2.GetAsset<AudioClip>() ;
 				_audioSource2.Play() ;

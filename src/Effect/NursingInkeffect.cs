@@ -63,9 +63,9 @@ namespace Effect
 
         public void Destroy()
         {
-            _materials.Clear();
             // resetDefColor must run while _run is still true, or it returns early.
             resetDefColor();
+            _materials.Clear();
             _run = false;
             _faderun = false;
         }

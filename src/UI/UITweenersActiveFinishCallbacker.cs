@@ -114,10 +114,13 @@ namespace UI
 			_finsh_callback_state_dict[ut]=true;
 
 			// The Count check stops an empty dictionary from firing; once everything is done the
-			// dictionary is cleared, so each round fires once.
+			// dictionary is cleared before the callbacks, so each round fires once and a callback
+			// may start the next round.
 			if( !_finsh_callback_state_dict.ContainsValue( false ) &&
 				_finsh_callback_state_dict.Count > 0 )
 			{
+				_finsh_callback_state_dict.Clear();
+
 				if( finishedCallback != null )
 				{
 					finishedCallback.Excute();
@@ -130,8 +133,6 @@ namespace UI
 				{
 					this._event();
 				}
-
-				_finsh_callback_state_dict.Clear();
 			}
 		}
 

@@ -56,9 +56,10 @@ namespace UI
             {
                 if(null != _event)
                 {
-                    _event();
-                    // Stops after firing so further finishes in the same run do not fire it again.
+                    // Stops before firing so further finishes in the same run do not fire it
+                    // again, and a handler may call CallbackStart for the next run.
                     _state = StartState.Stop;
+                    _event();
                 }
             }
         }

@@ -341,6 +341,32 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// A login bonus event wraps the login count over its days only when its table row repeats:
+		/// the fourth login of a repeating three-day event is its first day again, and the first
+		/// login of a one-day event that does not repeat is its day.
+		/// </summary>
+		[Fact]
+		public void ALoginBonusWrapsItsDaysOnlyWhenItsEventRepeats()
+		{
+			var tables = DBaccessor.DBTable.ParseAll(
+				"[LoginBonusTable]\n#\tdisply_type\tui_id\tnum_days\trepeat\tstart_datetime\tend_datetime\n0\t1\t1\t3\t1\t\t\n1\t1\t1\t1\t0\t\t\n" +
+				"[LoginBonusDistribution]\n#\treason\tdate_n\titem_category\titem_id\titem_num\n0\t0\t1\t2\t1\t10\n1\t0\t2\t2\t1\t20\n2\t0\t3\t2\t1\t30\n3\t1\t1\t2\t1\t40\n");
+			TBDBManager.Instance._loginBonusTableAccessor = new DBaccessor.LoginBonusTable_accessor(tables["LoginBonusTable"]);
+			TBDBManager.Instance._loginBonusDistributionAccessor = new DBaccessor.LoginBonusDistribution_accessor(tables["LoginBonusDistribution"]);
+
+			var repeating = new UserInfoManger.PARTICIPATE_STATUS_DATA.Data(0, 4, 0);
+			var normal = new UI.LoginBonus.NormalBounusData(repeating);
+			Assert.Equal(new[] { 10, 20 }, new[] { normal.dist.reward_num, normal.next_dist.reward_num });
+			var total = new UI.LoginBonus.TotalBonusData(repeating);
+			Assert.True(total.is_receive);
+			Assert.Equal(new[] { 4, 5 }, new[] { total.dist_total_days, total.next_dist_total_days });
+
+			var oneDay = new UserInfoManger.PARTICIPATE_STATUS_DATA.Data(1, 1, 0);
+			Assert.Equal(40, new UI.LoginBonus.NormalBounusData(oneDay).dist.reward_num);
+			Assert.True(new UI.LoginBonus.TotalBonusData(oneDay).is_receive);
+		}
+
 		[Fact]
 		public void TheServersSaleAndBannerShowAndTheBannerOpensItsScreen()
 		{

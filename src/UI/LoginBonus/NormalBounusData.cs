@@ -64,7 +64,7 @@ namespace UI.LoginBonus
 			//ログイン日数により報酬が変わる
 			normal_days = normal_event_data.login_days;
 			var num_days = brivovio.TBDBManager.Instance._loginBonusTableAccessor.get_num_days( normal_event_data.event_lid );
-			var repeat = brivovio.TBDBManager.Instance._loginBonusTableAccessor.get_num_days( normal_event_data.event_lid );
+			var repeat = brivovio.TBDBManager.Instance._loginBonusTableAccessor.get_repeat( normal_event_data.event_lid );
 			if( repeat == 1 )
 			{
 				normal_days = normal_days % num_days;

@@ -56,7 +56,7 @@ namespace UI.LoginBonus
 			var login_day = total_event_data.login_days;
 
 			var num_days = brivovio.TBDBManager.Instance._loginBonusTableAccessor.get_num_days( total_event_data.event_lid );
-			var repeat = brivovio.TBDBManager.Instance._loginBonusTableAccessor.get_num_days( total_event_data.event_lid );
+			var repeat = brivovio.TBDBManager.Instance._loginBonusTableAccessor.get_repeat( total_event_data.event_lid );
 			int num = 0;
 			if( repeat == 1 )
 			{

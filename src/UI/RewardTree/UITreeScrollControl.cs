@@ -122,7 +122,7 @@ namespace UI.RewardTree
             MomentumMove();
 
             //タッチ数により処理振り分け
-            if (brivovio.TBinput.GetTouchPhase(0) == brivovio.TBinput.TouchPhase.DoNot)
+            if (brivovio.TBinput.GetTouchPhase(0) == brivovio.TBinput.TouchPhase.Began)
             {
                 //入力座標取得
                 Vector2 mpos = Vector2.zero;

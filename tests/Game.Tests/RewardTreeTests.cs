@@ -143,6 +143,18 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A finger pressed inside the tree and moved down scrolls its squares down with it.</summary>
+		[Fact]
+		public void ADragInsideTheTreeScrollsItsSquares()
+		{
+			using (var run = OpenTree()) {
+				Transform square = ((GameObject)Field(Square(2), "_go")).transform;
+				float y = square.localPosition.y;
+				Play("touch 360,640 > 360,560");
+				Assert.True(square.localPosition.y < y);
+			}
+		}
+
 		[Fact]
 		public void AStoryRewardReadNowGoesToTheStory()
 		{

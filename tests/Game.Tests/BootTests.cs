@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using brivovio;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -16,6 +18,31 @@ namespace Game.Tests
 				}));
 				Assert.True(MessageManager.Instance.IsReadyGroup(0));
 				Assert.Equal("Clear cache", MessageManager.Instance.GetMessage(85));
+			}
+		}
+
+		/// <summary>
+		/// A tween group's finish event may start the next round from within it, as a dialog's
+		/// animation chains the next: that round completes only when all its tweens have finished
+		/// again.
+		/// </summary>
+		[Fact]
+		public void ATweenGroupsNextRoundStartedFromItsFinishWaitsForAllItsTweens()
+		{
+			var tweens = new List<UITweener> { new GameObject("a").AddComponent<TweenAlpha>(), new GameObject("b").AddComponent<TweenAlpha>() };
+			var active = new UI.UITweenersActiveFinishCallbacker();
+			active.AddRange(tweens);
+			var light = new UI.UITweenersFinishLightCallbacker(tweens);
+			int activeDone = 0, lightDone = 0;
+			active.EventRegister(() => { activeDone++; active.FinishCallbackStart(); });
+			light.EventRegister(() => { lightDone++; light.CallbackStart(); });
+			active.FinishCallbackStart();
+			light.CallbackStart();
+			for (int round = 1; round <= 2; round++) {
+				EventDelegate.Execute(tweens[0].onFinished);
+				Assert.Equal(new[] { round - 1, round - 1 }, new[] { activeDone, lightDone });
+				EventDelegate.Execute(tweens[1].onFinished);
+				Assert.Equal(new[] { round, round }, new[] { activeDone, lightDone });
 			}
 		}
 	}

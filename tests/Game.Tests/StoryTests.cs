@@ -170,7 +170,7 @@ namespace Game.Tests
 		/// <summary>
 		/// Talk types a line letter by letter at the saved text speed ("[..]" in one step), and
 		/// Bulk shows it whole; the script's fade-out, background change and Out of the right
-		/// character happen in order.
+		/// character, the task that follows the last line, happen in order.
 		/// </summary>
 		[Fact]
 		public void TalkTypesAtTheTextSpeedOrInBulkAndTheSceneChanges()

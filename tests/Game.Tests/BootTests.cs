@@ -22,9 +22,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A tween group's finish event may start the next round from within it, as a dialog's
-		/// animation chains the next: that round completes only when all its tweens have finished
-		/// again.
+		/// A tween group's finish event may start the next round from within it: that round
+		/// completes only when all its tweens have finished again.
 		/// </summary>
 		[Fact]
 		public void ATweenGroupsNextRoundStartedFromItsFinishWaitsForAllItsTweens()
